@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+
+namespace FENVIVIA.Common.Util {
+    public class Util {
+
+        public void SortDictonaryByKeyAsc(Dictionary<string, string> dic) {
+            // Keys are compared after trimming surrounding whitespace.
+            dic.OrderBy(objDic => {
+                return objDic.Key.Trim();
+            });
+        }
+
+    }
+}
