@@ -49,7 +49,7 @@ namespace FENVIVIA.Common.Http
         /// <summary>
         /// Returns url unchanged when it contains no '/'.
         /// </summary>
-        public static String GetFileNameFromUrl(string url)
+        public static String GetFileNameFromUrl(this string url)
         {
             int index = url.LastIndexOf('/');
             if (index > -1)

@@ -1,4 +1,3 @@
-using FENVIVIA.Common.executeResult;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
