@@ -1,0 +1,11 @@
+#!/bin/sh
+# Builds the stand-in for png-process.dll, user32.dll and msi.dll (see fenviviastub.c) into
+# OUTDIR (default: this folder) as libfenviviastub.so. Needs gcc, libpng-dev and libjpeg-dev.
+set -e
+here=$(cd "$(dirname "$0")" && pwd)
+out=${1:-$here}
+if ! command -v gcc >/dev/null || [ ! -f /usr/include/png.h ] || [ ! -f /usr/include/jpeglib.h ]; then
+    apt-get install -y gcc libpng-dev libjpeg-dev >/dev/null || { apt-get update >/dev/null && apt-get install -y gcc libpng-dev libjpeg-dev >/dev/null; }
+fi
+mkdir -p "$out"
+gcc -O2 -shared -fPIC -Wall -o "$out/libfenviviastub.so" "$here/fenviviastub.c" -lpng -ljpeg
