@@ -167,7 +167,7 @@ namespace FENVIVIA.BlankCardUploader.Controller
                     // not added to the model.
                     return;
                 }
-                fileName = GetTempFileByName(HttpContentExtensions.GetFileNameFromUrl(imgPath));
+                fileName = GetTempFileByName(FENVIVIA.Common.Http.HttpContentExtensions.GetFileNameFromUrl(imgPath));
                 using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     fs.Write(bytes, 0, bytes.Length);

@@ -2,6 +2,7 @@ using FENVIVIA.BlankCardUploader.Controller;
 using FENVIVIA.Common;
 using FENVIVIA.Common.Twain;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
+using FENVIVIA.MainApp.src.BlankCardUploder.UI;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
