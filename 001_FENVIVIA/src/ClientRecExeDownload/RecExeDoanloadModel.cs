@@ -9,6 +9,14 @@ namespace FENVIVIA.ClientRecExeDownload
     [Serializable]
     public class RecExeDoanloadModel
     {
+        /// <summary>
+        /// 识别程序版本
+        /// </summary>
+        public string Version { get; set; }
+        /// <summary>
+        /// 识别程序文件名
+        /// </summary>
+        public string File { get; set; }
         public static RecExeDoanloadModel FromJson(string jsonString)
         {
             return JsonConvert.DeserializeObject<RecExeDoanloadModel>(jsonString);

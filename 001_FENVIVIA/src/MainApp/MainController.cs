@@ -2,7 +2,7 @@ using FENVIVIA.BlankCardUploader.Controller;
 using FENVIVIA.CardRecognizer.Controller;
 using FENVIVIA.Login.UI;
 using FENVIVIA.MainApp.BarCodePrinter.Controller;
-using FENVIVIA.MainApp.Testlet.Constent;
+using static FENVIVIA.MainApp.Testlet.Constent;
 using FENVIVIA.MainApp.Testlet.UI;
 using System;
 using System.Collections.Generic;

@@ -7,11 +7,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using FENVIVIA.Common.Http;
-using FENVIVIA.Common.Log;
-using FENVIVIA.Common.Messager;
-using FENVIVIA.Common.ResourceOper;
 using FENVIVIA.Common.Util;
-using FENVIVIA.Common.Win32;
 using NLog;
 
 namespace RclPrinter

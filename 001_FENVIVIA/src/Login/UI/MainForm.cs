@@ -3,7 +3,7 @@ using FENVIVIA.Login.Util;
 using FENVIVIA.MainApp;
 using FENVIVIA.MainApp.BarCodePrinter.Controller;
 using FENVIVIA.MainApp.BarCodePrinter.UI;
-using FENVIVIA.MainApp.Testlet.Constent;
+using static FENVIVIA.MainApp.Testlet.Constent;
 using FENVIVIA.MainApp.Testlet.UI;
 using System;
 using System.Collections.Generic;

@@ -111,6 +111,6 @@ namespace FENVIVIA.MainApp.Testlet
         /// <summary>
         /// 关闭题组弹出框的发送者
         /// </summary>
-        public enum CloseSender { PreBtn, CloseBtn };
+        public enum CloseSender { PreBtn, CloseBtn, NOWOLRD };
     }
 }
