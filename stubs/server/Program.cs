@@ -11,7 +11,7 @@
 // Paths that answer without a login: the start page, /login and /rz-pt/login, the version file
 // (.../version.xml), the installer (.../FENVIVIA-Setup-<version>.exe, the stubs/installer build
 // output), and the local recognizer offer:
-//   GET /recognizer/offer.json            -> {"version": "<assembly version or --recognizer-version>",
+//   GET /recognizer/offer.json            -> {"version": "<file version or --recognizer-version>",
 //                                             "file": "AscClientRecognize.exe"}
 //   GET /recognizer/AscClientRecognize.exe -> the stubs/AscClientRecognize build output
 // Every other path answers 401 without a valid AUTHTOKEN cookie. Routes live in Routes.*.cs, each

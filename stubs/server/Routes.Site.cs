@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -139,7 +138,7 @@ namespace StubServer
             if (!File.Exists(RecognizerPath)) { c.Fail(404, "no recognizer at " + RecognizerPath); return; }
             c.Json(new JObject
             {
-                ["version"] = RecognizerVersion ?? AssemblyName.GetAssemblyName(RecognizerPath).Version.ToString(),
+                ["version"] = RecognizerVersion ?? System.Diagnostics.FileVersionInfo.GetVersionInfo(RecognizerPath).FileVersion,
                 ["file"] = "AscClientRecognize.exe",
             });
         }
