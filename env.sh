@@ -20,3 +20,11 @@ start_server() {
   for i in $(seq 1 50); do curl -s -o /dev/null http://update.area1.com/update/version.xml && return 0; sleep 0.2; done
   echo "stand-in server did not start (see $data.server.log)" >&2; return 1
 }
+
+# The printer (HOSTS.md 9): cupsd running and a default CUPS PDF printer "PDF" (each job a PDF in ~/PDF).
+ensure_printer() {
+  pgrep -x cupsd >/dev/null || cupsd || return 1
+  for i in $(seq 1 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.2; done
+  lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd -E 2>/dev/null
+  lpadmin -d PDF
+}

@@ -3,6 +3,7 @@
 # Usage: ./start.sh [data folder of the stand-in server] [server options, e.g. --version 1.0.1]
 source "$(dirname "$0")/env.sh"
 ensure_hosts
+ensure_printer
 start_server "${1:-$ROOT/run/server-data}" "${@:2}" || exit 1
 trap 'kill $SERVER_PID 2>/dev/null' EXIT
 cd "$APP_DIR"
