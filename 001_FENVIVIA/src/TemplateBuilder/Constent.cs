@@ -16,7 +16,7 @@ namespace FENVIVIA.TemplateBuilder
 
         public enum ConstructerType
         {
-            Default, NotDefault
+            Default, NotDefault, NoReaction
         }
 
         /// <summary>

@@ -328,11 +328,11 @@ namespace FENVIVIA.TemplateBuilder.CV
                 // Blobs are merged while the gap to the previous one stays below it.
                 float neatDistance = optionArea.Left - rectList[0].Right - (int)fuZhuDingWeiArea.X;
                 neatDistance = neatDistance / 3f;
-                Rect remainRect = Rect.Empty;
-                Rect preRemainRect = Rect.Empty;
+                Rect remainRect = new Rect();
+                Rect preRemainRect = new Rect();
                 foreach (var item in rectList)
                 {
-                    if (remainRect.Equals(Rect.Empty))
+                    if (remainRect.Equals(new Rect()))
                     {
                         remainRect = item;
                         preRemainRect = item;
@@ -375,11 +375,11 @@ namespace FENVIVIA.TemplateBuilder.CV
                 rectList.Sort(delegate (Rect rect1, Rect rect2) { return rect2.Y - rect1.Y; });
                 float neatDistance = optionArea.Top - rectList[0].Bottom - (int)fuZhuDingWeiArea.Y;
                 neatDistance = neatDistance / 3f;
-                Rect remainRect = Rect.Empty;
-                Rect preRemainRect = Rect.Empty;
+                Rect remainRect = new Rect();
+                Rect preRemainRect = new Rect();
                 foreach (var item in rectList)
                 {
-                    if (remainRect.Equals(Rect.Empty))
+                    if (remainRect.Equals(new Rect()))
                     {
                         remainRect = item;
                         preRemainRect = item;
@@ -493,11 +493,11 @@ namespace FENVIVIA.TemplateBuilder.CV
                 // grouping depends on the contour order, not on a sort.
                 List<List<Rect>> contourGroup = new List<List<Rect>>();
                 List<Rect> smallGroup = null;
-                Rect preRect = Rect.Empty;
+                Rect preRect = new Rect();
                 foreach (var item in contours)
                 {
                     Rect r = Cv2.BoundingRect(item);
-                    if (preRect == Rect.Empty)
+                    if (preRect == new Rect())
                     {
                         smallGroup = new List<Rect>();
                         smallGroup.Add(r);
@@ -524,10 +524,10 @@ namespace FENVIVIA.TemplateBuilder.CV
                 foreach (var group in contourGroup)
                 {
                     group.Sort(delegate (Rect a, Rect b) { return a.X - b.X; });
-                    Rect previousRect = Rect.Empty;
+                    Rect previousRect = new Rect();
                     foreach (var item in group)
                     {
-                        if (!previousRect.Equals(Rect.Empty))
+                        if (!previousRect.Equals(new Rect()))
                         {
                             // XDistanceBetweenRect is negative when the two rects overlap, so
                             // overlaps never raise avgDistance.
@@ -630,7 +630,7 @@ namespace FENVIVIA.TemplateBuilder.CV
                         }
 
                         int i1 = 0;
-                        Rect tmpRect = Rect.Empty;
+                        Rect tmpRect = new Rect();
                         foreach (var item in group)
                         {
                             // Every run of subCount rects is unioned into one option, in
@@ -694,12 +694,12 @@ namespace FENVIVIA.TemplateBuilder.CV
                     aftersplitingContour = new List<List<Rect>>();
                     foreach (var group in contourGroup)
                     {
-                        Rect preRect1 = Rect.Empty;
+                        Rect preRect1 = new Rect();
                         List<Rect> rectGroup = new List<Rect>();
                         aftersplitingContour.Add(rectGroup);
                         foreach (var item in group)
                         {
-                            if (preRect1 == Rect.Empty)
+                            if (preRect1 == new Rect())
                             {
                                 preRect1 = item;
                                 rectGroup.Add(preRect1);

@@ -12,7 +12,6 @@ using FENVIVIA.Common.Model.Tmpl;
 using FENVIVIA.MainApp.TemplateBuilder.Model;
 using FENVIVIA.MainApp.TemplateBuilder.UI;
 using FENVIVIA.MainApp.UI;
-using FENVIVIA.TemplateBuilder.BarcodeDecoder;
 using FENVIVIA.TemplateBuilder.CV;
 using FENVIVIA.TemplateBuilder.Model;
 using FENVIVIA.TemplateBuilder.UI;
@@ -222,7 +221,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                             BaseTmpl subTmpl = new KeGuanTiTmpl(CurrentPage.CardImage, blockModel.BlockRect.X, blockModel.BlockRect.Y,
                                 blockModel.BlockRect.Width, blockModel.BlockRect.Height, batchTmpl.QsOrientation,
                                 blockModel.QsCount, blockModel.QuestionNos, blockModel.QuestionNames,
-                                batchTmpl.OptionsCount * blockModel.QsCount, OptionIdentType.Rectangle);
+                                batchTmpl.OptionsCount * blockModel.QsCount, (int)OptionIdentType.Rectangle);
                             kgTmpls.Add(subTmpl);
                         }
 

@@ -1,5 +1,4 @@
 using FENVIVIA.Common.Model.Tmpl;
-using FENVIVIA.TemplateBuilder.Config;
 using FENVIVIA.TemplateBuilder.CV;
 using FENVIVIA.TemplateBuilder.UI.Draw;
 using OpenCvSharp;

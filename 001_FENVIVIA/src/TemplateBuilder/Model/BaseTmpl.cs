@@ -1,4 +1,3 @@
-using FENVIVIA.TemplateBuilder.Config;
 using FENVIVIA.TemplateBuilder.Controller;
 using FENVIVIA.TemplateBuilder.CV;
 using FENVIVIA.TemplateBuilder.UI.Draw;

@@ -1,6 +1,5 @@
 using FENVIVIA.Common.Model.Tmpl;
 using FENVIVIA.TemplateBuilder.CV;
-using FENVIVIA.TemplateBuilder.IO;
 using FENVIVIA.TemplateBuilder.UI.Draw;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
@@ -169,10 +168,10 @@ namespace FENVIVIA.TemplateBuilder.Model
                 }
                 // The block is refitted inside the new rectangle and checked again before the new
                 // border is accepted.
-                RectangleF replaceRect = FitRectUseCV(TmplBuilder.Controller.TmplBuilderController.Instance.CurrentPage.CardImage, rect);
+                RectangleF replaceRect = FitRectUseCV(Controller.TmplBuilderController.Instance.CurrentPage.CardImage, rect);
                 Rect newRect = new Rect((int)replaceRect.X, (int)replaceRect.Y, (int)replaceRect.Width, (int)replaceRect.Height);
                 Rect border1 = new Rect((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
-                IsCreatedSuccessful = SimilarCheck(TmplBuilder.Controller.TmplBuilderController.Instance.CurrentPage.CardImage, newRect, border1);
+                IsCreatedSuccessful = SimilarCheck(Controller.TmplBuilderController.Instance.CurrentPage.CardImage, newRect, border1);
                 if (IsCreatedSuccessful)
                 {
                     border = rect;

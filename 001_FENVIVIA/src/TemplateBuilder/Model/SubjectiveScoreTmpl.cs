@@ -1,7 +1,6 @@
 using FENVIVIA.Common.Model.Tmpl;
 using FENVIVIA.MainApp.TemplateBuilder.UI;
 using FENVIVIA.TemplateBuilder.CV;
-using FENVIVIA.TemplateBuilder.IO;
 using FENVIVIA.TemplateBuilder.UI.Draw;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;

@@ -1,6 +1,6 @@
 namespace TemplateBuilder.UI
 {
-    using FENVIVIA.TemplateBuilder.Constent;
+    using static FENVIVIA.TemplateBuilder.Constent;
     using System;
     using System.Windows.Forms;
 

@@ -1,4 +1,3 @@
-using FENVIVIA.TemplateBuilder.Utils;
 using Newtonsoft.Json;
 using System;
 

@@ -71,7 +71,7 @@ namespace FENVIVIA.TemplateBuilder.CV.Utils
             // MedianBlur needs an odd kernel larger than 1, so denoisedLevel must be even and at
             // least 4.
             Cv2.MedianBlur(mat, targetMat, denoisedLevel - 1);
-            Cv2.Blur(targetMat, targetMat, new Size(5, 5));
+            Cv2.Blur(targetMat, targetMat, new OpenCvSharp.Size(5, 5));
             return targetMat;
         }
 
@@ -83,7 +83,7 @@ namespace FENVIVIA.TemplateBuilder.CV.Utils
         /// <returns></returns>
         public Mat ToHorizontalMat(Mat sourceMat)
         {
-            Mat morphMat = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(sourceMat.Width, 3));
+            Mat morphMat = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(sourceMat.Width, 3));
             OpenCvSharp.Mat towMat = new Mat();
             // A gradient with a full-width kernel turns each group of marks into a horizontal band
             // covering the row.
@@ -93,7 +93,7 @@ namespace FENVIVIA.TemplateBuilder.CV.Utils
 
         public Mat ToVerticalMat(Mat sourceMat)
         {
-            Mat morphMat = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(3, sourceMat.Height));
+            Mat morphMat = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(3, sourceMat.Height));
             OpenCvSharp.Mat towMat = new Mat();
             Cv2.MorphologyEx(sourceMat, towMat, MorphTypes.Gradient, morphMat);
             return towMat;

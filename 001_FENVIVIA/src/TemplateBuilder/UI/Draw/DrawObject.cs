@@ -1,6 +1,6 @@
 namespace FENVIVIA.TemplateBuilder.UI.Draw
 {
-    using FENVIVIA.TemplateBuilder.Constent;
+    using static FENVIVIA.TemplateBuilder.Constent;
     using System;
     using System.Collections.Generic;
     using System.Drawing;

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using OpenCvSharp;
-using FENVIVIA.TemplateBuilder.Framework.Config;
 using FENVIVIA.TemplateBuilder.UI.Tool;
-using FENVIVIA.CardRecognizer.Model.Service.QuestionZip.Model;
 
 namespace FENVIVIA.TemplateBuilder.UI.Tool
 {

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using FENVIVIA.TemplateBuilder.UI.Draw;
+using static FENVIVIA.TemplateBuilder.Constent;
 using FENVIVIA.TemplateBuilder.Controller;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using FENVIVIA.TemplateBuilder.Model;
 using FENVIVIA.TemplateBuilder.UI.Tool;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static Constent;
+using static FENVIVIA.TemplateBuilder.Constent;
 
 namespace FENVIVIA.TemplateBuilder.src.UI.Tool
 {
