@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using NLog;
-using FENVIVIA.CardRecognizer.Groups;
 using FENVIVIA.CardRecognizer.Model;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Model;

@@ -1,5 +1,6 @@
 using FENVIVIA.CardRecognizer.Model;
 using FENVIVIA.CardRecognizer.UI;
+using FENVIVIA.MainApp.CardUploader.UploadStep;
 
 namespace FENVIVIA.CardRecognizer.Util
 {

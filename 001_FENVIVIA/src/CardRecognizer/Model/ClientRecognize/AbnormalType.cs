@@ -12,7 +12,9 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize
         Abnormal,
         Recognized,
         RecognizedAfterHandle,
-      
+        Corrected,
+        AdvanceData,
+        Processed,
     }
 
     /// <summary>
@@ -43,6 +45,8 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize
         ElectiveQuestionUnrecognized,
         [Description("主观异常")]
         SubjectiveScoreUnrecognized,
+        [Description("无异常")]
+        NoneAbnormal,
 
     }
 }

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Model;
+using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service;
 using System.Collections.Generic;
 using System.Linq;
 

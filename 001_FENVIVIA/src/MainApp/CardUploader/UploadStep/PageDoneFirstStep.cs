@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Timers;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
+using FENVIVIA.CardRecognizer.Util;
 using FENVIVIA.Common.Util;
 using NLog;
 

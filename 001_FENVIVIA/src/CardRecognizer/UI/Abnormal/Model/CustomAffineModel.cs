@@ -1,6 +1,4 @@
-using FENVIVIA.CardRecognizer.UI.Abnormal.Business;
 using Newtonsoft.Json;
-using newocr.ui.Abnormal;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,3 @@
-using FENVIVIA.CardRecognizer.UI.Abnormal.Business;
-using newocr.ui.Abnormal;
 
 namespace FENVIVIA.CardRecognizer.UI.Abnormal.Model
 {

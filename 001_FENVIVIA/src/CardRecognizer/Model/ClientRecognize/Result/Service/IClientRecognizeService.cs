@@ -1,5 +1,4 @@
 using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Model;
-using FENVIVIA.CardRecognizer.Model.Service.QuestionZip.Model;
 using FENVIVIA.Common;
 
 namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
