@@ -28,6 +28,11 @@ namespace FENVIVIA.CardRecognizer.UI
         private CardUploaderController c;
         private bool isSynUpload;
 
+        public CardUploaderController Controller
+        {
+            get { return c; }
+        }
+
         public TreeView treeView;
         private PictureBox picBoxFront;
         private PictureBox picBoxBack;
@@ -165,6 +170,16 @@ namespace FENVIVIA.CardRecognizer.UI
                 MessageBox.Show("没有需要处理的异常卡！", "系统提示");
                 return;
             }
+            AbnormalProcessForm abnormalProcessForm = new AbnormalProcessForm(this);
+            abnormalProcessForm.ShowDialog(this);
+        }
+
+        /// <summary>
+        /// 异常卡界面刷新异常卡数
+        /// </summary>
+        public void RefreshAbnormalCount(int count)
+        {
+            c.UploadFileService.UploadFileStatus.AbnormalCount = count;
         }
 
         /// <summary>
@@ -177,7 +192,6 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 DeleteSheet(index / 2 + 1, true);
             }
-            c.UploadFileService.UploadFileStatus.AbnormalCount -= 1;
         }
 
         /// <summary>
@@ -186,7 +200,6 @@ namespace FENVIVIA.CardRecognizer.UI
         public void AbnormalGoOn(RecognizeRecord record)
         {
             ((ZipStep)c.UploadFileService.zipStep).BatchAdd(record.frontPath, record.backPath, true);
-            c.UploadFileService.UploadFileStatus.AbnormalCount -= 1;
         }
 
         #endregion

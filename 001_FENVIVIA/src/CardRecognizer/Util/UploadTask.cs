@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
-using FENVIVIA.ClientRecExeDownload;
 using NLog;
 using File = System.IO.File;
 
