@@ -311,7 +311,10 @@ namespace FENVIVIA.CardRecognizer.UI
         {
             // async void: any exception thrown by the search reaches the UI thread's exception
             // handling rather than a caller. A null result leaves the form unchanged.
-            List<StudentInfo> list = await ExamServer.SearchStudentInfoAsync(txtSearchName.Text);
+            string key = txtSearchName.Text.Trim();
+            long number;
+            string json = long.TryParse(key, out number) ? await ServerProxy.StudentNumberExisted(key) : await ServerProxy.GetStudentByStudentName(key);
+            List<StudentInfo> list = json == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<List<StudentInfo>>(json);
             if (list == null)
             {
                 return;
@@ -320,7 +323,7 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 // More than one match: the operator picks a student. Closing the dialog without
                 // choosing leaves the current exam number as it is.
-                StudentDialog dialog = new StudentDialog(list);
+                ExamNoSelectForm dialog = new ExamNoSelectForm(this, list);
                 dialog.ShowDialog();
                 if (dialog.chooseExamNo == null)
                 {
@@ -338,12 +341,12 @@ namespace FENVIVIA.CardRecognizer.UI
                 gbOkResult.Visible = false;
                 gbNoResult.Visible = true;
                 gbNoResult.Location = new Point(202, 378);
-                lbNoExamNo.Text = info.ksh;
-                lbNoXingming.Text = info.xm;
-                lbNoCourse.Text = info.km;
-                lbNoSchool.Text = info.xxdm;
-                lbNoBanji.Text = info.bj_name;
-                tbExamNo.Text = info.ksh;
+                lbNoExamNo.Text = info.studentId.ToString();
+                lbNoXingming.Text = info.name;
+                lbNoCourse.Text = info.gradeName;
+                lbNoSchool.Text = info.orgName;
+                lbNoBanji.Text = info.className;
+                tbExamNo.Text = info.studentId.ToString();
                 gbNoResult.Visible = false;
                 gbOkResult.Visible = true;
             }

@@ -1,12 +1,10 @@
 namespace FENVIVIA.CardRecognizer.UI
 {
     using ICSharpCode.SharpZipLib.Zip;
-    using FENVIVIA.CardRecognizer.Model.AutoDiff.Dto;
     using FENVIVIA.CardRecognizer.Model.ClientRecognize;
     using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Model;
     using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service;
     using FENVIVIA.CardRecognizer.UI.Abnormal.Model;
-    using FENVIVIA.CardRecognizer.UI.Util;
     using FENVIVIA.CardRecognizer.Util;
     using FENVIVIA.Common.Model.Tmpl;
     using System;
@@ -171,6 +169,135 @@ namespace FENVIVIA.CardRecognizer.UI
         private Label label2;
         private GroupBox gbSubjectiveTitle;
         private Label label3;
+        private Label lbNoExamNo;
+        private Label lbNoXingming;
+        private Label lbNoCourse;
+        private Label lbNoSchool;
+        private Label lbNoBanji;
+
+        /// <summary>
+        /// 学生卡上的切割框（正反两页）
+        /// </summary>
+        private AbnormalProcessFormCutModel cutModel;
+        /// <summary>
+        /// 空白卡模板上的切割框（正反两页）
+        /// </summary>
+        private AbnormalProcessFormCutModel cutModelTmpl;
+        /// <summary>
+        /// 纠偏异常以外的异常使用的图像布局
+        /// </summary>
+        private CardShowControl.CardShowState DefaultCardShowState = CardShowControl.CardShowState.Single;
+        /// <summary>
+        /// 选考题页上的题组控件
+        /// </summary>
+        private List<QsGroup> qsGroupList;
+
+        public AbnormalProcessForm(CardUploaderForm father)
+        {
+            InitializeComponent();
+            this.father = father;
+            this.ServerProxy = GlobalParams.ServerProxy;
+            this.currentSubjectName = father.SubjectName;
+            this.abnormalChain = new AbnormalChain();
+            this.cutModel = new AbnormalProcessFormCutModel();
+            this.cutModelTmpl = new AbnormalProcessFormCutModel();
+            this.qsGroupList = new List<QsGroup>();
+            GlobalParams.AbnormalProcessForm = this;
+        }
+
+        private void AbnormalProcessForm_Load(object sender, EventArgs e)
+        {
+            RefreshAbnormalCount(AbnormalType.PageNoUnrecognized, false);
+        }
+
+        private void AbnormalProcessForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            GlobalParams.isProcessExamNo = false;
+            GlobalParams.HasSelected = false;
+            GlobalParams.AbnormalProcessForm = null;
+        }
+
+        /// <summary>
+        /// 按钮防连点：距上次点击不足rate毫秒时返回false
+        /// </summary>
+        private bool CheckClickRate(int rate = 1000)
+        {
+            long now = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+            if (now - GlobalParams.LastClickTime < rate)
+            {
+                return false;
+            }
+            GlobalParams.LastClickTime = now;
+            return true;
+        }
+
+        /// <summary>
+        /// 从本地库重新读取异常卡，定位到指定异常（isNext时为该异常的下一张），刷新图像、处理页和数量；没有异常卡时关闭窗体
+        /// </summary>
+        public void RefreshAbnormalCount(AbnormalType abnormalType, bool isNext)
+        {
+            List<RecognizeRecord> records = AccessDbHelper.Instance.QueryAbnormalResult();
+            abnormalChain.UpdateItems(records);
+            if (records.Count == 0)
+            {
+                this.Close();
+                return;
+            }
+            abnormalChain.SetCurrentRecord(abnormalType, isNext);
+            navPanel.RefreshCount(abnormalChain);
+
+            cutModel = new AbnormalProcessFormCutModel();
+            cutModelTmpl = new AbnormalProcessFormCutModel();
+            InitCutModel(abnormalChain);
+            CreateLayout(abnormalChain);
+            GlobalParams.isProcessExamNo = abnormalChain.currentType == AbnormalType.ExamNoUnrecognized;
+            GlobalParams.HasSelected = false;
+
+            tcAbnormal.TabPages.Clear();
+            string qsId = null;
+            switch (abnormalChain.currentType)
+            {
+                case AbnormalType.PageNoUnrecognized:
+                    tcAbnormal.TabPages.Add(tpPageNo);
+                    qsId = InitPageNo();
+                    break;
+                case AbnormalType.AffineUnrecognized:
+                    tcAbnormal.TabPages.Add(tpAffine);
+                    qsId = InitAffine();
+                    break;
+                case AbnormalType.ExamSubjectUnrecognized:
+                    tcAbnormal.TabPages.Add(tpSubject);
+                    qsId = InitSubject();
+                    break;
+                case AbnormalType.ExamNoUnrecognized:
+                    tcAbnormal.TabPages.Add(tpExamNo);
+                    qsId = InitExamNo();
+                    break;
+                case AbnormalType.AbsentUnrecognized:
+                    tcAbnormal.TabPages.Add(tpAbsent);
+                    qsId = InitAbsent();
+                    break;
+                case AbnormalType.ABPaperUnrecognized:
+                    tcAbnormal.TabPages.Add(tpAb);
+                    qsId = InitAb();
+                    break;
+                case AbnormalType.ObjectiveQuestionUnrecognized:
+                    tcAbnormal.TabPages.Add(tpObjective);
+                    qsId = InitObjective();
+                    break;
+                case AbnormalType.ElectiveQuestionUnrecognized:
+                    tcAbnormal.TabPages.Add(tpElective);
+                    qsId = InitElective();
+                    break;
+                case AbnormalType.SubjectiveScoreUnrecognized:
+                    tcAbnormal.TabPages.Add(tpSubjective);
+                    qsId = InitSubjective();
+                    break;
+            }
+            ChangeFunctionalItems(true);
+            LoadImage(qsId, abnormalChain.currentType == AbnormalType.PageNoUnrecognized);
+            MoveAbnormalAreaToCenter(qsId);
+        }
 
         /// <summary>
         /// 创建拼图异常处理窗体时，记录有异常的链
@@ -860,6 +987,228 @@ namespace FENVIVIA.CardRecognizer.UI
         {
             FillAffineBorder();
             return null;
+        }
+
+        private void cbbAbsentSelectPage_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (this.cbbAbsentSelectPage.SelectedIndex == 0)
+            {
+                ShowFrontImage();
+            }
+            else
+            {
+                ShowBackImage();
+            }
+        }
+
+        /// <summary>
+        /// 缺考：两个选项都清空，由操作员重新选择
+        /// </summary>
+        private string InitAbsent()
+        {
+            this.rbtAbsent.Checked = false;
+            this.rbtNoAbsent.Checked = false;
+            this.cbbAbsentSelectPage.SelectedIndex = 0;
+            FillAbsentBorder();
+            return AbnormalProcessFormCutModel.ABSENT_TYPE;
+        }
+
+        private void FillAbsentBorder()
+        {
+            int minPageNo = abnormalChain.GetCurrentRecord().FindMinPageNo();
+            int maxPageNo = minPageNo + 1;
+            PageDto page = GlobalParams.tmplDto.Pages.Find(item => item.pageNo == minPageNo);
+            if (page == null || page.Absent == null)
+            {
+                page = GlobalParams.tmplDto.Pages.Find(item => item.pageNo == maxPageNo);
+            }
+            if (page == null)
+            {
+                return;
+            }
+
+            DrawObject border = new DrawObject(page.Absent.Border.ToRect(), "");
+            border.DefaultStroke();
+            border.StrokeWidth = 3f;
+            border.Title = "缺考标识框";
+            cutModel.AddDrawObject(page.pageNo, AbnormalProcessFormCutModel.ABSENT_TYPE, border);
+        }
+
+        private void btnSubmitAbsent_Click(object sender, EventArgs e)
+        {
+            if (!CheckClickRate())
+            {
+                return;
+            }
+
+            int pageIndex = this.cbbAbsentSelectPage.SelectedIndex;
+            if (pageIndex != 0 && pageIndex != 1)
+            {
+                MessageBox.Show("请选择页号！");
+                return;
+            }
+            if (!this.rbtAbsent.Checked && !this.rbtNoAbsent.Checked)
+            {
+                MessageBox.Show("请选择是否缺考！");
+                return;
+            }
+
+            string filePath = pageIndex == 0 ? this.abnormalChain.GetCurrentRecord().GetRealFrontPath()
+                : this.abnormalChain.GetCurrentRecord().GetRealBackPath();
+            RecognizeResult result = RecognizeResult.FromJson(this.abnormalChain.GetCurrentRecord().recognizeResult);
+            SingleRecognizeResult singleResult = result.RecognizeResults[Path.GetFileName(filePath)];
+
+            singleResult.absent_mark = new AbsentMark();
+            singleResult.absent_mark.code = Constant.S_5000;
+            singleResult.absent_mark.msg = Constant.S_5000_MSG;
+            singleResult.absent_mark.value = this.rbtAbsent.Checked ? Constant.OPTION_SELECTED : Constant.OPTION_NON_SELECTED;
+            singleResult.absent_mark.status = Constant.SUCCESS;
+            this.abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
+
+            RecognizeRecord record = ClientRecognizeService.Instance.ProcessAbnormalResult(this.abnormalChain.GetCurrentRecord());
+            AccessDbHelper.Instance.SaveRecord(record);
+            if (record.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
+            {
+                this.father.AbnormalGoOn(record);
+            }
+            RefreshAbnormalCount(AbnormalType.AbsentUnrecognized, false);
+        }
+
+        /// <summary>
+        /// 客观题：列出所有异常题，返回第一道题的id
+        /// </summary>
+        private string InitObjective()
+        {
+            RecognizeResult result = RecognizeResult.FromJson(abnormalChain.GetCurrentRecord().recognizeResult);
+            List<ObjQuestionItem> allAbnormalObjQsList = result.FindAllAbnormalObjQs();
+            FillAbnormalObjQsBorder(allAbnormalObjQsList);
+
+            tpObjective.Controls.Clear();
+            ObjectiveQsModel objModel = new ObjectiveQsModel();
+            objModel.ObjQuestionItemList = allAbnormalObjQsList;
+            objectiveQs = new ObjectiveQs(objModel);
+            objectiveQs.Location = new Point(0, 70);
+            tpObjective.Controls.Add(objectiveQs);
+            gbObjectiveTitle.Location = new Point(2, 7);
+            tpObjective.Controls.Add(gbObjectiveTitle);
+            btnSubmitObjective.Location = new Point(5, objectiveQs.Height + 100);
+            tpObjective.Controls.Add(btnSubmitObjective);
+            return allAbnormalObjQsList.Count > 0 ? allAbnormalObjQsList[0].q_id : null;
+        }
+
+        private void FillAbnormalObjQsBorder(List<ObjQuestionItem> allAbnormalObjQsList)
+        {
+            foreach (ObjQuestionItem eachQs in allAbnormalObjQsList)
+            {
+                foreach (PageDto eachPageDto in GlobalParams.tmplDto.Pages)
+                {
+                    if (eachPageDto.KeGuanTi != null && eachPageDto.KeGuanTi.Count > 0)
+                    {
+                        foreach (KeGuanTiModel eachKgItem in eachPageDto.KeGuanTi)
+                        {
+                            if (eachKgItem.No.Contains(eachQs.q_id))
+                            {
+                                DrawObject d = new DrawObject(eachKgItem.Border.ToRect(), "");
+                                d.DefaultStroke();
+                                d.StrokeWidth = 3;
+                                d.Title = eachQs.q_name;
+                                cutModel.AddDrawObject(eachPageDto.pageNo, eachQs.q_id, d);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private void btnSubmitObjective_Click(object sender, EventArgs e)
+        {
+            if (!CheckClickRate())
+            {
+                return;
+            }
+            RecognizeResult result = RecognizeResult.FromJson(abnormalChain.GetCurrentRecord().recognizeResult);
+            foreach (SingleRecognizeResult single in result.RecognizeResults.Values)
+            {
+                if (single.objective_question == null || single.objective_question.value == null)
+                {
+                    continue;
+                }
+                foreach (ObjQuestionItem item in single.objective_question.value)
+                {
+                    ObjQuestionItem fixedItem = objectiveQs.objectiveQsModel.ObjQuestionItemList.Find(o => o.q_id == item.q_id);
+                    if (fixedItem != null)
+                    {
+                        item.q_options = fixedItem.q_options;
+                        item.abnormal = false;
+                    }
+                }
+            }
+            abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
+            RecognizeRecord record = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
+            AccessDbHelper.Instance.SaveRecord(record);
+            if (record.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
+            {
+                father.AbnormalGoOn(record);
+            }
+            RefreshAbnormalCount(AbnormalType.ObjectiveQuestionUnrecognized, false);
+        }
+
+        private void cbbSubjectSelectPage_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (this.cbbSubjectSelectPage.SelectedIndex == 0)
+            {
+                ShowFrontImage();
+            }
+            else
+            {
+                ShowBackImage();
+            }
+        }
+
+        /// <summary>
+        /// 学科：确认此卡为当前学科，学科标识记为识别正常
+        /// </summary>
+        private void btnSubmitSubject_Click(object sender, EventArgs e)
+        {
+            if (!CheckClickRate())
+            {
+                return;
+            }
+            RecognizeResult result = RecognizeResult.FromJson(abnormalChain.GetCurrentRecord().recognizeResult);
+            foreach (SingleRecognizeResult single in result.RecognizeResults.Values)
+            {
+                if (single.subject_mark != null && single.subject_mark.code.Equals(Constant.E_8001))
+                {
+                    single.subject_mark.code = Constant.S_8000;
+                    single.subject_mark.msg = Constant.S_8000_MSG;
+                    single.subject_mark.status = Constant.SUCCESS;
+                }
+            }
+            abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
+            RecognizeRecord record = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
+            AccessDbHelper.Instance.SaveRecord(record);
+            if (record.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
+            {
+                father.AbnormalGoOn(record);
+            }
+            RefreshAbnormalCount(AbnormalType.ExamSubjectUnrecognized, false);
+        }
+
+        /// <summary>
+        /// 抛弃所有学科异常的卡（非本学科的卡）
+        /// </summary>
+        private void btnBatchKillSubjectCards_Click(object sender, EventArgs e)
+        {
+            if (!CheckClickRate())
+            {
+                return;
+            }
+            foreach (RecognizeRecord record in abnormalChain.GetItemByType(AbnormalType.ExamSubjectUnrecognized).abnormalRecords)
+            {
+                this.father.ThrowRecognizeRecord(record.frontPath);
+            }
+            AccessDbHelper.Instance.DeleteRecognizeResultByAbnormalType(AbnormalType.ExamSubjectUnrecognized);
+            RefreshAbnormalCount(AbnormalType.ExamSubjectUnrecognized, false);
         }
 
     }

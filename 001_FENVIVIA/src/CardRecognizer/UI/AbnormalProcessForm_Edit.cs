@@ -1,18 +1,9 @@
-using EO.WebBrowser;
-using FENVIVIA.CardRecognizer.Business.ClientRecognize;
-using FENVIVIA.CardRecognizer.Common;
-using FENVIVIA.CardRecognizer.Contract.SDK;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
-using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result;
-using FENVIVIA.CardRecognizer.Model.ClientRecognize.TmpModel;
-using FENVIVIA.CardRecognizer.UI.Common;
 using FENVIVIA.TemplateBuilder.UI.Draw;
 using NLog;
-using OpenCvSharp;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.FormRecognizeResult;
 
 namespace FENVIVIA.CardRecognizer.UI
 {
