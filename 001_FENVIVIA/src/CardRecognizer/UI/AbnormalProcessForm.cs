@@ -197,7 +197,7 @@ namespace FENVIVIA.CardRecognizer.UI
             InitializeComponent();
             this.father = father;
             this.ServerProxy = GlobalParams.ServerProxy;
-            this.currentSubjectName = father.SubjectName;
+            this.currentSubjectName = father.Controller.Model.SubjectName;
             this.abnormalChain = new AbnormalChain();
             this.cutModel = new AbnormalProcessFormCutModel();
             this.cutModelTmpl = new AbnormalProcessFormCutModel();
@@ -238,6 +238,7 @@ namespace FENVIVIA.CardRecognizer.UI
         {
             List<RecognizeRecord> records = AccessDbHelper.Instance.QueryAbnormalResult();
             abnormalChain.UpdateItems(records);
+            father.RefreshAbnormalCount(records.Count);
             if (records.Count == 0)
             {
                 this.Close();
