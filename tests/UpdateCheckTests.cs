@@ -28,7 +28,11 @@ namespace Tests
             }
         }
 
-        static Process[] Updaters() => Process.GetProcesses().Where(p => p.ProcessName == "MelleRiaAutoUpdater").ToArray();
+        // Under Mono another process's ProcessName is the runtime's, so the command line tells which program runs.
+        static Process[] Updaters() => Process.GetProcesses().Where(p =>
+        {
+            try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains("MelleRiaAutoUpdater.exe"); } catch { return false; }
+        }).ToArray();
 
         [Fact]
         public void SameVersionStartsNothing()
