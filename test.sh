@@ -8,7 +8,7 @@ start_server "$(mktemp -d)" || exit 1
 trap 'kill $SERVER_PID 2>/dev/null' EXIT
 RUNNER=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 out=$(mktemp)
-xvfb-run -a mono "$RUNNER" tests/bin/Debug/Tests.dll -parallel none "$@" 2>&1 | tee "$out"
+xvfb-run -a mono "$RUNNER" tests/bin/Debug/Tests.dll -parallel none -noshadow "$@" 2>&1 | tee "$out"
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$out" | tail -1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')

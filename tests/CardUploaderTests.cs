@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using FENVIVIA.CardRecognizer.Controller;
+using FENVIVIA.CardRecognizer.Model;
+using FENVIVIA.CardRecognizer.Model.ClientRecognize;
+using FENVIVIA.CardRecognizer.Util;
+using FENVIVIA.Common.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The card uploader (issue 6) against the stand-in server that test.sh starts: the controller as
+    /// MainController makes it, its window and the upload pipeline.
+    /// </summary>
+    public class CardUploaderTests
+    {
+        public const string Plan = "3001", Paper = "4001";
+
+        /// <summary>Logs the seed's user in once, as the site does before the program's calls.</summary>
+        public static Dictionary<string, string> Login()
+        {
+            if (BaseServerProxy.authToken == "")
+            {
+                var req = (HttpWebRequest)WebRequest.Create("http://khd.area1.com/login?user=teacher");
+                req.CookieContainer = new CookieContainer();
+                using (req.GetResponse()) { }
+                BaseServerProxy.authToken = req.CookieContainer.GetCookies(new Uri("http://khd.area1.com"))["AUTHTOKEN"].Value;
+            }
+            return new Dictionary<string, string> { { "AUTHTOKEN", BaseServerProxy.authToken } };
+        }
+
+        public static string Get(string url)
+        {
+            using (var wc = new WebClient())
+            {
+                wc.Headers.Add(HttpRequestHeader.Cookie, "AUTHTOKEN=" + BaseServerProxy.authToken);
+                return wc.DownloadString(url);
+            }
+        }
+
+        public static int StoredCardCount() =>
+            (int)JObject.Parse(Get("http://khd.area1.com/khd-sb/ws/answersheetcloud/stuAsCount?examPlanId=" + Plan + "&paperId=" + Paper))["count"];
+
+        public static string ScannerPage(string name)
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "scanner"))) dir = dir.Parent;
+            return Path.Combine(dir.FullName, "stubs", "scanner", name);
+        }
+
+        /// <summary>Pumps the test thread (the window's thread) until done() or the timeout.</summary>
+        public static bool WaitFor(Func<bool> done, int seconds = 60)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(50); }
+            return done();
+        }
+
+        /// <summary>The controller as MainController.ShowCardUploaderForm makes it, for the seed's paper.
+        /// With no verified template on the server it shows no window; the test opens it non-modally.</summary>
+        public static CardUploaderController OpenUploader()
+        {
+            GlobalParams.StartGoOnZip = false;
+            var param = new JObject { ["examPlanId"] = Plan, ["examPlanName"] = "Term Exam", ["subjectName"] = "Math", ["paperId"] = Paper };
+            var user = new JObject { ["userId"] = "2001", ["orgId"] = "1001" };
+            var c = new CardUploaderController(param.ToString(), user.ToString(), Login());
+            c.View.Show();
+            return c;
+        }
+
+        public static void Scan(CardUploaderController c, params string[] pages)
+        {
+            foreach (var p in pages) c.ScannerEvent_PageDone(null, new Bitmap(ScannerPage(p)));
+        }
+
+        /// <summary>A scanned page in colour (24 bpp), as a scanner not set to black and white gives it.</summary>
+        public static Bitmap Colour(string page)
+        {
+            using (var src = new Bitmap(ScannerPage(page)))
+            {
+                var img = new Bitmap(src.Width / 4, src.Height / 4, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                using (var g = Graphics.FromImage(img)) g.DrawImage(src, 0, 0, img.Width, img.Height);
+                return img;
+            }
+        }
+
+        /// <summary>Closes the next dialog of type T that opens (the user's OK).</summary>
+        public static void CloseWhenShown<T>(Action<T> seen = null) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                if (f == null) return;
+                timer.Dispose();
+                seen?.Invoke(f);
+                f.Close();
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void UnverifiedTemplateOpensNoUploader()
+        {
+            GlobalParams.IsClientRecognize = false;
+            GlobalParams.IsXphy = false;
+            var param = new JObject { ["examPlanId"] = Plan, ["subjectName"] = "Math", ["paperId"] = Paper };
+            var c = new CardUploaderController(param.ToString(), new JObject { ["userId"] = "2001", ["orgId"] = "1001" }.ToString(), Login());
+            WaitFor(() => false, 3);
+            Assert.False(c.View.IsHandleCreated);
+            c.Destroy();
+        }
+
+        [Fact]
+        public void ColourFirstSheetIsRefusedAndWrongDpiIsCounted()
+        {
+            GlobalParams.IsClientRecognize = false;
+            GlobalParams.IsXphy = false;
+            var c = OpenUploader();
+            c.ScannerEvent_PageDone(null, Colour("card-1A.png"));
+            Assert.Equal(0, c.Model.ScannedCount);
+            Assert.Empty(c.Model.LocalPathList);
+
+            // TwainHelper raises PageDPIError for every second page of the wrong resolution.
+            bool shown = false;
+            CloseWhenShown<FENVIVIA.CardRecognizer.UI.DpiMessageBox>(f => shown = true);
+            c.ScannerEvent_PageDPIError(null, null);
+            Assert.True(shown);
+            Assert.Equal(1, c.Model.DpiScannedCount);
+            c.View.Close();
+        }
+
+        [Fact]
+        public void UploadZipsThePairsAndStoresTheirRecords()
+        {
+            GlobalParams.IsClientRecognize = false;
+            GlobalParams.IsXphy = false;
+            var c = OpenUploader();
+            var saved = new List<ZipInfo>();
+            c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => saved.AddRange(zips);
+            int before = StoredCardCount();
+
+            // Three sheets as ScannerEvent_PageDone hands them on (TIFF pages named by sheet and side).
+            var enc = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders().First(i => i.MimeType == "image/tiff");
+            for (int i = 1; i <= 6; i++)
+            {
+                string path = Path.Combine(c.TempDir, "7_20260101000000_" + (i + 1) / 2 + (i % 2 == 1 ? "A" : "B") + ".tif");
+                using (var img = Colour(i % 2 == 1 ? "card-1A.png" : "card-1B.png")) img.Save(path, enc, null);
+                c.Model.LocalPathList.Add(path);
+                c.Model.ScannedCount++;
+                c.UploadFileService.EnterQueue(path);
+            }
+
+            c.Upload();
+            Assert.True(WaitFor(() => c.Model.Status == UploadStatus.Successed));
+            Assert.Single(saved);
+            Assert.Equal(6, saved[0].Count);
+            Assert.Equal(3, c.UploadFileService.UploadFileStatus.UploadSuccessHalfTotal);
+            // The server keeps the zip with the six pages and the record with three cards.
+            Assert.True(WaitFor(() => StoredCardCount() == before + 3, 10));
+            c.View.Close();
+        }
+    }
+}
