@@ -17,7 +17,10 @@ start_server() {
   local data="${1:-$(mktemp -d)}"; shift || true
   mono "$SERVER_EXE" "$data" "$@" > "$data.server.log" 2>&1 &
   SERVER_PID=$!
-  for i in $(seq 1 50); do curl -s -o /dev/null http://update.area1.com/update/version.xml && return 0; sleep 0.2; done
+  for i in $(seq 1 50); do
+    kill -0 $SERVER_PID 2>/dev/null || break
+    curl -s -o /dev/null http://update.area1.com/update/version.xml && return 0; sleep 0.2
+  done
   echo "stand-in server did not start (see $data.server.log)" >&2; return 1
 }
 
