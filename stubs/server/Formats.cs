@@ -1,6 +1,6 @@
 // Stand-in for the exam cloud servers: the file formats they read and write (multipart bodies, the
-// entry list of an uploaded zip, barcode sheets as multi-page TIFF, answer cards as PDF, papers as
-// a Word-readable RTF .doc). All computed from their inputs.
+// entries of an uploaded zip, barcode sheets as multi-page TIFF, answer cards as PDF, papers as Word
+// documents). All computed from their inputs.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -185,17 +185,26 @@ namespace StubServer
             return Latin1.GetBytes(pdf.ToString());
         }
 
-        /// <summary>A document Word opens as .doc: RTF holding the lines (non-ASCII as \u escapes).</summary>
-        public static byte[] Rtf(IEnumerable<string> lines)
+        /// <summary>A Word document (Office Open XML, which Word also opens under a .doc name) of the lines.</summary>
+        public static byte[] Docx(IEnumerable<string> lines)
         {
-            var sb = new StringBuilder("{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0 Arial;}}\\f0\\fs24\n");
-            foreach (var line in lines)
+            const string W = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+            var files = new Dictionary<string, string>
             {
-                foreach (char ch in line)
-                    sb.Append(ch > 127 ? "\\u" + (short)ch + "?" : ch == '\\' || ch == '{' || ch == '}' ? "\\" + ch : ch.ToString());
-                sb.Append("\\par\n");
-            }
-            return Encoding.ASCII.GetBytes(sb.Append("}").ToString());
+                ["[Content_Types].xml"] = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\">"
+                    + "<Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>"
+                    + "<Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>",
+                ["_rels/.rels"] = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
+                    + "<Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>",
+                ["word/document.xml"] = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><w:document xmlns:w=\"" + W + "\"><w:body>"
+                    + string.Concat(lines.Select(l => "<w:p><w:r><w:t xml:space=\"preserve\">" + System.Security.SecurityElement.Escape(l) + "</w:t></w:r></w:p>"))
+                    + "</w:body></w:document>",
+            };
+            var ms = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
+                foreach (var f in files)
+                    using (var w = new StreamWriter(zip.CreateEntry(f.Key).Open(), new UTF8Encoding(false))) w.Write(f.Value);
+            return ms.ToArray();
         }
     }
 }

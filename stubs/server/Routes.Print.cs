@@ -47,7 +47,7 @@ namespace StubServer
             var lines = new List<string> { (string)rcl["rclName"], rcl["courseName"] + " (" + c.Q("fileName") + ")" };
             for (int q = 1; q <= (int)rcl["questions"]; q++)
                 lines.Add(q + ". ( )  " + string.Join("   ", Enumerable.Range(0, (int)rcl["options"]).Select(o => (char)('A' + o) + ".")));
-            c.Bytes(Formats.Rtf(lines), "application/msword");
+            c.Bytes(Formats.Docx(lines), "application/msword");
         }
 
         /// <summary>The daily practice answer card: a row of option boxes a question.</summary>
