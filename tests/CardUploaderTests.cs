@@ -168,5 +168,73 @@ namespace Tests
             Assert.True(WaitFor(() => StoredCardCount() == before + 3, 10));
             c.View.Close();
         }
+
+        /// <summary>The step after the one under test: keeps what it is handed.</summary>
+        class Taker : IStep
+        {
+            public readonly List<UploadTask> Tasks = new List<UploadTask>();
+            public void Add(object obj) { lock (Tasks) Tasks.Add((UploadTask)obj); }
+            public void ConnectTo(IStep nextStep) { }
+            public void Reset() { }
+            public void Restart() { }
+            public void Destroy() { }
+            public void ReduceOne() { }
+        }
+
+        [Fact]
+        public void ZipStepPairsFrontsWithTheirBacksAndBatchesTwentyPages()
+        {
+            GlobalParams.IsClientRecognize = false;
+            GlobalParams.StartGoOnZip = true;
+            var dir = Path.Combine(Path.GetTempPath(), "zipstep-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            Func<string, string> page = name => { var f = Path.Combine(dir, "9_1_" + name + ".tif"); File.WriteAllText(f, name); return f; };
+            IStep zip = new ZipStep(new UploadFileStatus(), null);
+            var next = new Taker();
+            zip.ConnectTo(next);
+
+            zip.Add(page("0B"));                       // a back without its front: dropped
+            for (int i = 1; i <= 10; i++) { zip.Add(page(i + "A")); zip.Add(page(i + "B")); }
+            zip.Add(page("11A")); zip.Add(page("12B")); // front and back of different sheets: dropped
+            zip.Add(page("13A")); zip.Add(page("13B"));
+
+            Assert.True(WaitFor(() => next.Tasks.Count == 2, 20));
+            GlobalParams.StartGoOnZip = false;
+            zip.Destroy();
+            var entries = next.Tasks.Select(t => new ICSharpCode.SharpZipLib.Zip.ZipFile(t.ZipFilePath).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>()
+                .Select(e => e.Name.Replace("9_1_", "").Replace(".tif", "")).ToList()).ToList();
+            Assert.Equal(Enumerable.Range(1, 10).SelectMany(i => new[] { i + "A", i + "B" }), entries[0]);
+            Assert.Equal(new[] { "13A", "13B" }, entries[1]);
+            Assert.Equal(new[] { 20, 2 }, next.Tasks.Select(t => t.FileCount));
+        }
+
+        /// <summary>The server refusing the first uploads (each refusal an exception, as a failed request gives).</summary>
+        class RefusingServer : ServerProxy
+        {
+            public int Calls, Refuse;
+            public override string UploadFile(string taskId, string path, Action<long, long?> processCallBack, CancellationTokenSource cancel)
+            {
+                if (Interlocked.Increment(ref Calls) <= Refuse) throw new WebException("refused");
+                return "/stored/" + Path.GetFileName(path);
+            }
+        }
+
+        [Fact]
+        public void UploadingStepRetriesAFaultedTaskUntilItSucceeds()
+        {
+            GlobalParams.IsClientRecognize = false;
+            // Three tries fail and fault the task; the step starts it again and the fifth try succeeds.
+            var server = new RefusingServer { Refuse = 4 };
+            IStep uploading = new UploadingStep(new UploadFileStatus(), server);
+            var next = new Taker();
+            uploading.ConnectTo(next);
+            uploading.Add(new UploadTask("/tmp/card.zip", 2));
+
+            Assert.True(WaitFor(() => next.Tasks.Count == 1, 20));
+            Assert.Equal(5, server.Calls);
+            Assert.Equal(UploadTaskStatus.Success, next.Tasks[0].Status);
+            Assert.Equal("/stored/card.zip", next.Tasks[0].ServerZipPath);
+            uploading.Destroy();
+        }
     }
 }
