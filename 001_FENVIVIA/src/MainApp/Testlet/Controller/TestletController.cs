@@ -7,11 +7,9 @@ using Testlet.Util;
 using Newtonsoft.Json.Linq;
 using FENVIVIA.BlankCardUploader.Model;
 using FENVIVIA.Common.Http;
-using FENVIVIA.MainApp.Common;
 using System.Collections.Generic;
 using System.IO;
 using FENVIVIA.Common;
-using FENVIVIA.Common.Configuration;
 using System.Linq;
 
 namespace FENVIVIA.MainApp.Testlet.Controller

@@ -31,8 +31,9 @@ namespace FENVIVIA.MainApp.Testlet.Model
         {
             get {
                 // Builds a new DTO on every read, so changing the returned object never changes
-                // Rectangle.
-                return new CoordObjectDto(this.Rectangle.X,this.Rectangle.Y, this.Rectangle.Width, this.Rectangle.Height, this.AnswerSheetPageOrder);
+                // Rectangle. The server keeps the site's units, which loading multiplies by
+                // CONVERT_RATE, so saving divides by it.
+                return new CoordObjectDto(this.Rectangle.X / Constent.CONVERT_RATE, this.Rectangle.Y / Constent.CONVERT_RATE, this.Rectangle.Width / Constent.CONVERT_RATE, this.Rectangle.Height / Constent.CONVERT_RATE, this.AnswerSheetPageOrder);
             }
         }
         public string ToJson()

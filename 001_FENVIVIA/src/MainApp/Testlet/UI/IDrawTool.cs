@@ -1,9 +1,6 @@
 using System.Windows.Forms;
 using OpenCvSharp;
-using FENVIVIA.CardRecognizer.Model.Service.QuestionZip.Model;
 using Testlet;
-using FENVIVIA.CardRecognizer.Service;
-using FENVIVIA.MainApp.Common.Helper;
 
 namespace FENVIVIA.MainApp.Testlet.UI
 {
