@@ -205,11 +205,13 @@ namespace FENVIVIA.MainApp.Testlet.UI
             this.btnPre.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnPre.Location = new System.Drawing.Point(1000, 6);
             this.btnPre.Size = new System.Drawing.Size(80, 26);
+            this.btnPre.Name = "btnPre";
             this.btnPre.Text = "上一步";
             this.btnPre.Click += new EventHandler(this.btnPre_Click);
             this.btnSave.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnSave.Location = new System.Drawing.Point(1090, 6);
             this.btnSave.Size = new System.Drawing.Size(80, 26);
+            this.btnSave.Name = "btnSave";
             this.btnSave.Text = "保存";
             this.btnSave.Click += new EventHandler(this.btnSave_Click);
             this.topPanel.Controls.Add(this.lbExamPlanName);
