@@ -4,7 +4,7 @@
 //
 //   mono StubServer.exe <dataDir> [--version X] [--refuse-uploads N] [--seed seed.json]
 //                       [--installer Installer.exe] [--recognizer AscClientRecognize.exe]
-//                       [--recognizer-version X]
+//                       [--recognizer-version X] [--port 80]
 //
 // The data folder holds db.json (seeded from seed.json on first run), the posted blobs under blobs/
 // and requests.log (one line per request: method, host, path, AUTHTOKEN cookie present, status).
@@ -14,8 +14,12 @@
 //   GET /recognizer/offer.json            -> {"version": "<file version or --recognizer-version>",
 //                                             "file": "AscClientRecognize.exe"}
 //   GET /recognizer/AscClientRecognize.exe -> the stubs/AscClientRecognize build output
-// Every other path answers 401 without a valid AUTHTOKEN cookie. Routes live in Routes.*.cs, each
-// file a part of Server with Map* methods that are called by reflection at start.
+// Every other path answers 401 without a valid AUTHTOKEN cookie. Login: the start page without a
+// valid cookie redirects to <host>/rz-pt/login?user=<seed login>&back=<page>, which sets AUTHTOKEN for
+// the whole area (Domain=.area1.com) and goes back through http://<seed apiHost>.<area>/khd-sb/ws/
+// answersheetcloud/session, so that the browser makes one SERVER_DOMAIN request with the cookie (the
+// request on which MainForm takes the token); the seed's apiHost names SERVER_DOMAIN's host.
+// Routes live in Routes.*.cs, each file a part of Server with Map* methods called by reflection.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +40,7 @@ namespace StubServer
         {
             if (args.Length < 1 || args[0].StartsWith("--"))
             {
-                Console.Error.WriteLine("usage: StubServer.exe <dataDir> [--version X] [--refuse-uploads N] [--seed F] [--installer F] [--recognizer F] [--recognizer-version X]");
+                Console.Error.WriteLine("usage: StubServer.exe <dataDir> [--version X] [--refuse-uploads N] [--seed F] [--installer F] [--recognizer F] [--recognizer-version X] [--port N]");
                 return 2;
             }
             string exeDir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
