@@ -185,7 +185,7 @@ namespace FENVIVIA.CardRecognizer.Controller
             DisposeBmp();
             bmp1 = new Bitmap(Model.FrontImagePath);
             View.picBoxLeft.Image = bmp1;
-            bmp2 = new Bitmap(Model.BackImagePath);
+            bmp2 = string.IsNullOrEmpty(Model.BackImagePath) ? null : new Bitmap(Model.BackImagePath);
             View.picBoxRight.Image = bmp2;
         }
 

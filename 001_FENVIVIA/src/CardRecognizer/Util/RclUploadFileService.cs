@@ -6,7 +6,7 @@ namespace FENVIVIA.CardRecognizer.Util
     /// </summary>
     public class RclUploadFileService
     {
-        private IStep zipStep;
+        public IStep zipStep;
         private IStep waitingUploadStep;
         private IStep uploadingStep;
         private IStep uploadSuccessStep;
