@@ -3,6 +3,7 @@ using FENVIVIA.CardRecognizer.Model;
 using FENVIVIA.CardRecognizer.Util;
 using FENVIVIA.Common.Twain;
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -44,15 +45,8 @@ namespace FENVIVIA.CardRecognizer.UI
         {
             ZyTwainHelper.Instance.Init(this, c.ScannerEvent_PageDone, onScanFinished);
             c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => c.SaveZips(zips);
-            lblScannedCount.DataBindings.Add("Text", c.Model, "ScannedCountStr");
-            lblScannedAll.DataBindings.Add("Text", c.Model, "ScannedAllCount");
-            c.Model.PropertyChanged += (s, a) =>
-            {
-                if (a.PropertyName == "Status")
-                    lblStatus.Text = c.Model.Status == UploadStatus.Failed ? "状态：上传失败" : "状态：上传中";
-            };
-            lblUploadSuccess.DataBindings.Add("Text", c.UploadFileService.UploadFileStatus, "UploadSuccessHalfTotal").Format += (s, a) =>
-                a.Value = "已上传: " + a.Value + "张";
+            c.Model.PropertyChanged += Model_PropertyChanged;
+            c.UploadFileService.UploadFileStatus.PropertyChanged += UploadFileStatus_PropertyChanged;
 
             // 上次关闭时还有未上传的zip包，询问是否继续上传
             ZyZipStep zipStep = (ZyZipStep)c.UploadFileService.zipStep;
@@ -65,9 +59,35 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void ZyCardUploaderForm_FormClosed(object sender, FormClosedEventArgs e)
         {
+            c.Model.PropertyChanged -= Model_PropertyChanged;
+            c.UploadFileService.UploadFileStatus.PropertyChanged -= UploadFileStatus_PropertyChanged;
             ZyTwainHelper.Instance.Clean();
             c.Destroy();
             ZyCardUploaderController.DisposeBmp();
+        }
+
+        private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            switch (e.PropertyName)
+            {
+                case "scannedCountStr":
+                    lblScannedCount.Text = c.Model.ScannedCountStr;
+                    break;
+                case "scannedAllCount":
+                    lblScannedAll.Text = c.Model.ScannedAllCount;
+                    break;
+                case "Status":
+                    lblStatus.Text = c.Model.Status == UploadStatus.Failed ? "状态：上传失败" : "状态：上传中";
+                    break;
+            }
+        }
+
+        private void UploadFileStatus_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "UploadSuccessHalfTotal")
+            {
+                lblUploadSuccess.Text = "已上传: " + c.UploadFileService.UploadFileStatus.UploadSuccessHalfTotal + "张";
+            }
         }
 
         private void btnScan_Click(object sender, EventArgs e)
@@ -175,6 +195,8 @@ namespace FENVIVIA.CardRecognizer.UI
             }
             this.lblScannedCount.Name = "lblScannedCount";
             this.lblUploadSuccess.Name = "lblUploadSuccess";
+            this.lblScannedCount.Text = "已扫描张数: 0";
+            this.lblUploadSuccess.Text = "已上传: 0张";
             this.lblStatus.Text = "状态：";
             statusPanel.Dock = DockStyle.Bottom;
             statusPanel.Height = 32;
