@@ -4,7 +4,12 @@
 source "$(dirname "$0")/env.sh"
 ensure_hosts
 ensure_printer
+mkdir -p "$ROOT/run"
 start_server "${1:-$ROOT/run/server-data}" "${@:2}" || exit 1
 trap 'kill $SERVER_PID 2>/dev/null' EXIT
 cd "$APP_DIR"
-xvfb-run -a -s "-screen 0 1280x1024x24" mono FENVIVIA.MainApp.exe
+# Under Mono other processes see a managed program as "mono-sgen"; run it under a copy of the runtime
+# named after the program, so Program's check for a running copy (by process name) finds the first one.
+RUNTIME="$ROOT/run/FENVIVIA.MainApp"; MONO_BIN="$(readlink -f "$(command -v mono)")"
+cmp -s "$MONO_BIN" "$RUNTIME" || cp "$MONO_BIN" "$RUNTIME"
+xvfb-run -a -s "-screen 0 1280x1024x24" "$RUNTIME" FENVIVIA.MainApp.exe
