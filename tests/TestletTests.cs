@@ -27,7 +27,13 @@ namespace Tests
         /// <summary>The question groups of the site's _showTestletForm line, as the page passes them.</summary>
         static string SiteGroups()
         {
-            var line = CardUploaderTests.Get("http://www.area1.com/srs/index").Split('\n').First(l => l.Trim().StartsWith("_showTestletForm("));
+            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["SERVER_DOMAIN_SRS"]);
+            request.CookieContainer = new System.Net.CookieContainer();
+            string page;
+            using (var response = request.GetResponse())
+            using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+                page = reader.ReadToEnd();
+            var line = page.Split('\n').First(l => l.Trim().StartsWith("_showTestletForm("));
             var args = JArray.Parse("[" + line.Trim().Substring("_showTestletForm(".Length).TrimEnd(')', ';') + "]");
             return args[3].ToString();
         }

@@ -37,35 +37,29 @@ namespace Tests
             var done = new List<int>();
             var dpiErrors = new List<int>();
             int finished = 0;
-            var ui = new Thread(() =>
+            // The scan runs on the test thread, which pumps the window's messages like the other window tests.
+            var form = new Form();
+            // The user's part: pick "Folder scanner" in the selection dialog StartScan shows.
+            var user = new System.Windows.Forms.Timer { Interval = 100 };
+            user.Tick += (s, e) =>
             {
-                var form = new Form();
-                // The user's part: pick "Folder scanner" in the selection dialog StartScan shows.
-                var user = new System.Windows.Forms.Timer { Interval = 100 };
-                user.Tick += (s, e) =>
-                {
-                    var dialog = Application.OpenForms.OfType<TwainSourceSelectionForm>().FirstOrDefault(f => f.Visible);
-                    if (dialog == null) return;
-                    var list = dialog.Controls.OfType<ListBox>().First();
-                    list.SelectedIndex = list.Items.IndexOf("Folder scanner");
-                    ((Button)dialog.AcceptButton).PerformClick();
-                };
-                form.Shown += (s, e) =>
-                {
-                    user.Start();
-                    TwainHelper.Instance.Init(form,
-                        (o, img) => done.Add((int)(img.HorizontalResolution + 0.5)),
-                        (o, a) => { finished++; form.Close(); },
-                        (o, img) => dpiErrors.Add((int)(img.HorizontalResolution + 0.5)));
-                    TwainHelper.Instance.is200Dpi = false;
-                    TwainHelper.Instance.StartScan();
-                };
-                Application.Run(form);
-                user.Dispose();
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            bool ended = ui.Join(60000);
+                var dialog = Application.OpenForms.OfType<TwainSourceSelectionForm>().FirstOrDefault(f => f.Visible);
+                if (dialog == null) return;
+                var list = dialog.Controls.OfType<ListBox>().First();
+                list.SelectedIndex = list.Items.IndexOf("Folder scanner");
+                ((Button)dialog.AcceptButton).PerformClick();
+            };
+            form.Show();
+            user.Start();
+            TwainHelper.Instance.Init(form,
+                (o, img) => done.Add((int)(img.HorizontalResolution + 0.5)),
+                (o, a) => finished++,
+                (o, img) => dpiErrors.Add((int)(img.HorizontalResolution + 0.5)));
+            TwainHelper.Instance.is200Dpi = false;
+            TwainHelper.Instance.StartScan();
+            bool ended = CardUploaderTests.WaitFor(() => finished > 0);
+            user.Dispose();
+            form.Close();
             TwainHelper.Instance.Clean();
             Environment.SetEnvironmentVariable("FENVIVIA_SCAN_DIR", null);
             Directory.Delete(scanDir, true);
