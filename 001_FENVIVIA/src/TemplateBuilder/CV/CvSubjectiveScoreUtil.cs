@@ -90,8 +90,8 @@ namespace FENVIVIA.TemplateBuilder.CV
             borderList.Sort((a, b) => byX ? a.X - b.X : a.Y - b.Y);
             foreach (Rect box in borderList)
             {
-                // 边框线内收3像素，只看框内内容
-                List<Rect> inner = FindRects(img, box.X + 3, box.Y + 3, box.Width - 6, box.Height - 6);
+                // 只看框内内容，不含边框本身
+                List<Rect> inner = FindRects(img, box.X, box.Y, box.Width, box.Height, true);
                 if (inner.Count < 2)
                 {
                     throw new Exception("主观题边框内未找到定位点和分数区");
@@ -143,9 +143,10 @@ namespace FENVIVIA.TemplateBuilder.CV
 
         /// <summary>
         /// Outer contours of the dark content of an area, noise dropped, in page coordinates,
-        /// sorted left to right.
+        /// sorted left to right. inBox: the area is a framed box; its frame is left out and what
+        /// lies inside the frame is returned.
         /// </summary>
-        private static List<Rect> FindRects(Bitmap img, int x, int y, int width, int height)
+        private static List<Rect> FindRects(Bitmap img, int x, int y, int width, int height, bool inBox = false)
         {
             Mat srcMat = BitmapConverter.ToMat(img);
             Rect area = new Rect(x, y, width, height).Intersect(new Rect(0, 0, srcMat.Cols, srcMat.Rows));
@@ -165,10 +166,15 @@ namespace FENVIVIA.TemplateBuilder.CV
             Cv2.Threshold(gray, towVluesMat, 128, 255, ThresholdTypes.BinaryInv);
             OpenCvSharp.Point[][] contours;
             HierarchyIndex[] hierarchyIndexes;
-            Cv2.FindContours(towVluesMat, out contours, out hierarchyIndexes, mode: RetrievalModes.External, method: ContourApproximationModes.ApproxSimple);
-            foreach (var item in contours)
+            Cv2.FindContours(towVluesMat, out contours, out hierarchyIndexes, mode: inBox ? RetrievalModes.CComp : RetrievalModes.External, method: ContourApproximationModes.ApproxSimple);
+            for (int i = 0; i < contours.Length; i++)
             {
-                Rect r = Cv2.BoundingRect(item);
+                Rect r = Cv2.BoundingRect(contours[i]);
+                // CComp: holes have a parent; the frame is as large as the area
+                if (inBox && (hierarchyIndexes[i].Parent >= 0 || (r.Width * 10 >= area.Width * 9 && r.Height * 10 >= area.Height * 9)))
+                {
+                    continue;
+                }
                 if (r.Width >= minSide && r.Height >= minSide)
                 {
                     result.Add(new Rect(r.X + area.X, r.Y + area.Y, r.Width, r.Height));

@@ -43,9 +43,9 @@ namespace FENVIVIA.TemplateBuilder.Model
             // The fitted feature is taken from the border given to the base constructor, before
             // any blank check.
             feature = FitRectUseCV(image, border);
-            // A zero-sized border marks a blank area; IsCreatedSuccessful is left unset and Title
+            // A zero-sized fit marks a blank area; IsCreatedSuccessful is left unset and Title
             // is not assigned here.
-            if (border.Width == 0 && border.Height == 0)
+            if (feature.Width == 0 && feature.Height == 0)
             {
                 IsBlankArea = true;
                 return;

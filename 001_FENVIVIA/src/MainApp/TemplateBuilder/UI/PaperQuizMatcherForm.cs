@@ -29,6 +29,8 @@ namespace FENVIVIA.MainApp.TemplateBuilder.UI
             ComboBox cmbOrientation = AddCombo("题目排列", "cmbOrientation", new[] { "横向", "竖向" });
             cmbFrom.SelectedIndexChanged += (s, e) =>
             {
+                if (cmbFrom.SelectedIndex < 0)
+                    return;
                 // 每题选项个数默认取卷结构中该题的选项数
                 string id = dic[cmbFrom.SelectedIndex].Value;
                 foreach (var kv in controller.PaperKeguantiOptionDic.Where(kv => kv.Key == id))

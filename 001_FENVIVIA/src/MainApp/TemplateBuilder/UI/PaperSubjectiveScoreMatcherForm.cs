@@ -25,6 +25,8 @@ namespace FENVIVIA.MainApp.TemplateBuilder.UI
             TextBox txtScores = AddRow("分数点(逗号分隔)", "txtScores", new TextBox());
             cmbFrom.SelectedIndexChanged += (s, e) =>
             {
+                if (cmbFrom.SelectedIndex < 0)
+                    return;
                 // 默认分数点: 满分不超过10分时为1..满分，否则为十位10..和个位1..9
                 string score;
                 if (!controller.PaperSubjectiveScoreDic.TryGetValue(dic[cmbFrom.SelectedIndex].Value, out score))
