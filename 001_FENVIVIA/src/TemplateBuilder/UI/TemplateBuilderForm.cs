@@ -102,7 +102,7 @@ namespace TemplateBuilder.UI
             this.zoomPanel = new ZoomPanel() { Name = "zoomPanel", Dock = DockStyle.Fill, ZoomOffset = 0.1F, AutoScrollMargin = new Size(30, 30), BackColor = SystemColors.AppWorkspace, BorderStyle = BorderStyle.FixedSingle };
             this.zoomPanel.Controls.Add(this.workSpacePanel);
 
-            this.tabControlTmpl = new DraggableTabControl() { Name = "tabControlTmpl", Dock = DockStyle.Top, Height = 36 };
+            this.tabControlTmpl = new DraggableTabControl() { Name = "tabControlTmpl", Dock = DockStyle.Top, Height = 44, SizeMode = TabSizeMode.Fixed, ItemSize = new Size(110, 36) };
 
             this.Controls.Add(this.zoomPanel);
             this.Controls.Add(this.tabControlTmpl);
