@@ -69,16 +69,26 @@ namespace Tests
         [Fact]
         public void CookieContainerFollowsTheServerOfTheUrl()
         {
+            var token = BaseServerProxy.authToken;
+            var dic = BaseServerProxy.CookiesDic;
             BaseServerProxy.CookiesDic = new System.Collections.Generic.Dictionary<string, CookieContainer>();
             BaseServerProxy.authToken = "token-1";
-            var khd = BaseServerProxy.getCookie("/khd-sb/ws/answersheetcloud/blankcard");
-            var pc = BaseServerProxy.getCookie(ConfigurationManager.AppSettings["SERVER_DOMAIN_PC"] + "ws/orguser/1/adminlist");
+            try
+            {
+                var khd = BaseServerProxy.getCookie("/khd-sb/ws/answersheetcloud/blankcard");
+                var pc = BaseServerProxy.getCookie(ConfigurationManager.AppSettings["SERVER_DOMAIN_PC"] + "ws/orguser/1/adminlist");
 
-            Assert.NotSame(khd, pc);
-            Assert.Same(khd, BaseServerProxy.CookiesDic[ConfigurationManager.AppSettings["COOKIE_DOMAIN"]]);
-            Assert.Same(pc, BaseServerProxy.CookiesDic[ConfigurationManager.AppSettings["COOKIE_DOMAIN_PC"]]);
-            var sent = pc.GetCookies(new Uri(ConfigurationManager.AppSettings["SERVER_DOMAIN_PC"]));
-            Assert.Equal("token-1", sent["AUTHTOKEN"].Value);
+                Assert.NotSame(khd, pc);
+                Assert.Same(khd, BaseServerProxy.CookiesDic[ConfigurationManager.AppSettings["COOKIE_DOMAIN"]]);
+                Assert.Same(pc, BaseServerProxy.CookiesDic[ConfigurationManager.AppSettings["COOKIE_DOMAIN_PC"]]);
+                var sent = pc.GetCookies(new Uri(ConfigurationManager.AppSettings["SERVER_DOMAIN_PC"]));
+                Assert.Equal("token-1", sent["AUTHTOKEN"].Value);
+            }
+            finally
+            {
+                BaseServerProxy.authToken = token;
+                BaseServerProxy.CookiesDic = dic;
+            }
         }
     }
 }
