@@ -1186,7 +1186,22 @@ namespace FENVIVIA.CardRecognizer.UI
                 }
             }
             abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
-            RecognizeRecord record = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
+            // The chain goes on from the exam number check, which waits on the server: run it off the
+            // UI thread as the affine tab does.
+            Func<RecognizeRecord> processCallback = () =>
+            {
+                return ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
+            };
+            AsyncCallback asyncCallback = x =>
+            {
+                RecognizeRecord recognizeRecord = processCallback.EndInvoke(x);
+                this.BeginInvoke(new ProcessAbnormalResult(SubjectGoOn), recognizeRecord);
+            };
+            processCallback.BeginInvoke(asyncCallback, null);
+        }
+
+        private void SubjectGoOn(RecognizeRecord record)
+        {
             AccessDbHelper.Instance.SaveRecord(record);
             if (record.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
             {
