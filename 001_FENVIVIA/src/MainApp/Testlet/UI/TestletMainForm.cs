@@ -198,6 +198,8 @@ namespace FENVIVIA.MainApp.Testlet.UI
             this.btnSave = new Button();
             this.topPanel.SuspendLayout();
             this.SuspendLayout();
+            this.topPanel.Dock = DockStyle.Top;
+            this.topPanel.Size = new System.Drawing.Size(1184, 38);
             this.lbExamPlanName.AutoSize = true;
             this.lbExamPlanName.Location = new System.Drawing.Point(12, 12);
             this.lbSubjectName.AutoSize = true;
@@ -218,8 +220,6 @@ namespace FENVIVIA.MainApp.Testlet.UI
             this.topPanel.Controls.Add(this.lbSubjectName);
             this.topPanel.Controls.Add(this.btnPre);
             this.topPanel.Controls.Add(this.btnSave);
-            this.topPanel.Dock = DockStyle.Top;
-            this.topPanel.Height = 38;
             this.testletTree.Dock = DockStyle.Left;
             this.testletTree.Width = 260;
             this.tabControl.Dock = DockStyle.Fill;
