@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using FENVIVIA.CardRecognizer.Controller;
 using FENVIVIA.CardRecognizer.Model;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
@@ -22,11 +23,11 @@ namespace Tests
     /// window's own handlers. Template: page 0 holds barcode, AB and absent marks, objective q1 q2,
     /// elective e1; page 1 the subjective q6.
     /// </summary>
-    public class AbnormalTests
+    public class AbnormalTests : IDisposable
     {
         const string Template = @"{paperId:'4001',pages:[
             {pageNo:0,barcode:{border:{x:230,y:320,width:600,height:160}},abpaper:{border:{x:1300,y:320,width:300,height:100}},
-             absent:{border:{x:1700,y:320,width:300,height:100}},
+             absent:{border:{x:1700,y:320,width:300,height:100}},subject:{border:{x:1300,y:450,width:700,height:100}},
              fuZhuDingWei:[{border:{x:118,y:118,width:70,height:70},feature:{x:118,y:118,width:70,height:70}}],
              keGuanTi:[{border:{x:230,y:640,width:700,height:120},no:['q1','q2'],name:['1','2']}],
              xuanKaoTi:[{border:{x:230,y:1830,width:2000,height:400},groupId:'e1',no:['q8','q9'],title:'8-9'}]},
@@ -63,8 +64,7 @@ namespace Tests
             File.Copy(CardUploaderTests.ScannerPage("card-1A.png"), front, true);
             File.Copy(CardUploaderTests.ScannerPage("card-1B.png"), back, true);
             GlobalParams.localBlankCards = new[] { CardUploaderTests.ScannerPage("card-1A.png"), CardUploaderTests.ScannerPage("card-1B.png") }.ToList();
-            c.Model.LocalPathList.AddRange(new[] { front, back });
-            c.Model.ScannedCount = 2;
+            AddSheet(front, back);
 
             var result = JObject.Parse(Good.Replace("{A}", "1_1A.png").Replace("{B}", "1_1B.png"));
             if (path != null) result.SelectToken("RecognizeResults." + path).Replace(JToken.Parse(value));
@@ -78,6 +78,23 @@ namespace Tests
 
             form = new AbnormalProcessForm(c.View);
             form.Show();
+        }
+
+        /// <summary>A scanned sheet in the uploader's list and tree, as ScannerEvent_PageDone adds it.</summary>
+        void AddSheet(string a, string b)
+        {
+            c.Model.LocalPathList.AddRange(new[] { a, b });
+            c.Model.ScannedCount += 2;
+            c.View.treeView.Nodes.Insert(0, new TreeNode("第" + c.Model.ScannedCount / 2 + "张"));
+        }
+
+        /// <summary>Closes what a failed test left open; the next tests start without client recognition.</summary>
+        public void Dispose()
+        {
+            if (form != null && !form.IsDisposed) form.Close();
+            if (c != null && !c.View.IsDisposed) c.View.Close();
+            GlobalParams.IsClientRecognize = false;
+            GlobalParams.IsXphy = false;
         }
 
         T Ctl<T>(string name) => (T)typeof(AbnormalProcessForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
@@ -107,18 +124,191 @@ namespace Tests
             Assert.True(CardUploaderTests.WaitFor(() => form.IsDisposed, 20));
             Assert.Equal(RecognizeStatus.RecognizedAfterHandle, Stored().recognizeStatus);
             Assert.Equal(0, c.UploadFileService.UploadFileStatus.AbnormalCount);
-            c.View.Close();
+        }
+
+        /// <summary>Answers the next modal dialog the window opens (act returns true when it was the one).</summary>
+        static void WhenShown(Func<Form, bool> act)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    if (f.Visible && act(f)) { timer.Dispose(); return; }
+            };
+            timer.Start();
+        }
+
+        /// <summary>Closes the next message box, keeping its text.</summary>
+        static void OkMessage(System.Collections.Generic.List<string> seen)
+        {
+            WhenShown(f =>
+            {
+                var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
+                if (text == null) return false;
+                seen.Add(text);
+                f.Close();
+                return true;
+            });
         }
 
         [Fact]
         public void AbsentIsMarkedOnItsTab()
         {
             Open("['1_1A.png'].absent_mark.code", "'E_5001'", AbnormalType.AbsentUnrecognized);
-            Assert.Contains(Ctl<TabPage>("tpAbsent"), Ctl<TabControl>("tcAbnormal").TabPages.Cast<TabPage>());
+            Assert.Equal(new[] { Ctl<TabPage>("tpAbsent") }, Ctl<TabControl>("tcAbnormal").TabPages.Cast<TabPage>());
             Ctl<RadioButton>("rbtAbsent").Checked = true;
             Click("btnSubmitAbsent_Click");
             Assert.Equal("Y", (string)StoredResult("['1_1A.png'].absent_mark.value"));
             AssertSettled();
+        }
+
+        [Fact]
+        public void AbPaperIsChosenOnItsTab()
+        {
+            Open("['1_1A.png'].abpaper_mark.value", "['Y','Y']", AbnormalType.ABPaperUnrecognized);
+            Ctl<RadioButton>("rbtnB").Checked = true;
+            Click("btnSubmitAb_Click");
+            Assert.Equal(new[] { "N", "Y" }, StoredResult("['1_1A.png'].abpaper_mark.value").Values<string>());
+            AssertSettled();
+        }
+
+        [Fact]
+        public void ObjectiveAnswerIsCorrectedOnItsTab()
+        {
+            // Question 1 takes one answer; A and B are both read as marked.
+            Open("['1_1A.png'].objective_question.value[0].q_options.B", "'Y'", AbnormalType.ObjectiveQuestionUnrecognized);
+            var options = Ctl<ObjectiveQs>("objectiveQs").Controls.OfType<CheckBox>().ToList();
+            Assert.Equal(4, options.Count);
+            options.Single(o => o.Text == "B").Checked = false;
+            Click("btnSubmitObjective_Click");
+            Assert.Equal("N", (string)StoredResult("['1_1A.png'].objective_question.value[?(@.q_id=='q1')].q_options.B"));
+            AssertSettled();
+        }
+
+        [Fact]
+        public void ElectiveChoiceIsCorrectedOnItsTab()
+        {
+            // Group e1 asks for one of q8 and q9; both are read as chosen.
+            Open("['1_1A.png'].elective_question.value[0].question_list[1].judge", "'Y'", AbnormalType.ElectiveQuestionUnrecognized);
+            var group = Ctl<TabPage>("tpElective").Controls.OfType<QsGroup>().Single();
+            group.Controls.OfType<CheckBox>().Single(b => b.Checked && ((FENVIVIA.Common.Model.DataModel.QsGroupItemModel)b.Tag).QsNo == "q9").Checked = false;
+            Click("btnSubmitEle_Click");
+            Assert.Equal("N", (string)StoredResult("['1_1A.png'].elective_question.value[0].question_list[?(@.question_id=='q9')].judge"));
+            AssertSettled();
+        }
+
+        [Fact]
+        public void ElectiveWithTooFewChosenIsRefused()
+        {
+            Open("['1_1A.png'].elective_question.value[0].question_list[1].judge", "'Y'", AbnormalType.ElectiveQuestionUnrecognized);
+            foreach (var b in Ctl<TabPage>("tpElective").Controls.OfType<QsGroup>().Single().Controls.OfType<CheckBox>()) b.Checked = false;
+            var seen = new System.Collections.Generic.List<string>();
+            OkMessage(seen);
+            Click("btnSubmitEle_Click");
+            Assert.Equal(new[] { "8-9选择不正确或未选择完成！" }, seen);
+            Assert.False(form.IsDisposed);
+            Assert.Equal(RecognizeStatus.Abnormal, Stored().recognizeStatus);
+            Assert.Equal(1, c.UploadFileService.UploadFileStatus.AbnormalCount);
+        }
+
+        [Fact]
+        public void SubjectiveScoreIsChosenOnItsTab()
+        {
+            // Offline mode: 5 and 10 both marked for a question of 10 points.
+            Open("['1_1B.png'].subjective_question_score.value[0].q_options", "{'5':'line','10':'line'}", AbnormalType.SubjectiveScoreUnrecognized, true);
+            Ctl<SubjectiveQs>("subjectiveQs").Controls.OfType<Button>().Single(b => b.Text == "10").PerformClick();
+            Click("btnSubmitSubjective_Click");
+            Assert.Equal("Y", (string)StoredResult("['1_1B.png'].subjective_question_score.value[0].q_options['10']"));
+            Assert.Equal("N", (string)StoredResult("['1_1B.png'].subjective_question_score.value[0].q_options['5']"));
+            AssertSettled();
+        }
+
+        [Fact]
+        public void SubjectIsConfirmedOnItsTab()
+        {
+            Open("['1_1A.png'].subject_mark.code", "'E_8001'", AbnormalType.ExamSubjectUnrecognized);
+            Assert.Equal("Math", Ctl<Label>("lblSubjectName").Text);
+            Click("btnSubmitSubject_Click");
+            AssertSettled();
+            Assert.Equal("S_8000", (string)StoredResult("['1_1A.png'].subject_mark.code"));
+        }
+
+        [Fact]
+        public void ExamNumberIsFoundByNameAndNumber()
+        {
+            Open("['1_1A.png'].exam_number.value", "'99999999'", AbnormalType.ExamNoUnrecognized);
+            Assert.True(GlobalParams.isProcessExamNo);
+            // Two students are called Zhang: the chooser opens and the second is taken.
+            WhenShown(f =>
+            {
+                if (!(f is ExamNoSelectForm)) return false;
+                var list = (ListView)f.Controls[0];
+                list.Items[1].Selected = true;
+                f.GetType().GetMethod("btnOk_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+                return true;
+            });
+            Ctl<TextBox>("txtSearchName").Text = "Zhang";
+            Click("btnSearchStuSure_Click");
+            Assert.True(CardUploaderTests.WaitFor(() => Ctl<TextBox>("tbExamNo").Text == "20260004", 20));
+            Assert.Equal("Zhang Wei", Ctl<Label>("lblSearchStuName").Text);
+            // A student number typed and Enter: one student.
+            var search = Ctl<TextBox>("txtSearchName");
+            search.Text = "2024030102";
+            typeof(AbnormalProcessForm).GetMethod("txtSearchName_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { search, new KeyEventArgs(Keys.Enter) });
+            Assert.True(CardUploaderTests.WaitFor(() => Ctl<TextBox>("tbExamNo").Text == "20260002", 20));
+            Click("btnSubmitExamNo_Click");
+            Assert.Equal("20260002", (string)StoredResult("['1_1A.png'].exam_number.value"));
+            AssertSettled();
+            Assert.False(GlobalParams.isProcessExamNo);
+        }
+
+        [Fact]
+        public void DropNextAndExport()
+        {
+            Open("['1_1A.png'].absent_mark.code", "'E_5001'", AbnormalType.AbsentUnrecognized);
+            // A second abnormal sheet of the same kind.
+            var record2 = Stored();
+            string front2 = front.Replace("1_1A", "2_2A"), back2 = back.Replace("1_1B", "2_2B");
+            File.Copy(front, front2); File.Copy(back, back2);
+            record2.recognizeId = record2.frontPath = front2;
+            record2.backPath = back2;
+            record2.recognizeResult = record2.recognizeResult.Replace("1_1A", "2_2A").Replace("1_1B", "2_2B");
+            Db("InsertRecord", record2);
+            AddSheet(front2, back2);
+            c.UploadFileService.UploadFileStatus.AbnormalCount = 2;
+            form.RefreshAbnormalCount(AbnormalType.AbsentUnrecognized, false);
+            var chain = Ctl<AbnormalChain>("abnormalChain");
+            string first = chain.GetCurrentRecord().frontPath;
+
+            Click("btnProcessNext_Click");
+            Assert.NotEqual(first, chain.GetCurrentRecord().frontPath);
+
+            // Export: the sheet, its template pages and templateInfo.json into a new folder there.
+            string dir = Path.Combine(Path.GetTempPath(), "abnormal-export-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(Environment.CurrentDirectory, "templateInfo.json"), Template);
+            WhenShown(f =>
+            {
+                var chooser = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as FolderBrowserDialog;
+                if (chooser == null) return false;
+                chooser.SelectedPath = dir;
+                f.DialogResult = DialogResult.OK;
+                return true;
+            });
+            var seen = new System.Collections.Generic.List<string>();
+            OkMessage(seen);
+            Click("btnDownload_Click");
+            Assert.Equal(new[] { "下载完成！" }, seen);
+            var files = Directory.GetFiles(Directory.GetDirectories(dir).Single()).Select(Path.GetFileName).OrderBy(n => n);
+            Assert.Equal(new[] { "templateInfo.json", "异常卡1.png", "异常卡2.png", "模板card-1A.png", "模板card-1B.png" }, files);
+
+            // Drop the current sheet: gone from the database and the uploader, one left.
+            string dropped = chain.GetCurrentRecord().frontPath;
+            Click("btnKillCard_Click");
+            Assert.Null(((RecognizeRecord)Db("GetRecognizeRecord", dropped)).frontPath);
+            Assert.DoesNotContain(dropped, c.Model.LocalPathList);
+            Assert.Equal(1, c.UploadFileService.UploadFileStatus.AbnormalCount);
+            Assert.Equal(first == dropped ? front2 : front, chain.GetCurrentRecord().frontPath);
         }
     }
 }

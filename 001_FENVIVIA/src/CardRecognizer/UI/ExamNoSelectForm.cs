@@ -58,7 +58,7 @@ namespace FENVIVIA.CardRecognizer.UI
         /// <summary>
         /// 选中第index个考生并关闭
         /// </summary>
-        public void Choose(int index)
+        private void Choose(int index)
         {
             StudentInfo stu = list[index];
             father.selectedStudent = stu;
