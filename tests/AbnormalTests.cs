@@ -54,7 +54,7 @@ namespace Tests
         /// opens the abnormal window on it as the uploader's button does (here not modal).</summary>
         void Open(string path, string value, AbnormalType expected, bool xphy = false)
         {
-            c = CardUploaderTests.OpenUploader();
+            c = Uploader();
             GlobalParams.IsClientRecognize = true;
             GlobalParams.IsXphy = xphy;
             GlobalParams.tmplDto = TmplDto.FromJson(JObject.Parse(Template).ToString());
@@ -78,6 +78,24 @@ namespace Tests
 
             form = new AbnormalProcessForm(c.View);
             form.Show();
+        }
+
+        /// <summary>The uploader as its controller's constructor makes it, without the template check
+        /// before the window (its outcome depends on what other tests saved on the server); shown non-modally.</summary>
+        static CardUploaderController Uploader()
+        {
+            var c = new CardUploaderController();
+            c.Model = CardUploaderModel.FromJson(new JObject { ["examPlanId"] = CardUploaderTests.Plan, ["subjectName"] = "Math", ["paperId"] = CardUploaderTests.Paper }.ToString());
+            c.Model.LocalPathList = new System.Collections.Generic.List<string>();
+            c.Model.PreDelLocalPaths = new System.Collections.Generic.List<string>();
+            c.Model.CurrentPathList = new System.Collections.Generic.List<string>();
+            c.View = new CardUploaderForm(c);
+            c.Model.Invoker = c.View;
+            c.ServerProxy = GlobalParams.ServerProxy = new ServerProxy(CardUploaderTests.Login(), "2001", "1001", CardUploaderTests.Plan, CardUploaderTests.Paper);
+            c.UploadFileService = new UploadFileService(c.ServerProxy, c.View);
+            c.UploadFileService.UploadFileStatus.Invoker = c.View;
+            c.View.Show();
+            return c;
         }
 
         /// <summary>A scanned sheet in the uploader's list and tree, as ScannerEvent_PageDone adds it.</summary>
