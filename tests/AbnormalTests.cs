@@ -10,6 +10,7 @@ using FENVIVIA.CardRecognizer.Model.ClientRecognize;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Model;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service;
 using FENVIVIA.CardRecognizer.UI;
+using FENVIVIA.CardRecognizer.UI.CardShowControl;
 using FENVIVIA.CardRecognizer.Util;
 using FENVIVIA.Common.Model.Tmpl;
 using Newtonsoft.Json.Linq;
@@ -21,17 +22,21 @@ namespace Tests
     /// The abnormal card window (issue 8), opened from the card uploader with client recognition on an
     /// abnormal sheet that the processor chain made from a recognition result; each job through the
     /// window's own handlers. Template: page 0 holds barcode, AB and absent marks, objective q1 q2,
-    /// elective e1; page 1 the subjective q6.
+    /// elective e1; page 1 the subjective q6; both the corner marks of the
+    /// scanner's cards (stubs/scanner), the bottom right one for the page, the others for correction.
     /// </summary>
     public class AbnormalTests : IDisposable
     {
         const string Template = @"{paperId:'4001',pages:[
-            {pageNo:0,barcode:{border:{x:230,y:320,width:600,height:160}},abpaper:{border:{x:1300,y:320,width:300,height:100}},
+            {pageNo:0,pageBorder:{x:0,y:0,width:2480,height:3508},dingWei:[{feature:{x:2291,y:3319,width:71,height:71}}],
+             fuZhuDingWei:[{feature:{x:118,y:118,width:71,height:71}},{feature:{x:2291,y:118,width:71,height:71}},{feature:{x:118,y:3319,width:71,height:71}}],
+             barcode:{border:{x:230,y:320,width:600,height:160}},abpaper:{border:{x:1300,y:320,width:300,height:100}},
              absent:{border:{x:1700,y:320,width:300,height:100}},subject:{border:{x:1300,y:450,width:700,height:100}},
-             fuZhuDingWei:[{border:{x:118,y:118,width:70,height:70},feature:{x:118,y:118,width:70,height:70}}],
              keGuanTi:[{border:{x:230,y:640,width:700,height:120},no:['q1','q2'],name:['1','2']}],
              xuanKaoTi:[{border:{x:230,y:1830,width:2000,height:400},groupId:'e1',no:['q8','q9'],title:'8-9'}]},
-            {pageNo:1,subjectiveScore:[{border:{x:230,y:1830,width:2000,height:400},no:['q6'],name:['6'],options:[[{score:'5'},{score:'10'}]]}]}]}";
+            {pageNo:1,pageBorder:{x:0,y:0,width:2480,height:3508},dingWei:[{feature:{x:2291,y:3319,width:71,height:71}}],
+             fuZhuDingWei:[{feature:{x:118,y:118,width:71,height:71}},{feature:{x:2291,y:118,width:71,height:71}},{feature:{x:118,y:3319,width:71,height:71}}],
+             subjectiveScore:[{border:{x:230,y:1830,width:2000,height:400},no:['q6'],name:['6'],options:[[{score:'5'},{score:'10'}]]}]}]}";
 
         /// <summary>A result the chain accepts (student 20260001); page 0 is {A}, page 1 {B}.</summary>
         const string Good = @"{RecognizeResults:{
@@ -41,7 +46,8 @@ namespace Tests
               objective_question:{code:'S_3000',value:[{q_id:'q1',q_options:{A:'Y',B:'N',C:'N',D:'N'}},{q_id:'q2',q_options:{A:'N',B:'N',C:'Y',D:'N'}}]},
               elective_question:{code:'S_4000',value:[{group_id:'e1',question_list:[{question_id:'q8',judge:'Y'},{question_id:'q9',judge:'N'}]}]},
               subjective_question_score:{code:'S_7001'}},
-            '{B}':{paper_number:{status:'SUCCESS',code:'S_1000',value:1},affine_result:{code:'S_9999',value:[]},
+            '{B}':{paper_number:{status:'SUCCESS',code:'S_1000',value:1},affine_result:{code:'S_9999',value:[],points:[
+              {X:118,Y:118,Width:71,Height:71},{X:2291,Y:118,Width:71,Height:71},{X:118,Y:3319,Width:71,Height:71}]},
               subject_mark:{code:'S_8001'},absent_mark:{code:'S_5001'},abpaper_mark:{code:'S_6001'},
               objective_question:{code:'S_3001'},elective_question:{code:'S_4001'},
               subjective_question_score:{code:'S_7000',value:[{q_id:'q6',q_options:{'5':'line','10':'empty'}}]}}}}";
@@ -63,7 +69,14 @@ namespace Tests
             back = Path.Combine(c.TempDir, "1_1B.png");
             File.Copy(CardUploaderTests.ScannerPage("card-1A.png"), front, true);
             File.Copy(CardUploaderTests.ScannerPage("card-1B.png"), back, true);
+            // The offline scan also keeps each page as "_ori.png" for the barcode reader.
+            File.Copy(front, front.Replace(".png", "_ori.png"), true);
+            File.Copy(back, back.Replace(".png", "_ori.png"), true);
             GlobalParams.localBlankCards = new[] { CardUploaderTests.ScannerPage("card-1A.png"), CardUploaderTests.ScannerPage("card-1B.png") }.ToList();
+            // What turning client recognition on leaves: templateInfo.json, and the template with the recognizer.
+            string body = new JObject { ["template_papers"] = JArray.FromObject(GlobalParams.localBlankCards), ["template_infos"] = JObject.Parse(GlobalParams.tmplDto.ToJson()) }.ToString();
+            File.WriteAllText(Path.Combine(Environment.CurrentDirectory, "templateInfo.json"), body);
+            if (StartRecognizer()) System.Threading.Tasks.Task.Run(() => c.ServerProxy.UploadTemplate(body)).Wait();
             AddSheet(front, back);
 
             var result = JObject.Parse(Good.Replace("{A}", "1_1A.png").Replace("{B}", "1_1B.png"));
@@ -96,6 +109,16 @@ namespace Tests
             c.UploadFileService.UploadFileStatus.Invoker = c.View;
             c.View.Show();
             return c;
+        }
+
+        /// <summary>The local recognizer (stubs/AscClientRecognize, built beside the app), started as Program does when it is not running.</summary>
+        static bool StartRecognizer()
+        {
+            Func<bool> running = () => System.Threading.Tasks.Task.Run(() => new ServerProxy().CheckRecognizeExe()).Result;
+            if (running()) return true;
+            var exe = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(CardUploaderTests.ScannerPage("card-1A.png")))), "001_FENVIVIA", "bin", "Debug", "AscClientRecognize.exe");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(exe) { UseShellExecute = false });
+            return CardUploaderTests.WaitFor(running, 30);
         }
 
         /// <summary>A scanned sheet in the uploader's list and tree, as ScannerEvent_PageDone adds it.</summary>
@@ -304,7 +327,6 @@ namespace Tests
             // Export: the sheet, its template pages and templateInfo.json into a new folder there.
             string dir = Path.Combine(Path.GetTempPath(), "abnormal-export-" + Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(Environment.CurrentDirectory, "templateInfo.json"), Template);
             WhenShown(f =>
             {
                 var chooser = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as FolderBrowserDialog;
@@ -327,6 +349,71 @@ namespace Tests
             Assert.DoesNotContain(dropped, c.Model.LocalPathList);
             Assert.Equal(1, c.UploadFileService.UploadFileStatus.AbnormalCount);
             Assert.Equal(first == dropped ? front2 : front, chain.GetCurrentRecord().frontPath);
+        }
+        [Fact]
+        public void PageNumbersChosenOnTheirTabAreRecognisedAgain()
+        {
+            Open("['1_1A.png'].paper_number.status", "'FAIL'", AbnormalType.PageNoUnrecognized, true);
+            var first = Ctl<ComboBox>("cbbPageNoFirst");
+            Assert.Equal(new object[] { 1, 2 }, first.Items.Cast<object>());
+            first.SelectedIndex = 1;
+            Assert.Equal(0, Ctl<ComboBox>("cbbPageNoSecond").SelectedIndex);
+            first.SelectedIndex = 0;
+            Click("btnSubmitPageNo_Click");
+            // The recognizer reads the pages given (0 and 1) and the chain goes on past the page number.
+            Assert.True(CardUploaderTests.WaitFor(() => Stored().abnormalType != AbnormalType.PageNoUnrecognized, 60));
+            var ori = JObject.Parse(Stored().oriRecognizeResult);
+            Assert.Equal("S_1000", (string)ori["1_1A.png"]["paper_number"]["code"]);
+            Assert.Equal(1, (int)ori["1_1B.png"]["paper_number"]["value"]);
+        }
+
+        [Fact]
+        public void AffineMarksRedrawnOnTheirTabAreRecognisedAgain()
+        {
+            Open("['1_1A.png'].affine_result", "{code:'E_1010',value:[],points:[]}", AbnormalType.AffineUnrecognized, true);
+            // On the sheet the three correction marks of the front are printed 300 px off their place.
+            var marks = new[] { new System.Drawing.Rectangle(118, 118, 71, 71), new System.Drawing.Rectangle(2291, 118, 71, 71), new System.Drawing.Rectangle(118, 3319, 71, 71) };
+            var moved = new[] { 300, -300, 300 };
+            using (var src = new System.Drawing.Bitmap(front))
+            using (var img = new System.Drawing.Bitmap(src.Width, src.Height))
+            {
+                using (var g = System.Drawing.Graphics.FromImage(img))
+                {
+                    g.DrawImage(src, new System.Drawing.Rectangle(0, 0, src.Width, src.Height));
+                    for (int i = 0; i < 3; i++)
+                    {
+                        g.FillRectangle(System.Drawing.Brushes.White, marks[i]);
+                        marks[i].Offset(moved[i], 0);
+                        g.FillRectangle(System.Drawing.Brushes.Black, marks[i]);
+                    }
+                }
+                src.Dispose();
+                img.Save(front, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            form.RefreshAbnormalCount(AbnormalType.AffineUnrecognized, false);
+
+            // Redraw each: the button, then a rectangle dragged around the mark where it is printed.
+            var area = ((CardShow)typeof(AbnormalProcessForm).GetField("frontCardShow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).cardShowImageArea.DrawArea;
+            float sx = (float)area.ClientSize.Width / area.ImageSize.Width, sy = (float)area.ClientSize.Height / area.ImageSize.Height;
+            Action<string, int, int> mouse = (handler, x, y) => typeof(ImageAreaDrawArea).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(area, new object[] { area, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+            for (int i = 0; i < 3; i++)
+            {
+                var redraw = Ctl<Button>("btnRedrawAffine" + (i + 1));
+                typeof(AbnormalProcessForm).GetMethod("btnRedrawAffine_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { redraw, EventArgs.Empty });
+                mouse("DrawArea_MouseDown", (int)((marks[i].X - 25) * sx), (int)((marks[i].Y - 25) * sy));
+                mouse("DrawArea_MouseMove", (int)((marks[i].Right + 25) * sx), (int)((marks[i].Bottom + 25) * sy));
+                mouse("DrawArea_MouseUp", (int)((marks[i].Right + 25) * sx), (int)((marks[i].Bottom + 25) * sy));
+                Assert.Equal(System.Drawing.Color.MediumSeaGreen, redraw.BackColor);
+            }
+            var seen = new System.Collections.Generic.List<string>();
+            OkMessage(seen);
+            Click("btnSubmitAffine_Click");
+            // Recognised again with the marks as drawn: positioned, the chain goes on.
+            Assert.True(CardUploaderTests.WaitFor(() => Stored().abnormalType != AbnormalType.AffineUnrecognized || seen.Count > 0, 60));
+            Assert.Empty(seen);
+            var ori = JObject.Parse(Stored().oriRecognizeResult);
+            Assert.Contains("location_point_affine", ori["1_1A.png"]["affine_result"]["value"].Values<string>());
         }
     }
 }
