@@ -45,8 +45,8 @@ namespace Tests
         public void Dispose()
         {
             foreach (var p in apps) try { p.Kill(); } catch (Exception) { }
-            foreach (var p in Process.GetProcesses().Where(p => p.ProcessName == "AscClientRecognize" || Cmdline(p.Id).Contains(dir) || Cmdline(p.Id).Contains("/MelleRiaAutoUpdater.exe")))
-                try { p.Kill(); } catch (Exception) { }
+            foreach (var p in Process.GetProcesses())
+                try { if (Name(p) == "AscClientRecognize" || Cmdline(p.Id).Contains(dir) || Cmdline(p.Id).Contains("/MelleRiaAutoUpdater.exe")) p.Kill(); } catch (Exception) { }
             Directory.Delete(dir, true);
         }
 
@@ -89,7 +89,7 @@ namespace Tests
             CloseWindow(Window(n => n == Title));
 
             Assert.True(app.WaitForExit(20000));
-            Until(() => !Process.GetProcesses().Any(p => p.ProcessName == "AscClientRecognize"));
+            Until(() => !Process.GetProcesses().Any(p => Name(p) == "AscClientRecognize"));
             Assert.NotEqual(200, Get("http://127.0.0.1:5000/"));
         }
 
@@ -226,12 +226,12 @@ namespace Tests
             return output;
         }
 
-        static void Until(Func<bool> done, int timeoutMs = 30000)
+        static void Until(Func<bool> done, int timeoutMs = 30000, Func<string> shown = null)
         {
             var end = DateTime.Now.AddMilliseconds(timeoutMs);
             while (!done())
             {
-                Assert.True(DateTime.Now < end, "timed out");
+                Assert.True(DateTime.Now < end, "timed out" + (shown == null ? "" : "; windows: " + shown()));
                 Thread.Sleep(300);
             }
         }
@@ -245,7 +245,7 @@ namespace Tests
         static string Window(Func<string, bool> name)
         {
             string id = null;
-            Until(() => (id = Windows().FirstOrDefault(w => name(w.Value)).Key) != null);
+            Until(() => (id = Windows().FirstOrDefault(w => name(w.Value)).Key) != null, 30000, () => string.Join(" | ", Windows().Values.Distinct()));
             return id;
         }
 
@@ -266,6 +266,11 @@ namespace Tests
             var e = new ClientMessage { type = 33, window = (IntPtr)long.Parse(window), messageType = XInternAtom(d, "WM_PROTOCOLS", false), format = 32, l0 = XInternAtom(d, "WM_DELETE_WINDOW", false) };
             XSendEvent(d, e.window, false, IntPtr.Zero, ref e);
             XCloseDisplay(d);
+        }
+
+        static string Name(Process p)
+        {
+            try { return p.ProcessName; } catch (Exception) { return ""; }
         }
 
         static string Cmdline(int pid)
