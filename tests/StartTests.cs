@@ -57,6 +57,8 @@ namespace Tests
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             var p = Process.Start(psi);
             apps.Add(p);
+            // Program's scan for a running copy fails on a process that ends under it (a short xdotool run).
+            Thread.Sleep(4000);
             return p;
         }
 
@@ -215,6 +217,26 @@ namespace Tests
             Until(() => !Windows().Any(w => w.Value == "刷   新"));
         }
 
+        [Theory]
+        [InlineData("_showBlankCardForm(", "NativeCallBack.returnSubjectPageFromBlank()")]
+        [InlineData("_showTemplateBuilderForm(", "NativeCallBack.returnSubjectPageFromTemplate()")]
+        [InlineData("_showTestletForm(", "NativeCallBack.setGroupsToTestlet()")]
+        public void FeatureCallOpensItsWindowAndQueuesItsCallBackWhenItCloses(string call, string callBack)
+        {
+            StartOnPage();
+            var before = TopLevels();
+
+            Click(Window(n => n.StartsWith(call)));
+
+            Until(() => TopLevels().Except(before).Any());
+            Until(() =>
+            {
+                foreach (var w in TopLevels().Except(before)) CloseWindow(w);
+                Thread.Sleep(1000);
+                return Windows().ContainsValue("script: " + callBack);
+            });
+        }
+
         // ---- helpers: the display, the server log, processes ----
 
         static string Sh(string script)
@@ -241,6 +263,8 @@ namespace Tests
             Sh("for i in $(xdotool search --onlyvisible --name .); do echo \"$i $(xdotool getwindowname $i)\"; done")
                 .Split('\n').Where(l => l.Contains(' ')).GroupBy(l => l.Substring(0, l.IndexOf(' ')))
                 .ToDictionary(g => g.Key, g => g.First().Substring(g.Key.Length + 1));
+
+        static string[] TopLevels() => Sh("xdotool search --onlyvisible --maxdepth 1 --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
         static string Window(Func<string, bool> name)
         {
