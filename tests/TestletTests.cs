@@ -66,6 +66,8 @@ namespace Tests
 
         static TestletMainForm Open(string groups)
         {
+            // A window left by another test must not hear this window's controller.
+            TestletController.Instance.Destroy();
             var form = new TestletMainForm(ExamInfo, UserInfo, CardUploaderTests.Login(), groups);
             form.Show();
             Assert.True(CardUploaderTests.WaitFor(() => TestletController.Instance.Model != null && TestletController.Instance.LocalPicturesPaths != null));
