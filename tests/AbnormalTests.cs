@@ -52,6 +52,7 @@ namespace Tests
               objective_question:{code:'S_3001'},elective_question:{code:'S_4001'},
               subjective_question_score:{code:'S_7000',value:[{q_id:'q6',q_options:{'5':'line','10':'empty'}}]}}}}";
 
+        static readonly System.Collections.Generic.List<Timer> timers = new System.Collections.Generic.List<Timer>();
         CardUploaderController c;
         AbnormalProcessForm form;
         string front, back;
@@ -60,6 +61,8 @@ namespace Tests
         /// opens the abnormal window on it as the uploader's button does (here not modal).</summary>
         void Open(string path, string value, AbnormalType expected, bool xphy = false)
         {
+            // The window's awaits come back on this thread, whatever context an earlier test left on it.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             c = Uploader();
             GlobalParams.IsClientRecognize = true;
             GlobalParams.IsXphy = xphy;
@@ -134,6 +137,8 @@ namespace Tests
         {
             if (form != null && !form.IsDisposed) form.Close();
             if (c != null && !c.View.IsDisposed) c.View.Close();
+            timers.ForEach(t => t.Dispose());
+            timers.Clear();
             GlobalParams.IsClientRecognize = false;
             GlobalParams.IsXphy = false;
         }
@@ -162,7 +167,7 @@ namespace Tests
         /// <summary>Settled: handed on to zipping, nothing left for the window, which closed.</summary>
         void AssertSettled()
         {
-            Assert.True(CardUploaderTests.WaitFor(() => form.IsDisposed, 20));
+            Assert.True(CardUploaderTests.WaitFor(() => form.IsDisposed));
             Assert.Equal(RecognizeStatus.RecognizedAfterHandle, Stored().recognizeStatus);
             Assert.Equal(0, c.UploadFileService.UploadFileStatus.AbnormalCount);
         }
@@ -171,6 +176,7 @@ namespace Tests
         static void WhenShown(Func<Form, bool> act)
         {
             var timer = new Timer { Interval = 100 };
+            timers.Add(timer);
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
@@ -290,13 +296,14 @@ namespace Tests
             });
             Ctl<TextBox>("txtSearchName").Text = "Zhang";
             Click("btnSearchStuSure_Click");
-            Assert.True(CardUploaderTests.WaitFor(() => Ctl<TextBox>("tbExamNo").Text == "20260004", 20));
+            CardUploaderTests.WaitFor(() => Ctl<TextBox>("tbExamNo").Text == "20260004");
+            Assert.Equal("20260004", Ctl<TextBox>("tbExamNo").Text);
             Assert.Equal("Zhang Wei", Ctl<Label>("lblSearchStuName").Text);
             // A student number typed and Enter: one student.
             var search = Ctl<TextBox>("txtSearchName");
             search.Text = "2024030102";
             typeof(AbnormalProcessForm).GetMethod("txtSearchName_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { search, new KeyEventArgs(Keys.Enter) });
-            Assert.True(CardUploaderTests.WaitFor(() => Ctl<TextBox>("tbExamNo").Text == "20260002", 20));
+            Assert.True(CardUploaderTests.WaitFor(() => Ctl<TextBox>("tbExamNo").Text == "20260002"));
             Click("btnSubmitExamNo_Click");
             Assert.Equal("20260002", (string)StoredResult("['1_1A.png'].exam_number.value"));
             AssertSettled();
