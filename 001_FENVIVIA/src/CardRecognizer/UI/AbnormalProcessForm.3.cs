@@ -343,7 +343,7 @@ namespace FENVIVIA.CardRecognizer.UI
                 gbNoResult.Location = new Point(202, 378);
                 lbNoExamNo.Text = info.studentId.ToString();
                 lbNoXingming.Text = info.name;
-                lbNoCourse.Text = info.gradeName;
+                lbNoCourse.Text = currentSubjectName;
                 lbNoSchool.Text = info.orgName;
                 lbNoBanji.Text = info.className;
                 tbExamNo.Text = info.studentId.ToString();
