@@ -89,10 +89,9 @@ namespace FENVIVIA.BlankCardUploader.Controller
         {
             if (indexList.Count >= 2)
             {
-                // a is the larger pair index and b the smaller, so removing pair a never shifts
-                // the slots of pair b.
-                int a = indexList[0] > indexList[1] ? indexList[0] : indexList[1];
-                int b = indexList[0] > indexList[1] ? indexList[1] : indexList[0];
+                // Pair a (the dragged tab) is moved to slot b (where it was dropped), as the tabs are.
+                int a = indexList[0];
+                int b = indexList[1];
                 if ((a + 1) * 2 - 1 < Model.LocalImgPaths.Count
                 && (a + 1) * 2 - 2 < Model.LocalImgPaths.Count
                 && (a + 1) * 2 - 2 >= 0)
@@ -104,8 +103,8 @@ namespace FENVIVIA.BlankCardUploader.Controller
                     Model.LocalImgPaths.RemoveAt((a + 1) * 2 - 2);
                         
                     // Both inserts use the same index, so the front page inserted second ends up
-                    // ahead of the back page. Only pair a is moved, to the slot of pair b; pairs
-                    // between them shift down by one, so this is a move rather than a swap.
+                    // ahead of the back page. Pairs between them shift by one, so this is a move
+                    // rather than a swap.
                     Model.LocalImgPaths.Insert((b + 1) * 2 - 2, secondPage);
                     Model.LocalImgPaths.Insert((b + 1) * 2 - 2, firstPage);
 

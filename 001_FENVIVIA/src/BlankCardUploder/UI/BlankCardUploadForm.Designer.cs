@@ -263,6 +263,7 @@ namespace BlankCardUploder.UI
             this.picBoxBack.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.picBoxBack.TabIndex = 0;
             this.picBoxBack.TabStop = false;
+            this.picBoxBack.WaitOnLoad = true;
             this.picBoxBack.MouseEnter += new System.EventHandler(this.pictureBoxBack_MouseEnter);
             // 
             // lblBack
@@ -351,6 +352,7 @@ namespace BlankCardUploder.UI
             this.picBoxFront.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.picBoxFront.TabIndex = 0;
             this.picBoxFront.TabStop = false;
+            this.picBoxFront.WaitOnLoad = true;
             this.picBoxFront.MouseEnter += new System.EventHandler(this.picBoxFront_MouseEnter);
             // 
             // lblFront
