@@ -135,6 +135,7 @@ namespace Tests
         [Fact]
         public void SavingOverATemplateAsksFirst()
         {
+            const string tmpl = "/khd-sb/ws/answersheetcloud/template/examPlan/3001/paper/4001/?userId=2001&orgId=1001";
             Open(async (f, c) =>
             {
                 await Loaded(f, c);
@@ -144,10 +145,17 @@ namespace Tests
                 answer = DialogResult.Cancel;
                 Button(f, "btnSave").PerformClick();
                 await Until(() => Shown.Count > 0);
-                Assert.Equal(new[] { "重新保存空白页会删除已有的模板,是否确定保存?" }, Shown);
                 await Task.Delay(500);
+                Assert.Equal(new[] { "重新保存空白页会删除已有的模板,是否确定保存?" }, Shown);
                 Assert.Equal(id, c.Model.BlankCardId);
-                Assert.NotEqual("", Api("GET", "/khd-sb/ws/answersheetcloud/template/examPlan/3001/paper/4001/?userId=2001&orgId=1001"));
+                Assert.NotEqual("", Api("GET", tmpl));
+
+                answer = DialogResult.OK;
+                Button(f, "btnSave").PerformClick();
+                await Until(() => Shown.Count > 2);
+                Assert.Equal("数据保存成功.", Shown[2]);
+                Assert.NotEqual(id, c.Model.BlankCardId);
+                Assert.Equal("", Api("GET", tmpl));
             });
         }
 
@@ -167,8 +175,9 @@ namespace Tests
         // ---- driving the window -------------------------------------------------------------
 
         /// <summary>Opens the window as MainController does (the constructor returns when it closes),
-        /// runs the script inside it once it is shown, then closes it. Every window runs on one thread:
-        /// Mono posts all WinForms async continuations to the thread that made the first control.</summary>
+        /// runs the script inside it once it is shown, then closes it. Every window runs on one thread
+        /// whose async continuations come back to it (Mono posts those of WindowsFormsSynchronizationContext
+        /// to the thread that first made a control, which may be another test's, so it is left out here).</summary>
         static void Open(Func<BlankCardUploadForm, BlankCardController, Task> script)
         {
             Login();
@@ -176,8 +185,9 @@ namespace Tests
             answer = DialogResult.OK;
             Exception error = null;
             var closed = new ManualResetEventSlim();
-            UiThread.Add(() =>
+            UiThread.BeginInvoke(new Action(() =>
             {
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 var dialogs = new System.Windows.Forms.Timer { Interval = 100 };
                 dialogs.Tick += (s, e) => AnswerDialogs();
                 dialogs.Start();
@@ -195,21 +205,42 @@ namespace Tests
                 try { new BlankCardController(Param, User, new Dictionary<string, string>()); }
                 catch (Exception x) { error = error ?? x; }
                 dialogs.Stop();
+                WindowsFormsSynchronizationContext.AutoInstall = true;
                 closed.Set();
-            });
+            }));
             Assert.True(closed.Wait(TimeSpan.FromMinutes(1)), "the window did not close");
             if (error != null) throw new Exception("in the window: " + error.Message, error);
         }
 
-        static readonly System.Collections.Concurrent.BlockingCollection<Action> UiThread = StartUiThread();
+        /// <summary>A thread that pumps messages for the whole run; work reaches it through its control.</summary>
+        static readonly Control UiThread = StartUiThread();
 
-        static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
+        static Control StartUiThread()
         {
-            var work = new System.Collections.Concurrent.BlockingCollection<Action>();
-            var t = new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+            Control pump = null;
+            var ready = new ManualResetEventSlim();
+            var t = new Thread(() =>
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                pump = new Control();
+                pump.CreateControl();
+                WindowsFormsSynchronizationContext.AutoInstall = true;
+                SynchronizationContext.SetSynchronizationContext(new UiContext(pump));
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
-            return work;
+            ready.Wait();
+            return pump;
+        }
+
+        class UiContext : SynchronizationContext
+        {
+            readonly Control pump;
+            public UiContext(Control pump) { this.pump = pump; }
+            public override void Post(SendOrPostCallback d, object state) => pump.BeginInvoke(d, state);
+            public override void Send(SendOrPostCallback d, object state) => pump.Invoke(d, state);
         }
 
         static void AnswerDialogs()
