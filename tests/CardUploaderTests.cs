@@ -20,8 +20,11 @@ namespace Tests
     /// The card uploader (issue 6) against the stand-in server that test.sh starts: the controller as
     /// MainController makes it, its window and the upload pipeline.
     /// </summary>
-    public class CardUploaderTests
+    public class CardUploaderTests : IDisposable
     {
+        /// <summary>The test thread goes back to no context for the tests that follow.</summary>
+        public void Dispose() => SynchronizationContext.SetSynchronizationContext(null);
+
         public const string Plan = "3001", Paper = "4001";
 
         /// <summary>Logs the seed's user in once, as the site does before the program's calls.</summary>
@@ -56,22 +59,65 @@ namespace Tests
             return Path.Combine(dir.FullName, "stubs", "scanner", name);
         }
 
+        /// <summary>The window thread's queue for the controller's awaits, run by WaitFor. (Mono posts
+        /// WinForms' own context to the first thread that made a control, which may be another test's.)</summary>
+        public class UiContext : SynchronizationContext
+        {
+            static readonly Queue<Action> queue = new Queue<Action>();
+            public override void Post(SendOrPostCallback d, object state) { lock (queue) queue.Enqueue(() => d(state)); }
+
+            /// <summary>Makes it the test thread's context while the controller makes its window.</summary>
+            public static CardUploaderController Open(string param, string user)
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                SetSynchronizationContext(new UiContext());
+                try { return new CardUploaderController(param, user, Login()); }
+                finally { WindowsFormsSynchronizationContext.AutoInstall = true; }
+            }
+
+            public static void Run()
+            {
+                while (true)
+                {
+                    Action a;
+                    lock (queue) { if (queue.Count == 0) return; a = queue.Dequeue(); }
+                    a();
+                }
+            }
+        }
+
         /// <summary>Pumps the test thread (the window's thread) until done() or the timeout.</summary>
         public static bool WaitFor(Func<bool> done, int seconds = 60)
         {
             var end = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(50); }
+            while (!done() && DateTime.Now < end) { UiContext.Run(); Application.DoEvents(); Thread.Sleep(50); }
             return done();
         }
 
-        /// <summary>The controller as MainController.ShowCardUploaderForm makes it, for the seed's paper.
-        /// With no verified template on the server it shows no window; the test opens it non-modally.</summary>
-        public static CardUploaderController OpenUploader()
+        /// <summary>Stores the paper's template (TmplDto JSON) as the template builder saves it.</summary>
+        public static void PostTemplate(JObject tmplContent)
         {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                http.DefaultRequestHeaders.Add("Cookie", "AUTHTOKEN=" + Login()["AUTHTOKEN"]);
+                var tmpl = new JObject { ["examPlanId"] = Plan, ["paperId"] = Paper, ["tmplContent"] = tmplContent.ToString(Newtonsoft.Json.Formatting.None) };
+                http.PostAsync("http://khd.area1.com/khd-sb/ws/answersheetcloud/template",
+                    new System.Net.Http.StringContent(tmpl.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            }
+        }
+
+        /// <summary>The controller as MainController.ShowCardUploaderForm makes it, for the seed's paper.
+        /// With a template the server does not pass it shows no window; the test opens it non-modally.</summary>
+        public static CardUploaderController OpenUploader(bool keepTemplate = false)
+        {
+            if (!keepTemplate) PostTemplate(new JObject { ["pages"] = new JArray() });
             GlobalParams.StartGoOnZip = false;
             var param = new JObject { ["examPlanId"] = Plan, ["examPlanName"] = "Term Exam", ["subjectName"] = "Math", ["paperId"] = Paper };
             var user = new JObject { ["userId"] = "2001", ["orgId"] = "1001" };
-            var c = new CardUploaderController(param.ToString(), user.ToString(), Login());
+            var c = UiContext.Open(param.ToString(), user.ToString());
+            // The template check ends refused (its message) before the test opens the window itself.
+            var verified = typeof(CardUploaderController).GetField("tmplVeryResult", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.True(WaitFor(() => (int)verified.GetValue(c) == 2, 20));
             c.View.Show();
             return c;
         }
@@ -92,16 +138,17 @@ namespace Tests
             }
         }
 
-        /// <summary>Closes the next dialog of type T that opens (the user's OK).</summary>
-        public static void CloseWhenShown<T>(Action<T> seen = null) where T : Form
+        /// <summary>Closes the next dialog of type T that opens (the user's OK), until it is gone.</summary>
+        public static void CloseWhenShown<T>(Action<T> seen = null, Func<T, bool> which = null) where T : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            T shown = null;
             timer.Tick += (s, e) =>
             {
-                var f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-                if (f == null) return;
-                timer.Dispose();
-                seen?.Invoke(f);
+                var f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && (which == null || which(x)));
+                if (f == null) { if (shown != null) timer.Dispose(); return; }
+                if (shown == null) seen?.Invoke(f);
+                shown = f;
                 f.Close();
             };
             timer.Start();
@@ -112,11 +159,28 @@ namespace Tests
         {
             GlobalParams.IsClientRecognize = false;
             GlobalParams.IsXphy = false;
+            PostTemplate(new JObject { ["pages"] = new JArray() });
             var param = new JObject { ["examPlanId"] = Plan, ["subjectName"] = "Math", ["paperId"] = Paper };
-            var c = new CardUploaderController(param.ToString(), new JObject { ["userId"] = "2001", ["orgId"] = "1001" }.ToString(), Login());
-            WaitFor(() => false, 3);
+            var c = UiContext.Open(param.ToString(), new JObject { ["userId"] = "2001", ["orgId"] = "1001" }.ToString());
+            var verified = typeof(CardUploaderController).GetField("tmplVeryResult", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.True(WaitFor(() => (int)verified.GetValue(c) == 2, 20));
+            WaitFor(() => false, 1);
             Assert.False(c.View.IsHandleCreated);
             c.Destroy();
+        }
+
+        [Fact]
+        public void VerifiedTemplateShowsTheEnvironmentThenTheUploader()
+        {
+            GlobalParams.IsClientRecognize = false;
+            GlobalParams.IsXphy = false;
+            ClientRecognizeTests.PostBlankCardAndTemplate(complete: true);
+            bool env = false, uploader = false;
+            CloseWhenShown<FENVIVIA.CardRecognizer.UI.CheckEnvResultForm>(f => env = true);
+            CloseWhenShown<FENVIVIA.CardRecognizer.UI.CardUploaderForm>(f => uploader = env);
+            var param = new JObject { ["examPlanId"] = Plan, ["subjectName"] = "Math", ["paperId"] = Paper };
+            var c = UiContext.Open(param.ToString(), new JObject { ["userId"] = "2001", ["orgId"] = "1001" }.ToString());
+            Assert.True(WaitFor(() => uploader, 30));
         }
 
         [Fact]

@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using FENVIVIA.CardRecognizer.Controller;
 using FENVIVIA.CardRecognizer.Model;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Model;
@@ -16,8 +22,10 @@ namespace Tests
     /// seed's exam paper and a two-page template (page 0: objective q1 q2, elective e1 and a positioning
     /// feature; page 1: subjective q6).
     /// </summary>
-    public class ClientRecognizeTests
+    public class ClientRecognizeTests : IDisposable
     {
+        public void Dispose() => System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+
         const string Template = @"{paperId:'4001',pages:[
             {pageNo:0,fuZhuDingWei:[{border:{x:10,y:10,width:40,height:40}}],
              keGuanTi:[{no:['q1','q2'],name:['1','2']}],xuanKaoTi:[{groupId:'e1',no:['q8','q9'],title:'8-9'}]},
@@ -37,17 +45,12 @@ namespace Tests
               objective_question:{code:'S_3001'},elective_question:{code:'S_4001'},
               subjective_question_score:{code:'S_7000',value:[{q_id:'q6',q_options:{'5':'line','10':'empty'}}]}}}}";
 
-        static ClientRecognizeTests()
-        {
-            var cookies = CardUploaderTests.Login();
-            GlobalParams.ServerProxy = new ServerProxy(cookies, "2001", "1001", CardUploaderTests.Plan, CardUploaderTests.Paper);
-            GlobalParams.examPaper = ExamPaper.FromJson(CardUploaderTests.Get("http://kssj.area1.com/kssj-kw/ws/paper/" + CardUploaderTests.Paper));
-            GlobalParams.tmplDto = TmplDto.FromJson(JObject.Parse(Template).ToString());
-        }
-
         /// <summary>Runs the chain from its first processor, as RecognizeStep does, on Good changed at path.</summary>
         static RecognizeRecord Process(bool xphy, string path = null, string value = null)
         {
+            GlobalParams.ServerProxy = new ServerProxy(CardUploaderTests.Login(), "2001", "1001", CardUploaderTests.Plan, CardUploaderTests.Paper);
+            GlobalParams.examPaper = ExamPaper.FromJson(CardUploaderTests.Get("http://kssj.area1.com/kssj-kw/ws/paper/" + CardUploaderTests.Paper));
+            GlobalParams.tmplDto = TmplDto.FromJson(JObject.Parse(Template).ToString());
             GlobalParams.IsXphy = xphy;
             var result = JObject.Parse(Good);
             if (path != null) result.SelectToken("RecognizeResults." + path).Replace(JToken.Parse(value));
@@ -105,6 +108,161 @@ namespace Tests
             Assert.Equal(AbnormalType.SubjectiveScoreUnrecognized, record.abnormalType);
             // Without offline mode the chain has no subjective stage.
             Assert.Equal(RecognizeStatus.Recognized, Process(false, "['b.png'].subjective_question_score.value[0].q_options", "{'5':'line','10':'line'}").recognizeStatus);
+        }
+
+        // ---- Through the uploader: sheets drawn here on a two-page card, recognised by the local
+        // recognizer stand-in (started if nothing answers on 127.0.0.1:5000).
+
+        const int W = 1240, H = 1754;
+        static readonly Rectangle[] Corners = { new Rectangle(60, 60, 40, 40), new Rectangle(1140, 60, 40, 40), new Rectangle(60, 1654, 40, 40), new Rectangle(1140, 1654, 40, 40) };
+        static Rectangle Box(int row, int col) => new Rectangle(200 + col * 80, 500 + row * 60, 50, 30);
+        static JObject R(Rectangle r) => new JObject { ["x"] = r.X, ["y"] = r.Y, ["width"] = r.Width, ["height"] = r.Height };
+
+        /// <summary>Page 0: barcode, objective q1-q5 (rows 0-4), elective e1 (row 6); page 1: one score box for
+        /// q6-q8, and q9 when complete (without it the server does not pass the template and the uploader
+        /// opens without its dialogs).</summary>
+        public static JObject CardTemplate(bool complete = false)
+        {
+            Func<int, JObject> page = no => new JObject
+            {
+                ["pageNo"] = no, ["pageBorder"] = R(new Rectangle(0, 0, W, H)),
+                ["dingWei"] = new JArray(Corners.Select(c => new JObject { ["border"] = R(c), ["feature"] = R(c) })),
+            };
+            var p0 = page(0);
+            p0["barcode"] = new JObject { ["border"] = R(new Rectangle(100, 150, 300, 300)) };
+            p0["keGuanTi"] = new JArray(new JObject
+            {
+                ["no"] = new JArray("q1", "q2", "q3", "q4", "q5"), ["name"] = new JArray("1", "2", "3", "4", "5"),
+                ["options"] = new JArray(Enumerable.Range(0, 5).Select(q => new JArray(Enumerable.Range(0, q == 4 ? 5 : 4).Select(o => R(Box(q, o)))))),
+            });
+            p0["xuanKaoTi"] = new JArray(new JObject { ["groupId"] = "e1", ["title"] = "8-9", ["no"] = new JArray("q8", "q9"), ["options"] = new JArray(R(Box(6, 0)), R(Box(6, 1))) });
+            var p1 = page(1);
+            p1["subjectiveScore"] = new JArray(new JObject
+            {
+                ["no"] = new JArray(new[] { "q6", "q7", "q8", "q9" }.Take(complete ? 4 : 3)), ["name"] = new JArray(new[] { "6", "7", "8", "9" }.Take(complete ? 4 : 3)),
+                ["options"] = new JArray(Enumerable.Range(0, complete ? 4 : 3).Select(q => new JArray(new JObject(R(Box(q, 0))) { ["score"] = "10" }))),
+            });
+            return new JObject { ["paperId"] = CardUploaderTests.Paper, ["pages"] = new JArray(p0, p1) };
+        }
+
+        /// <summary>One page of the card: its positioning marks and empty boxes; on a filled sheet the
+        /// student's barcode and the filled boxes (row, column).</summary>
+        static Bitmap Sheet(int pageNo, string student, params int[] filled)
+        {
+            var img = new Bitmap(W, H, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            using (var g = Graphics.FromImage(img))
+            {
+                g.Clear(Color.White);
+                foreach (var c in Corners) g.FillRectangle(Brushes.Black, c);
+                for (int row = 0; row < 7; row++)
+                    for (int col = 0; col < (pageNo == 0 ? 5 : 1); col++) g.DrawRectangle(Pens.Black, Box(row, col));
+                for (int i = 0; i + 1 < filled.Length; i += 2) g.FillRectangle(Brushes.Black, Box(filled[i], filled[i + 1]));
+                if (student != null && pageNo == 0)
+                {
+                    var writer = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 260, Height = 260, Margin = 1 } };
+                    using (var qr = writer.Write("E?" + student + "#" + CardUploaderTests.Plan)) g.DrawImage(qr, 120, 170);
+                }
+            }
+            img.SetResolution(150, 150);
+            return img;
+        }
+
+        public static void PostBlankCardAndTemplate(bool complete = false)
+        {
+            var cookies = CardUploaderTests.Login();
+            using (var http = new HttpClient())
+            {
+                http.DefaultRequestHeaders.Add("Cookie", "AUTHTOKEN=" + cookies["AUTHTOKEN"]);
+                var form = new MultipartFormDataContent();
+                form.Add(new StringContent(new JObject { ["examPlanId"] = CardUploaderTests.Plan, ["paperId"] = CardUploaderTests.Paper }.ToString()), "examInfo");
+                for (int p = 0; p < 2; p++)
+                {
+                    var ms = new MemoryStream();
+                    using (var blank = Sheet(p, null)) blank.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    form.Add(new ByteArrayContent(ms.ToArray()), "fileUpload", "p" + p + ".png");
+                }
+                http.PostAsync("http://khd.area1.com/khd-sb/ws/answersheetcloud/blankcard", form).Result.EnsureSuccessStatusCode();
+            }
+            CardUploaderTests.PostTemplate(CardTemplate(complete));
+        }
+
+        /// <summary>Asked off the window's thread: the blocking request would wait for that thread.</summary>
+        static bool RecognizerAnswers() => System.Threading.Tasks.Task.Run(() => new ServerProxy().CheckRecognizeExe()).Result;
+
+        /// <summary>The recognizer stand-in, started beside the tests as Program starts it beside the app.</summary>
+        static System.Diagnostics.Process StartRecognizer()
+        {
+            if (RecognizerAnswers()) return null;
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "AscClientRecognize"))) dir = dir.Parent;
+            var exe = Path.Combine(dir.FullName, "stubs", "AscClientRecognize", "bin", "Debug", "AscClientRecognize.exe");
+            var p = System.Diagnostics.Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
+            CardUploaderTests.WaitFor(() => RecognizerAnswers(), 10);
+            return p;
+        }
+
+        [Fact]
+        public void OfflineUploaderRecognisesSheetsAndKeepsTheAbnormalOne()
+        {
+            PostBlankCardAndTemplate();
+            var recognizer = StartRecognizer();
+            // The app keeps templateInfo.json in its working folder and the database beside the program (here the runner).
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            var sql = Path.Combine(System.Windows.Forms.Application.StartupPath, "ClientRecognize.sql");
+            if (!File.Exists(sql)) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientRecognize.sql"), sql);
+            try
+            {
+                GlobalParams.IsXphy = true;
+                GlobalParams.IsClientRecognize = false;
+                // Offline mode turns client recognition on when the window opens.
+                var c = CardUploaderTests.OpenUploader(keepTemplate: true);
+                Assert.True(GlobalParams.IsClientRecognize);
+                Assert.Equal(2, GlobalParams.localBlankCards.Count);
+                Assert.True(File.Exists(Path.Combine(Environment.CurrentDirectory, "templateInfo.json")));
+                var saved = new List<ZipInfo>();
+                c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => { lock (saved) saved.AddRange(zips); };
+
+                // Sheet 1: student 20260001, answers 1A 2C 3B 4AD 5E, elective q9. Sheet 2: a barcode of no student of the exam.
+                c.ScannerEvent_PageDone(null, Sheet(0, "20260001", 0, 0, 1, 2, 2, 1, 3, 0, 3, 3, 4, 4, 6, 1));
+                c.ScannerEvent_PageDone(null, Sheet(1, null));
+                c.ScannerEvent_PageDone(null, Sheet(0, "99999999", 0, 1, 1, 1, 2, 1, 3, 1, 3, 2, 4, 1, 6, 0));
+                c.ScannerEvent_PageDone(null, Sheet(1, null));
+                c.Upload();
+
+                Assert.True(CardUploaderTests.WaitFor(() => saved.Count == 1 && c.UploadFileService.UploadFileStatus.AbnormalCount == 1, 120));
+                Assert.True(CardUploaderTests.WaitFor(() => c.Model.Status == FENVIVIA.CardRecognizer.Model.UploadStatus.Successed, 30));
+                var result = RecognizeResult.FromJson(saved[0].RecognizeRecord.recognizeResult).RecognizeResults.Values.First(r => r.paper_number.value == 0);
+                Assert.Equal("20260001", result.exam_number.value);
+                Assert.Equal(new[] { "A", "C", "B", "AD", "E" }, result.objective_question.value.OrderBy(q => q.q_id)
+                    .Select(q => string.Concat(q.q_options.Where(o => o.Value == Constant.OPTION_SELECTED).Select(o => o.Key))));
+                Assert.NotNull(saved[0].OriServerPath);
+                var db = typeof(ServerProxy).Assembly.GetType("FENVIVIA.CardRecognizer.Util.AccessDbHelper");
+                var abnormal = (List<RecognizeRecord>)db.GetMethod("QueryAbnormalResult").Invoke(db.GetProperty("Instance").GetValue(null), null);
+                Assert.Single(abnormal);
+                Assert.Equal(AbnormalType.ExamNoUnrecognized, abnormal[0].abnormalType);
+                Assert.Equal(c.Model.LocalPathList[2], abnormal[0].frontPath);
+                c.View.Close();
+            }
+            finally
+            {
+                GlobalParams.IsXphy = false;
+                GlobalParams.IsClientRecognize = false;
+                if (recognizer != null && !recognizer.HasExited) { recognizer.Kill(); recognizer.WaitForExit(); }
+            }
+        }
+
+        [Fact]
+        public void ClientRecognitionIsRefusedWhenTheRecognizerDoesNotAnswer()
+        {
+            GlobalParams.IsClientRecognize = false;
+            var c = CardUploaderTests.OpenUploader();
+            if (RecognizerAnswers()) return; // another test's recognizer still runs
+            string message = null;
+            CardUploaderTests.CloseWhenShown<System.Windows.Forms.Form>(f => message = f.Text, f => f != c.View);
+            Assert.False(c.View.SetConfig_clientRecognizeChanged(true));
+            Assert.Equal("系统提示", message);
+            Assert.False(GlobalParams.IsClientRecognize);
+            c.View.Close();
         }
     }
 }

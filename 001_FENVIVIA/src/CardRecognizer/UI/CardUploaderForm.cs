@@ -307,7 +307,8 @@ namespace FENVIVIA.CardRecognizer.UI
                 MessageBox.Show("请先上传或重置已扫描的卡，再开启客户端识别！", "系统提示");
                 return false;
             }
-            if (!c.ServerProxy.CheckRecognizeExe())
+            // 同步请求不能在界面线程上等待
+            if (!Task.Run(() => c.ServerProxy.CheckRecognizeExe()).Result)
             {
                 MessageBox.Show("客户端识别程序未启动，无法开启客户端识别！", "系统提示");
                 return false;
