@@ -1,20 +1,25 @@
 #!/bin/bash
-# Builds everything, starts the stand-in server and runs the tests; prints "N passed, N failed".
+# Builds everything and runs the tests; prints "N passed, N failed".
+# Each test class runs in its own runner process against its own fresh stand-in server, so the
+# program's process-wide state (singletons, open windows, the server's data) never leaks between jobs.
+# Extra arguments go to every runner (e.g. -method Tests.TestletTests.SavedAreasComeBackWhereTheyWereDrawn).
 source "$(dirname "$0")/env.sh"
 cd "$ROOT"
 ./build.sh || exit 1
 ensure_hosts
-start_server "$(mktemp -d)" || exit 1
-trap 'kill $SERVER_PID 2>/dev/null' EXIT
+ensure_printer >/dev/null 2>&1
 RUNNER=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
-out=$(mktemp)
-xvfb-run -a mono "$RUNNER" tests/bin/Debug/Tests.dll -parallel none -noshadow "$@" 2>&1 | tee "$out"
-summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$out" | tail -1)
-total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
-failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
-errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
-skipped=$(echo "$summary" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
-[ -z "$summary" ] && { echo "0 passed, 1 failed"; exit 1; }
-failed=$((failed + errors))
-echo "$((total - failed - skipped)) passed, $failed failed"
+passed=0; failed=0
+for file in tests/*Tests.cs; do
+  class="Tests.$(basename "$file" .cs)"
+  start_server "$(mktemp -d)" || { failed=$((failed + 1)); continue; }
+  out=$(mktemp)
+  timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$RUNNER" tests/bin/Debug/Tests.dll -class "$class" -parallel none -noshadow "$@" 2>&1 | tee "$out"
+  kill $SERVER_PID 2>/dev/null; wait $SERVER_PID 2>/dev/null
+  summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$out" | tail -1)
+  if [ -z "$summary" ]; then failed=$((failed + 1)); echo "$class: no summary (runner stopped)"; continue; fi
+  read total errors fails skipped < <(echo "$summary" | sed -E 's/.*Total: ([0-9]+), Errors: ([0-9]+), Failed: ([0-9]+), Skipped: ([0-9]+).*/\1 \2 \3 \4/')
+  passed=$((passed + total - fails - skipped)); failed=$((failed + fails + errors))
+done
+echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ]
