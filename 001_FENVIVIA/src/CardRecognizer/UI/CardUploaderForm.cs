@@ -62,6 +62,8 @@ namespace FENVIVIA.CardRecognizer.UI
         private void CardUploaderForm_Load(object sender, EventArgs e)
         {
             TwainHelper.Instance.Init(this, c.ScannerEvent_PageDone, onScanFinished, c.ScannerEvent_PageDPIError);
+            // 新打开的界面还没有开始上传
+            GlobalParams.StartGoOnZip = false;
             c.Model.PropertyChanged += Model_PropertyChanged;
             c.UploadFileService.UploadFileStatus.PropertyChanged += UploadFileStatus_PropertyChanged;
             c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => c.SaveZips(zips);
