@@ -112,6 +112,12 @@ namespace FENVIVIA.MainApp.CardUploader.UploadStep
             try
             {
                 DpiResize(uploadFileStatus, aCardPath, bCardPath);
+                // The exam number is read from the "_ori" copy; offline mode makes it at scan time.
+                if (GlobalParams.IsClientRecognize && !GlobalParams.IsXphy)
+                {
+                    CopyOriImage(aCardPath);
+                    CopyOriImage(bCardPath);
+                }
             }
             catch (Exception e)
             {
