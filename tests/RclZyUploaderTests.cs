@@ -47,19 +47,27 @@ namespace Tests
             public void Dispose() => Ui.Invoke(new Action(Application.ExitThread));
         }
 
-        readonly Control ui;
+        static Control ui;
 
         public RclZyUploaderTests(UiThread t) { ui = t.Ui; }
 
+        /// <summary>Posts to the window thread: what the scanner session takes as its context when the scan starts
+        /// (Mono's WindowsFormsSynchronizationContext posts to the thread that made the process's first control).</summary>
+        class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => ui.BeginInvoke(d, state);
+            public override void Send(SendOrPostCallback d, object state) => ui.Invoke(d, state);
+        }
+
+        /// <summary>Logs the seed's user in, as the site does before its calls; cookie containers made for an
+        /// earlier token are dropped.</summary>
         static Dictionary<string, string> Login()
         {
-            if (BaseServerProxy.authToken == "")
-            {
-                var req = (HttpWebRequest)WebRequest.Create("http://khd.area1.com/login?user=teacher");
-                req.CookieContainer = new CookieContainer();
-                using (req.GetResponse()) { }
-                BaseServerProxy.authToken = req.CookieContainer.GetCookies(new Uri("http://khd.area1.com"))["AUTHTOKEN"].Value;
-            }
+            var req = (HttpWebRequest)WebRequest.Create("http://khd.area1.com/login?user=teacher");
+            req.CookieContainer = new CookieContainer();
+            using (req.GetResponse()) { }
+            BaseServerProxy.authToken = req.CookieContainer.GetCookies(new Uri("http://khd.area1.com"))["AUTHTOKEN"].Value;
+            BaseServerProxy.CookiesDic.Clear();
             return new Dictionary<string, string> { { "AUTHTOKEN", BaseServerProxy.authToken } };
         }
 
@@ -70,8 +78,8 @@ namespace Tests
             return done();
         }
 
-        static T On<T>(Control c, Func<T> f) => (T)c.Invoke(f);
-        static void On(Control c, Action a) => c.Invoke(a);
+        static T On<T>(Func<T> f) => (T)ui.Invoke(f);
+        static void On(Action a) => ui.Invoke(a);
         static T Find<T>(Form f, string name) where T : Control => (T)f.Controls.Find(name, true)[0];
         static F Shown<F>(Func<F, bool> which = null) where F : Form
         {
@@ -81,17 +89,20 @@ namespace Tests
         }
 
         /// <summary>Opens the window as MainController does: the constructor shows it and returns when it closes.</summary>
-        F Open<F>(Func<Dictionary<string, string>, object> newController, out ManualResetEvent closed) where F : Form
+        static F Open<F>(Func<Dictionary<string, string>, object> newController, out ManualResetEvent closed) where F : Form
         {
+            // Windows that failed tests left open (on this window thread or their own) are closed first.
+            foreach (var x in Application.OpenForms.Cast<Form>().Where(x => x.Visible).ToList()) x.BeginInvoke(new Action(x.Close));
             var cookies = Login();
             var done = closed = new ManualResetEvent(false);
+            var before = Application.OpenForms.OfType<F>().ToList();
             ui.BeginInvoke(new Action(() => { newController(cookies); done.Set(); }));
-            return Shown<F>();
+            return Shown<F>(x => !before.Contains(x));
         }
 
         static void Close(Form f, ManualResetEvent closed)
         {
-            On(f, () => f.Close());
+            On(() => f.Close());
             Assert.True(closed.WaitOne(30000));
         }
 
@@ -106,21 +117,27 @@ namespace Tests
                 File.Copy(Path.Combine(root.FullName, "stubs", "scanner", "card-1" + pages[i] + ".png"), Path.Combine(dir, "p" + i.ToString("00") + ".png"));
             Environment.SetEnvironmentVariable("FENVIVIA_SCAN_DIR", dir);
             var btnScan = Find<Button>(f, "btnScan");
-            f.BeginInvoke(new Action(() => btnScan.PerformClick()));
+            // A click before the window can take one is lost.
+            Assert.True(WaitFor(() => On(() => btnScan.CanSelect)));
+            ui.BeginInvoke(new Action(() => { SynchronizationContext.SetSynchronizationContext(new UiContext()); btnScan.PerformClick(); }));
             var dialog = Shown<TwainSourceSelectionForm>();
-            On(dialog, () =>
+            Answer(dialog, d =>
             {
-                var list = dialog.Controls.OfType<ListBox>().First();
+                var list = d.Controls.OfType<ListBox>().First();
                 list.SelectedIndex = list.Items.IndexOf("Folder scanner");
-                ((Button)dialog.AcceptButton).PerformClick();
+                return (Button)d.AcceptButton;
             });
-            Assert.True(WaitFor(() => On(f, () => btnScan.Enabled)));
+            Assert.True(WaitFor(() => On(() => btnScan.Enabled)));
             Directory.Delete(dir, true);
         }
 
-        static void Click(Form f, string button) => On(f, () => Find<Button>(f, button).PerformClick());
+        /// <summary>Clicks a dialog's button until the dialog has gone (a click while it is still being shown is lost).</summary>
+        static void Answer(Form dialog, Func<Form, Button> button) =>
+            Assert.True(WaitFor(() => On(() => { if (dialog.Visible) button(dialog).PerformClick(); return !dialog.Visible; })));
 
-        static void SelectSheet(Form f, TreeView tree, int sheetNo) => On(f, () => tree.SelectedNode = tree.Nodes[tree.Nodes.Count - sheetNo]);
+        static void Click(Form f, string button) => On(() => Find<Button>(f, button).PerformClick());
+
+        static void SelectSheet(Form f, TreeView tree, int sheetNo) => On(() => tree.SelectedNode = tree.Nodes[tree.Nodes.Count - sheetNo]);
 
         /// <summary>No unfinished upload of an earlier test is offered.</summary>
         static void ForgetLastUpload() => File.Delete(Path.Combine(Path.GetTempPath(), "stuCardUploadConfig.json"));
@@ -141,18 +158,18 @@ namespace Tests
             var zips = Uploaded(c.UploadFileService.UploadFileStatus);
 
             Scan(f, "A", "B", "A", "B");
-            Assert.Equal(2, On(f, () => f.treeView.Nodes.Count));
+            Assert.Equal(2, On(() => f.treeView.Nodes.Count));
             SelectSheet(f, f.treeView, 1);
             Assert.EndsWith("_1A.png", c.Model.FrontImagePath);
             Assert.EndsWith("_1B.png", c.Model.BackImagePath);
-            Assert.True(On(f, () => f.picBoxLeft.Image != null && f.picBoxRight.Image != null));
-            Assert.Equal("已扫描张数: 2", On(f, () => Find<Label>(f, "lblScannedCount").Text));
+            Assert.True(On(() => f.picBoxLeft.Image != null && f.picBoxRight.Image != null));
+            Assert.Equal("已扫描张数: 2", On(() => Find<Label>(f, "lblScannedCount").Text));
 
             Click(f, "btnUpload");
             Assert.True(WaitFor(() => zips.Count == 2));
             Assert.All(zips, z => { Assert.StartsWith("rcl/5001/", z.ServerPath); Assert.Equal(2, z.Count); });
             Assert.Equal(new[] { "_1A.zip", "_2A.zip" }, zips.Select(z => z.ServerPath.Substring(z.ServerPath.Length - 7)).OrderBy(s => s));
-            Assert.True(WaitFor(() => On(f, () => Find<Label>(f, "lblUploadSuccess").Text) == "已上传: 2张", 10));
+            Assert.True(WaitFor(() => On(() => Find<Label>(f, "lblUploadSuccess").Text) == "已上传: 2张", 10));
             Close(f, closed);
         }
 
@@ -164,7 +181,7 @@ namespace Tests
             var zips = Uploaded(f.Controller.UploadFileService.UploadFileStatus);
 
             Scan(f, Enumerable.Range(0, 12).Select(i => i % 2 == 0 ? "A" : "B").ToArray());
-            Assert.Equal(6, On(f, () => f.treeView.Nodes.Count));
+            Assert.Equal(6, On(() => f.treeView.Nodes.Count));
             Click(f, "btnUpload");
             Assert.True(WaitFor(() => zips.Count == 2));
             Assert.All(zips, z => Assert.StartsWith("zy/6101/6001/", z.ServerPath));
@@ -183,8 +200,8 @@ namespace Tests
             Scan(f, "A", "B", "A", "B");
             SelectSheet(f, f.treeView, 1);
             Click(f, "btnDelete");
-            Assert.Equal(1, On(f, () => f.treeView.Nodes.Count));
-            Assert.True(On(f, () => f.picBoxLeft.Image == null));
+            Assert.Equal(1, On(() => f.treeView.Nodes.Count));
+            Assert.True(On(() => f.picBoxLeft.Image == null));
 
             Click(f, "btnUpload");
             Assert.True(WaitFor(() => zips.Count == 1));
@@ -209,17 +226,17 @@ namespace Tests
             string zipDir = c.TempDir + "_zip";
             Assert.Equal(2, Directory.GetFiles(zipDir, "*.zip").Length);
             Close(f, closed);
-            BaseServerProxy.CookiesDic.Remove(domain);
 
-            var cookies = Login();
             var reopened = new ManualResetEvent(false);
-            ui.BeginInvoke(new Action(() => { new RclCardUploaderController(RclParam, cookies); reopened.Set(); }));
+            ui.BeginInvoke(new Action(() => { new RclCardUploaderController(RclParam, new Dictionary<string, string> { { "AUTHTOKEN", BaseServerProxy.authToken } }); reopened.Set(); }));
             var offer = Shown<Form>(x => x.GetType().Name.Contains("MessageBox"));
             Assert.NotNull(offer);
-            On(offer, () => offer.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick());
-            var f2 = Shown<RclCardUploaderForm>();
+            BaseServerProxy.CookiesDic.Remove(domain);
+            Answer(offer, d => d.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes"));
+            var f2 = Shown<RclCardUploaderForm>(x => x != f);
             Assert.True(WaitFor(() => f2.Controller.UploadFileService.UploadFileStatus.UploadSuccessTotal == 4));
-            Assert.True(WaitFor(() => Directory.GetFiles(zipDir, "*.zip").Length == 0, 10));
+            WaitFor(() => Directory.GetFiles(zipDir, "*.zip").Length == 0, 10);
+            Assert.Empty(Directory.GetFiles(zipDir, "*.zip"));
             Close(f2, reopened);
         }
 
@@ -238,7 +255,7 @@ namespace Tests
             Task.Run(() => c.asyncCheckScanCount(null, null)).Wait();
             Assert.Equal(2, c.Model.LocalPathList.Count);
             Assert.EndsWith("_1A.png", c.Model.FrontImagePath);
-            Assert.Equal("已扫描张数: 1", On(f, () => Find<Label>(f, "lblScannedCount").Text));
+            Assert.Equal("已扫描张数: 1", On(() => Find<Label>(f, "lblScannedCount").Text));
 
             Click(f, "btnUpload");
             Assert.True(WaitFor(() => zips.Count == 1));
