@@ -77,7 +77,7 @@ namespace FENVIVIA.CardRecognizer.UI
                     lblScannedAll.Text = c.Model.ScannedAllCount;
                     break;
                 case "Status":
-                    lblStatus.Text = c.Model.Status == UploadStatus.Failed ? "状态：上传失败" : "状态：上传中";
+                    lblStatus.Text = c.Model.Status == UploadStatus.Failed ? "状态：上传失败" : "状态：";
                     break;
             }
         }
