@@ -201,8 +201,10 @@ namespace Tests
             return p;
         }
 
-        [Fact]
-        public void OfflineUploaderRecognisesSheetsAndKeepsTheAbnormalOne()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void UploaderRecognisesSheetsAndKeepsTheAbnormalOne(bool offline)
         {
             PostBlankCardAndTemplate();
             var recognizer = StartRecognizer();
@@ -212,10 +214,11 @@ namespace Tests
             if (!File.Exists(sql)) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientRecognize.sql"), sql);
             try
             {
-                GlobalParams.IsXphy = true;
+                GlobalParams.IsXphy = offline;
                 GlobalParams.IsClientRecognize = false;
-                // Offline mode turns client recognition on when the window opens.
+                // Offline mode turns client recognition on when the window opens; otherwise the user does in the settings.
                 var c = CardUploaderTests.OpenUploader(keepTemplate: true);
+                if (!offline) Assert.True(c.View.SetConfig_clientRecognizeChanged(true));
                 Assert.True(GlobalParams.IsClientRecognize);
                 Assert.Equal(2, GlobalParams.localBlankCards.Count);
                 Assert.True(File.Exists(Path.Combine(Environment.CurrentDirectory, "templateInfo.json")));
