@@ -6,7 +6,7 @@ ensure_hosts
 ensure_printer
 mkdir -p "$ROOT/run"
 start_server "${1:-$ROOT/run/server-data}" "${@:2}" || exit 1
-trap 'kill $SERVER_PID 2>/dev/null' EXIT
+trap 'kill -9 $SERVER_PID 2>/dev/null' EXIT
 cd "$APP_DIR"
 # Under Mono other processes see a managed program as "mono-sgen"; run it under a copy of the runtime
 # named after the program, so Program's check for a running copy (by process name) finds the first one.
