@@ -177,9 +177,7 @@ namespace FENVIVIA.MainApp.Testlet.UI
             if (!closeConfirmed && !ConfirmLeave(ERROR_MESSAGE_6))
             {
                 e.Cancel = true;
-                return;
             }
-            CloseSender = closeConfirmed ? CloseSender : CloseSender.NOWOLRD;
         }
 
         private void TestletMainForm_FormClosed(object sender, FormClosedEventArgs e)
