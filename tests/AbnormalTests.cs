@@ -222,8 +222,9 @@ namespace Tests
         [Fact]
         public void ObjectiveAnswerIsCorrectedOnItsTab()
         {
-            // Question 1 takes one answer; A and B are both read as marked.
-            Open("['1_1A.png'].objective_question.value[0].q_options.B", "'Y'", AbnormalType.ObjectiveQuestionUnrecognized);
+            // Question 1 takes one answer; A and B are both read as marked. Offline mode, whose chain ends
+            // on the subjective stage and returns Corrected.
+            Open("['1_1A.png'].objective_question.value[0].q_options.B", "'Y'", AbnormalType.ObjectiveQuestionUnrecognized, true);
             var options = Ctl<ObjectiveQs>("objectiveQs").Controls.OfType<CheckBox>().ToList();
             Assert.Equal(4, options.Count);
             options.Single(o => o.Text == "B").Checked = false;

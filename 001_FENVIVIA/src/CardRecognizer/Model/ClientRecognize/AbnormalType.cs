@@ -12,7 +12,8 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize
         Abnormal,
         Recognized,
         RecognizedAfterHandle,
-        Corrected,
+        // What the processors return for a sheet that passed after a fix: the same state as RecognizedAfterHandle.
+        Corrected = RecognizedAfterHandle,
         AdvanceData,
         Processed,
     }
