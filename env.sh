@@ -26,8 +26,9 @@ start_server() {
 
 # The printer (HOSTS.md 9): cupsd running and a default CUPS PDF printer "PDF" (each job a PDF in ~/PDF).
 ensure_printer() {
-  lpstat -r >/dev/null 2>&1 || cupsd || return 1
-  for i in $(seq 1 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.2; done
+  # lpstat -r exits 0 either way; its words tell.
+  lpstat -r 2>/dev/null | grep -q "is running" || cupsd || return 1
+  for i in $(seq 1 50); do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 0.2; done
   lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd -E 2>/dev/null
   lpadmin -d PDF
 }
