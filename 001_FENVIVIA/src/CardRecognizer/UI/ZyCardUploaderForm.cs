@@ -2,9 +2,7 @@ using FENVIVIA.CardRecognizer.Controller;
 using FENVIVIA.CardRecognizer.Model;
 using FENVIVIA.CardRecognizer.Util;
 using FENVIVIA.Common.Twain;
-using System;
 using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace FENVIVIA.CardRecognizer.UI
@@ -12,7 +10,7 @@ namespace FENVIVIA.CardRecognizer.UI
     /// <summary>
     /// 作业答题卡扫描上传界面
     /// </summary>
-    public class ZyCardUploaderForm : Form
+    public class ZyCardUploaderForm : SheetUploaderForm
     {
         private ZyCardUploaderController c;
 
@@ -21,32 +19,22 @@ namespace FENVIVIA.CardRecognizer.UI
             get { return c; }
         }
 
-        public TreeView treeView;
-        public PictureBox picBoxLeft;
-        public PictureBox picBoxRight;
-        private Button btnScan;
-        private CheckBox chkSynUpload;
-        private Button btnUpload;
-        private Button btnReset;
-        private Button btnDelete;
-        private Label lblScannedCount;
-        private Label lblScannedAll;
-        private Label lblUploadSuccess;
-        private Label lblStatus;
-
         public ZyCardUploaderForm(ZyCardUploaderController c)
+            : base("作业答题卡扫描上传 - " + c.Model.ZyName + " " + c.Model.CourseName)
         {
             this.c = c;
-            InitializeComponent();
-            this.Text = "作业答题卡扫描上传 - " + c.Model.ZyName + " " + c.Model.CourseName;
         }
 
-        private void ZyCardUploaderForm_Load(object sender, EventArgs e)
+        protected override INotifyPropertyChanged Model { get { return c.Model; } }
+        protected override string ScannedCountStr { get { return c.Model.ScannedCountStr; } }
+        protected override string ScannedAllCount { get { return c.Model.ScannedAllCount; } }
+        protected override UploadStatus Status { get { return c.Model.Status; } }
+        protected override UploadFileStatus UploadFileStatus { get { return c.UploadFileService.UploadFileStatus; } }
+
+        protected override void OpenScanner()
         {
             ZyTwainHelper.Instance.Init(this, c.ScannerEvent_PageDone, onScanFinished);
             c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => c.SaveZips(zips);
-            c.Model.PropertyChanged += Model_PropertyChanged;
-            c.UploadFileService.UploadFileStatus.PropertyChanged += UploadFileStatus_PropertyChanged;
 
             // 上次关闭时还有未上传的zip包，询问是否继续上传
             ZyZipStep zipStep = (ZyZipStep)c.UploadFileService.zipStep;
@@ -57,188 +45,41 @@ namespace FENVIVIA.CardRecognizer.UI
             }
         }
 
-        private void ZyCardUploaderForm_FormClosed(object sender, FormClosedEventArgs e)
+        protected override void CloseScanner()
         {
-            c.Model.PropertyChanged -= Model_PropertyChanged;
-            c.UploadFileService.UploadFileStatus.PropertyChanged -= UploadFileStatus_PropertyChanged;
             ZyTwainHelper.Instance.Clean();
             c.Destroy();
             ZyCardUploaderController.DisposeBmp();
         }
 
-        private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        protected override void StartScan(bool isSynUpload)
         {
-            switch (e.PropertyName)
-            {
-                case "scannedCountStr":
-                    lblScannedCount.Text = c.Model.ScannedCountStr;
-                    break;
-                case "scannedAllCount":
-                    lblScannedAll.Text = c.Model.ScannedAllCount;
-                    break;
-                case "Status":
-                    lblStatus.Text = c.Model.Status == UploadStatus.Failed ? "状态：上传失败" : "状态：";
-                    break;
-            }
+            c.StartScan(isSynUpload);
         }
 
-        private void UploadFileStatus_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        protected override void ShowSheet(int sheetNo)
         {
-            if (e.PropertyName == "UploadSuccessHalfTotal")
-            {
-                lblUploadSuccess.Text = "已上传: " + c.UploadFileService.UploadFileStatus.UploadSuccessHalfTotal + "张";
-            }
+            c.ImageTreeNodeSelected(sheetNo);
         }
 
-        private void btnScan_Click(object sender, EventArgs e)
+        protected override void DeleteSheet(int sheetNo)
         {
-            btnScan.Enabled = false;
-            c.StartScan(chkSynUpload.Checked);
-        }
-
-        private void onScanFinished(object sender, EventArgs e)
-        {
-            btnScan.Enabled = true;
-        }
-
-        /// <summary>
-        /// 树节点最新的卡在最上面，第n张卡为从下往上数第n个
-        /// </summary>
-        private int SelectedSheetNo()
-        {
-            return treeView.SelectedNode == null ? 0 : treeView.Nodes.Count - treeView.SelectedNode.Index;
-        }
-
-        private void treeView_AfterSelect(object sender, TreeViewEventArgs e)
-        {
-            c.ImageTreeNodeSelected(SelectedSheetNo());
-        }
-
-        private void btnDelete_Click(object sender, EventArgs e)
-        {
-            int sheetNo = SelectedSheetNo();
-            if (sheetNo == 0)
-            {
-                MessageBox.Show("请选择要删除的卡！", "系统提示");
-                return;
-            }
             c.DeleteOneOfLocalPathList(sheetNo);
-            treeView.Nodes.Remove(treeView.SelectedNode);
-            c.ImageTreeNodeSelected(0);
         }
 
-        private void btnUpload_Click(object sender, EventArgs e)
+        protected override void Upload()
         {
             c.Upload();
         }
 
-        private void btnReset_Click(object sender, EventArgs e)
+        protected override void ResetModel()
         {
             c.ResetModel();
-            treeView.Nodes.Clear();
-            c.ImageTreeNodeSelected(0);
-            lblStatus.Text = "状态：";
         }
 
-        /// <summary>
-        /// 图片框已置空，释放图片
-        /// </summary>
-        public void ClearImg()
+        public override void ClearImg()
         {
             ZyCardUploaderController.DisposeBmp();
-        }
-
-        private void InitializeComponent()
-        {
-            this.treeView = new TreeView();
-            this.picBoxLeft = new PictureBox();
-            this.picBoxRight = new PictureBox();
-            this.btnScan = new Button();
-            this.chkSynUpload = new CheckBox();
-            this.btnUpload = new Button();
-            this.btnReset = new Button();
-            this.btnDelete = new Button();
-            this.lblScannedCount = new Label();
-            this.lblScannedAll = new Label();
-            this.lblUploadSuccess = new Label();
-            this.lblStatus = new Label();
-            FlowLayoutPanel toolPanel = new FlowLayoutPanel();
-            FlowLayoutPanel statusPanel = new FlowLayoutPanel();
-            Panel leftPanel = new Panel();
-            TableLayoutPanel imagePanel = new TableLayoutPanel();
-            this.SuspendLayout();
-
-            this.btnScan.Name = "btnScan";
-            this.btnScan.Text = "扫描";
-            this.btnScan.Click += btnScan_Click;
-            this.chkSynUpload.Name = "chkSynUpload";
-            this.chkSynUpload.Text = "边扫边传";
-            this.btnUpload.Name = "btnUpload";
-            this.btnUpload.Text = "上传";
-            this.btnUpload.Click += btnUpload_Click;
-            this.btnReset.Name = "btnReset";
-            this.btnReset.Text = "重置";
-            this.btnReset.Click += btnReset_Click;
-            foreach (Control ctl in new Control[] { btnScan, chkSynUpload, btnUpload, btnReset })
-            {
-                ctl.Size = new Size(100, 40);
-                ctl.Margin = new Padding(6);
-            }
-            toolPanel.Dock = DockStyle.Top;
-            toolPanel.Height = 54;
-            toolPanel.Controls.AddRange(new Control[] { btnScan, chkSynUpload, btnUpload, btnReset });
-
-            foreach (Label lbl in new Label[] { lblScannedCount, lblScannedAll, lblUploadSuccess, lblStatus })
-            {
-                lbl.AutoSize = true;
-                lbl.Margin = new Padding(8, 6, 8, 6);
-            }
-            this.lblScannedCount.Name = "lblScannedCount";
-            this.lblUploadSuccess.Name = "lblUploadSuccess";
-            this.lblScannedCount.Text = "已扫描张数: 0";
-            this.lblUploadSuccess.Text = "已上传: 0张";
-            this.lblStatus.Text = "状态：";
-            statusPanel.Dock = DockStyle.Bottom;
-            statusPanel.Height = 32;
-            statusPanel.Controls.AddRange(new Control[] { lblScannedCount, lblScannedAll, lblUploadSuccess, lblStatus });
-
-            this.treeView.Dock = DockStyle.Fill;
-            this.treeView.HideSelection = false;
-            this.treeView.AfterSelect += treeView_AfterSelect;
-            this.btnDelete.Name = "btnDelete";
-            this.btnDelete.Dock = DockStyle.Bottom;
-            this.btnDelete.Height = 32;
-            this.btnDelete.Text = "删除选中的卡";
-            this.btnDelete.Click += btnDelete_Click;
-            leftPanel.Dock = DockStyle.Left;
-            leftPanel.Width = 160;
-            leftPanel.Controls.Add(this.treeView);
-            leftPanel.Controls.Add(this.btnDelete);
-
-            foreach (PictureBox box in new PictureBox[] { picBoxLeft, picBoxRight })
-            {
-                box.Dock = DockStyle.Fill;
-                box.SizeMode = PictureBoxSizeMode.Zoom;
-                box.BorderStyle = BorderStyle.FixedSingle;
-            }
-            imagePanel.Dock = DockStyle.Fill;
-            imagePanel.ColumnCount = 2;
-            imagePanel.RowCount = 1;
-            imagePanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
-            imagePanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
-            imagePanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
-            imagePanel.Controls.Add(this.picBoxLeft, 0, 0);
-            imagePanel.Controls.Add(this.picBoxRight, 1, 0);
-
-            this.Controls.Add(imagePanel);
-            this.Controls.Add(leftPanel);
-            this.Controls.Add(statusPanel);
-            this.Controls.Add(toolPanel);
-            this.ClientSize = new Size(1000, 680);
-            this.StartPosition = FormStartPosition.CenterScreen;
-            this.Load += ZyCardUploaderForm_Load;
-            this.FormClosed += ZyCardUploaderForm_FormClosed;
-            this.ResumeLayout(false);
         }
     }
 }
