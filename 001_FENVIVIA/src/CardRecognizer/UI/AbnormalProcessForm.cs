@@ -1066,13 +1066,7 @@ namespace FENVIVIA.CardRecognizer.UI
             singleResult.absent_mark.status = Constant.SUCCESS;
             this.abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
 
-            RecognizeRecord record = ClientRecognizeService.Instance.ProcessAbnormalResult(this.abnormalChain.GetCurrentRecord());
-            AccessDbHelper.Instance.SaveRecord(record);
-            if (record.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
-            {
-                this.father.AbnormalGoOn(record);
-            }
-            RefreshAbnormalCount(AbnormalType.AbsentUnrecognized, false);
+            SaveAndGoOn(ClientRecognizeService.Instance.ProcessAbnormalResult(this.abnormalChain.GetCurrentRecord()), AbnormalType.AbsentUnrecognized);
         }
 
         /// <summary>
@@ -1145,13 +1139,7 @@ namespace FENVIVIA.CardRecognizer.UI
                 }
             }
             abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
-            RecognizeRecord record = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
-            AccessDbHelper.Instance.SaveRecord(record);
-            if (record.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
-            {
-                father.AbnormalGoOn(record);
-            }
-            RefreshAbnormalCount(AbnormalType.ObjectiveQuestionUnrecognized, false);
+            SaveAndGoOn(ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord()), AbnormalType.ObjectiveQuestionUnrecognized);
         }
 
         private void cbbSubjectSelectPage_SelectedIndexChanged(object sender, EventArgs e)
@@ -1202,12 +1190,20 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void SubjectGoOn(RecognizeRecord record)
         {
+            SaveAndGoOn(record, AbnormalType.ExamSubjectUnrecognized);
+        }
+
+        /// <summary>
+        /// 保存处理后的记录，识别完成的卡交给上传窗体继续打包上传，然后刷新该类异常
+        /// </summary>
+        private void SaveAndGoOn(RecognizeRecord record, AbnormalType abnormalType)
+        {
             AccessDbHelper.Instance.SaveRecord(record);
             if (record.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
             {
                 father.AbnormalGoOn(record);
             }
-            RefreshAbnormalCount(AbnormalType.ExamSubjectUnrecognized, false);
+            RefreshAbnormalCount(abnormalType, false);
         }
 
         /// <summary>
