@@ -63,6 +63,7 @@ namespace Tests
         {
             // The window's awaits come back on this thread, whatever context an earlier test left on it.
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            ClientRecognizeTests.FreshDatabase();
             c = Uploader();
             GlobalParams.IsClientRecognize = true;
             GlobalParams.IsXphy = xphy;

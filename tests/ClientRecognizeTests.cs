@@ -186,6 +186,15 @@ namespace Tests
             CardUploaderTests.PostTemplate(CardTemplate(complete));
         }
 
+        /// <summary>The local database where the app looks for it, beside the program (here the runner):
+        /// a new one made from the schema, whatever an earlier run left there.</summary>
+        public static void FreshDatabase()
+        {
+            var dir = System.Windows.Forms.Application.StartupPath;
+            File.Delete(Path.Combine(dir, "ClientRecognize.mdb"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientRecognize.sql"), Path.Combine(dir, "ClientRecognize.sql"), true);
+        }
+
         /// <summary>Asked off the window's thread: the blocking request would wait for that thread.</summary>
         static bool RecognizerAnswers() => System.Threading.Tasks.Task.Run(() => new ServerProxy().CheckRecognizeExe()).Result;
 
@@ -210,8 +219,7 @@ namespace Tests
             var recognizer = StartRecognizer();
             // The app keeps templateInfo.json in its working folder and the database beside the program (here the runner).
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            var sql = Path.Combine(System.Windows.Forms.Application.StartupPath, "ClientRecognize.sql");
-            if (!File.Exists(sql)) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientRecognize.sql"), sql);
+            FreshDatabase();
             try
             {
                 GlobalParams.IsXphy = offline;
