@@ -12,4 +12,4 @@ cd "$APP_DIR"
 # named after the program, so Program's check for a running copy (by process name) finds the first one.
 RUNTIME="$ROOT/run/FENVIVIA.MainApp"; MONO_BIN="$(readlink -f "$(command -v mono)")"
 cmp -s "$MONO_BIN" "$RUNTIME" || cp "$MONO_BIN" "$RUNTIME"
-xvfb-run -a -s "-screen 0 1280x1024x24" "$RUNTIME" FENVIVIA.MainApp.exe
+xvfb-run -a -s "-screen 0 1920x1080x24" "$RUNTIME" FENVIVIA.MainApp.exe

@@ -15,7 +15,7 @@ for file in tests/*Tests.cs; do
   start_server "$(mktemp -d)" || { failed=$((failed + 1)); continue; }
   out=$(mktemp)
   # Into a file, not a pipe: a recognizer a test started may outlive the runner with its output open.
-  timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$RUNNER" tests/bin/Debug/Tests.dll -class "$class" -parallel none -noshadow "$@" > "$out" 2>&1
+  timeout 1200 xvfb-run -a -s "-screen 0 1920x1080x24" mono "$RUNNER" tests/bin/Debug/Tests.dll -class "$class" -parallel none -noshadow "$@" > "$out" 2>&1
   cat "$out"
   grep -A 12 "\[FAIL\]" "$out" >> "$failures"
   kill -9 $SERVER_PID 2>/dev/null; wait $SERVER_PID 2>/dev/null

@@ -118,6 +118,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ClickedTabShowsItsPair()
+        {
+            Open(async (f, c) =>
+            {
+                int before = await Loaded(f, c);
+                await Scan(f, Pages(300, 1, 2, 3, 4, 5, 6));
+                var tabs = f.TabControlTmpl;
+                var tab = tabs.GetTabRect(before + 1);
+                // A real click (press and release): a press on a tab also starts a drag, which the release ends.
+                var at = tabs.PointToScreen(new Point(tab.X + 5, tab.Y + tab.Height / 2));
+                var click = Task.Run(() => System.Diagnostics.Process.Start("xdotool", "mousemove " + at.X + " " + at.Y + " click 1").WaitForExit());
+                await Until(() => click.IsCompleted && tabs.SelectedIndex == before + 1);
+                Assert.Equal(new[] { 3, 4 }, Showing(f));
+            });
+        }
+
+        [Fact]
         public void OddPageCountIsNotSaved()
         {
             Open(async (f, c) =>

@@ -241,6 +241,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ResetWithTheTopSheetSelectedEmptiesTheWindowAndScanningGoesOn()
+        {
+            ForgetLastUpload();
+            var f = Open<ZyCardUploaderForm>(ck => new ZyCardUploaderController(ZyParam, ck), out var closed);
+            Scan(f, "A", "B", "A", "B", "A", "B");
+            SelectSheet(f, f.treeView, 3);
+
+            Click(f, "btnReset");
+            Assert.Equal(0, On(() => f.treeView.Nodes.Count));
+            Assert.True(On(() => f.picBoxLeft.Image == null && f.picBoxRight.Image == null));
+            Scan(f, "A", "B");
+            Assert.Equal(1, On(() => f.treeView.Nodes.Count));
+            Assert.Equal(2, f.Controller.Model.LocalPathList.Count);
+            Close(f, closed);
+        }
+
+        [Fact]
         public void LoneFrontPageIsDroppedByTheWatchdog()
         {
             ForgetLastUpload();

@@ -162,10 +162,10 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("_printBarCode(", "/blankcardFileByte?userId=&orgId=&imgServerPath=barcode/exam/")]
-        [InlineData("_printRclBarCode(", "/blankcardFileByte?userId=&orgId=&imgServerPath=barcode/rcl/")]
-        [InlineData("_printZyBarCode(", "/examineebarcodefile/file?fileName=barcode/zy/")]
-        public void BarCodeIsDownloadedAndEachFramePrintedToThePdfPrinter(string call, string request)
+        [InlineData("_printBarCode(", "/blankcardFileByte?userId=&orgId=&imgServerPath=barcode/exam/", 1)]
+        [InlineData("_printRclBarCode(", "/blankcardFileByte?userId=&orgId=&imgServerPath=barcode/rcl/", 2)]
+        [InlineData("_printZyBarCode(", "/examineebarcodefile/file?fileName=barcode/zy/", 1)]
+        public void BarCodeIsDownloadedAndEachFramePrintedToThePdfPrinter(string call, string request, int copies)
         {
             Sh("source \"" + Root + "/env.sh\" && ensure_printer");
             var pdfDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
@@ -178,12 +178,20 @@ namespace Tests
             Window(n => n == "Print");
             Sh("xdotool key Return");
 
-            // One job a frame (a label a student); the second copy of the Rcl call is cut short by PrintHelper's loop.
-            Until(() => printed().Length >= students, 60000);
+            // One job a frame (a label a student) for each of the copies the site asks.
+            Until(() => printed().Length >= students * copies, 60000);
             Thread.Sleep(2000);
-            Assert.Equal(students, printed().Length);
+            Assert.Equal(students * copies, printed().Length);
             Assert.Contains(Log(), l => l.Contains(request) && l.EndsWith("-> 200"));
             Assert.All(printed(), f => Assert.Contains("/Count 1", File.ReadAllText(f)));
+            // The whole label on its page: each student's barcode reads from the printed pages, once a copy.
+            var ids = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "server", "seed.json")))["students"].Select(t => (string)t["studentId"]);
+            var read = printed().Select(f =>
+            {
+                Sh("gs -q -sDEVICE=pnggray -r300 -o '" + f + ".png' '" + f + "'");
+                using (var page = new System.Drawing.Bitmap(f + ".png")) return new ZXing.BarcodeReader().Decode(page)?.Text;
+            });
+            Assert.Equal(ids.SelectMany(id => Enumerable.Repeat(id, copies)).OrderBy(t => t), read.OrderBy(t => t));
         }
 
         [Theory]

@@ -1,6 +1,7 @@
 /* Stand-in for the Windows DLLs the app names in [DllImport]: png-process.dll (convert2bitpng),
- * user32.dll (MessageBox) and msi.dll (MsiQueryProductState). Mapped to this library by <dllmap>
- * entries in the app's config. */
+ * user32.dll (MessageBox) and msi.dll (MsiQueryProductState). Linked beside the app as libpng-process.so,
+ * libuser32.so and libmsi.so, names Mono's own lookup tries for those DLL names (no <dllmap> in the app's
+ * config, which the program rewrites). */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>

@@ -232,9 +232,8 @@ namespace RclPrinter
             SaveFileDialog1.FilterIndex = 1;
             SaveFileDialog1.RestoreDirectory = true;
 
-            // The default name is the text after the last backslash. With no backslash,
-            // LastIndexOf gives -1 and the whole path is used.
-            var defalutFileName = path.Substring(path.LastIndexOf(@"\") + 1);
+            // The default name is the text after the last backslash or slash.
+            var defalutFileName = path.Substring(path.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             SaveFileDialog1.FileName = defalutFileName;
 
             //点了保存按钮进入 

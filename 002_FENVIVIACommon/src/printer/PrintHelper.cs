@@ -97,12 +97,12 @@ namespace FENVIVIA.Common.printer
         {
             PrintDialog dialog = new PrintDialog();
             dialog.PrinterSettings = new PrinterSettings();
-            // 选择打印机无法带出默认打印张数，需要二次赋值
-            dialog.PrinterSettings.Copies = printCopies;
             PrintDocument printDoc = new PrintDocument();
             // PaperSize is in hundredths of an inch, so 197 x 118 is about 1.97 x 1.18 inches.
             printDoc.DefaultPageSettings.PaperSize = new System.Drawing.Printing.PaperSize("Custom", 197, 118);
             dialog.Document = printDoc;
+            // 选择打印机无法带出默认打印张数，需要二次赋值（Document 换掉了对话框的 PrinterSettings）
+            dialog.PrinterSettings.Copies = printCopies;
 
             if (DialogResult.OK == dialog.ShowDialog())
             {
@@ -133,7 +133,7 @@ namespace FENVIVIA.Common.printer
                         printPage = 0;
                         for (int j = 0; j < pringPageCount; j++)
                         {
-                            if ((i != 0 && j == 0) || cancelPrint)
+                            if (cancelPrint)
                             {
                                 break;
                             }
@@ -167,7 +167,7 @@ namespace FENVIVIA.Common.printer
         private void printDoc_EndPrint(object sender, PrintEventArgs e)
         {
             // 打印完成之后关闭进度条窗口
-            if (printPage == pringPageCount)
+            if (CurrentPage == PageCount)
             {
                 // This handler runs on the print thread, so the close is marshalled to the UI
                 // thread.
@@ -195,7 +195,8 @@ namespace FENVIVIA.Common.printer
                 e.Cancel = true;
             }
             this.m_Image.SelectActiveFrame(FrameDimension.Page, printPage);
-            e.Graphics.DrawImage(this.m_Image, new Point(0, 0));
+            // At the image's physical size: page units are hundredths of an inch.
+            e.Graphics.DrawImage(this.m_Image, 0, 0, m_Image.Width * 100f / m_Image.HorizontalResolution, m_Image.Height * 100f / m_Image.VerticalResolution);
             CurrentPage++;
             printPage++;
             // One page per job. The next frame comes from the next Print() call, which advances

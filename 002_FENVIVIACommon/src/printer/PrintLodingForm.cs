@@ -29,10 +29,14 @@ namespace FENVIVIA.Common.printer
         /// </summary>
         public void InitDataBinding(PrintHelper printHelper)
         {
-            this.progressBar.DataBindings.Add("Maximum", printHelper, "PageCount");
-            this.progressBar.DataBindings.Add("Value", printHelper, "CurrentPage");
-            this.lbCurrentPage.DataBindings.Add("Text", printHelper, "CurrentPage");
-            this.lbPageCount.DataBindings.Add("Text", printHelper, "PageCount");
+            // Set from PropertyChanged (raised on this form's thread): Mono's bindings never subscribe to it.
+            printHelper.PropertyChanged += (sender, e) =>
+            {
+                this.progressBar.Maximum = printHelper.PageCount;
+                this.progressBar.Value = Math.Min(printHelper.CurrentPage, printHelper.PageCount);
+                this.lbCurrentPage.Text = printHelper.CurrentPage.ToString();
+                this.lbPageCount.Text = printHelper.PageCount.ToString();
+            };
         }
 
         private void InitializeComponent()

@@ -105,6 +105,8 @@ namespace BlankCardUploder.UI
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            // Selects the clicked tab first (Mono's TabControl does it here; on Windows the native control already has).
+            base.OnMouseDown(e);
             if (e.Button == MouseButtons.Left)
             {
                 int x = e.X;

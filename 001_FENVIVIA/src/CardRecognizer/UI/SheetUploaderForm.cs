@@ -79,7 +79,7 @@ namespace FENVIVIA.CardRecognizer.UI
                     lblScannedAll.Text = ScannedAllCount;
                     break;
                 case "Status":
-                    lblStatus.Text = Status == UploadStatus.Failed ? "状态：上传失败" : "状态：";
+                    ShowStatus();
                     break;
             }
         }
@@ -90,6 +90,15 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 lblUploadSuccess.Text = "已上传: " + UploadFileStatus.UploadSuccessHalfTotal + "张";
             }
+            else if (e.PropertyName == "Error")
+            {
+                ShowStatus();
+            }
+        }
+
+        private void ShowStatus()
+        {
+            lblStatus.Text = UploadFileStatus.Error ? "状态：网络异常，正在重试..." : Status == UploadStatus.Failed ? "状态：上传失败" : "状态：";
         }
 
         private void btnScan_Click(object sender, EventArgs e)
@@ -136,10 +145,11 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void btnReset_Click(object sender, EventArgs e)
         {
-            ResetModel();
+            // The tree first: clearing it moves the selection, which shows a sheet the model still holds.
             treeView.Nodes.Clear();
+            ResetModel();
             ShowSheet(0);
-            lblStatus.Text = "状态：";
+            ShowStatus();
         }
 
         private void InitializeComponent()
