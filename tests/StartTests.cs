@@ -195,17 +195,17 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("_printRclPaper(", "GET rclsj.area1.com /papers/")]
-        [InlineData("_printRclCard(", "GET rcldtk.area1.com /answercards/file?dlyptId=")]
-        public void RclFileIsDownloadedAndSavedAsPdfWhereTheUserChose(string call, string request)
+        [InlineData("_printRclPaper(", "GET rclsj.area1.com /papers/", "试卷.pdf")]
+        [InlineData("_printRclCard(", "GET rcldtk.area1.com /answercards/file?dlyptId=", "答题卡.pdf")]
+        public void RclFileIsDownloadedAndSavedAsPdfUnderTheOfferedName(string call, string request, string offered)
         {
-            var target = Path.Combine(dir, "chosen", "copy.pdf");
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            // The user presses Save: the dialog opens in the working folder and offers the downloaded file's name.
+            var target = Path.Combine(dir, offered);
             StartOnPage();
 
             Click(Window(n => n.StartsWith(call)));
             Window(n => n == "Save As");
-            Sh("xdotool type --delay 20 '" + target + "' && xdotool key Return");
+            Sh("sleep 1 && xdotool key Return");
 
             Until(() => File.Exists(target) && new FileInfo(target).Length > 0);
             Assert.StartsWith("%PDF-", File.ReadAllText(target));
