@@ -194,6 +194,21 @@ namespace Tests
             Assert.Equal(ids.SelectMany(id => Enumerable.Repeat(id, copies)).OrderBy(t => t), read.OrderBy(t => t));
         }
 
+        [Fact]
+        public void PrintProgressWindowShowsThePagesPrintedSoFar()
+        {
+            var helper = new FENVIVIA.Common.printer.PrintHelper();
+            var form = (System.Windows.Forms.Form)typeof(FENVIVIA.Common.printer.PrintHelper)
+                .GetField("form", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(helper);
+            form.Show();
+            helper.PageCount = 8;
+            helper.CurrentPage = 3;
+            var shown = form.Controls.Cast<System.Windows.Forms.Control>().ToList();
+            Assert.Equal(3, shown.OfType<System.Windows.Forms.ProgressBar>().Single().Value);
+            Assert.Equal(new[] { "3", "8", "取消打印" }, shown.Where(c => !(c is System.Windows.Forms.ProgressBar)).Select(c => c.Text));
+            form.Close();
+        }
+
         [Theory]
         [InlineData("_printRclPaper(", "GET rclsj.area1.com /papers/", "试卷.pdf")]
         [InlineData("_printRclCard(", "GET rcldtk.area1.com /answercards/file?dlyptId=", "答题卡.pdf")]
