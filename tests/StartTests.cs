@@ -171,7 +171,8 @@ namespace Tests
             var pdfDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
             Directory.CreateDirectory(pdfDir);
             Func<string[]> printed = () => Directory.GetFiles(pdfDir, "*.pdf").Where(f => File.GetLastWriteTime(f) >= since).ToArray();
-            int students = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "server", "seed.json")))["students"].Count();
+            var ids = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "server", "seed.json")))["students"].Select(t => (string)t["studentId"]).ToArray();
+            int students = ids.Length;
             StartOnPage();
 
             Click(Window(n => n.StartsWith(call)));
@@ -185,7 +186,6 @@ namespace Tests
             Assert.Contains(Log(), l => l.Contains(request) && l.EndsWith("-> 200"));
             Assert.All(printed(), f => Assert.Contains("/Count 1", File.ReadAllText(f)));
             // The whole label on its page: each student's barcode reads from the printed pages, once a copy.
-            var ids = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "server", "seed.json")))["students"].Select(t => (string)t["studentId"]);
             var read = printed().Select(f =>
             {
                 Sh("gs -q -sDEVICE=pnggray -r300 -o '" + f + ".png' '" + f + "'");
