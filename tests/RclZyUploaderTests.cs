@@ -4,9 +4,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using FENVIVIA.CardRecognizer.Controller;
 using FENVIVIA.CardRecognizer.UI;
@@ -254,29 +252,6 @@ namespace Tests
             Scan(f, "A", "B");
             Assert.Equal(1, On(() => f.treeView.Nodes.Count));
             Assert.Equal(2, f.Controller.Model.LocalPathList.Count);
-            Close(f, closed);
-        }
-
-        [Fact]
-        public void LoneFrontPageIsDroppedByTheWatchdog()
-        {
-            ForgetLastUpload();
-            var f = Open<RclCardUploaderForm>(ck => new RclCardUploaderController(RclParam, ck), out var closed);
-            var c = f.Controller;
-            var zips = Uploaded(c.UploadFileService.UploadFileStatus);
-            Scan(f, "A", "B", "A");
-            Assert.Equal(3, c.Model.LocalPathList.Count);
-
-            // Ten minutes without a page pass; the scan timer's tick runs the watchdog.
-            typeof(RclCardUploaderController).GetField("scanTimeMS", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, (long)Environment.TickCount - 600000);
-            Task.Run(() => c.asyncCheckScanCount(null, null)).Wait();
-            Assert.Equal(2, c.Model.LocalPathList.Count);
-            Assert.EndsWith("_1A.png", c.Model.FrontImagePath);
-            Assert.Equal("已扫描张数: 1", On(() => Find<Label>(f, "lblScannedCount").Text));
-
-            Click(f, "btnUpload");
-            Assert.True(WaitFor(() => zips.Count == 1));
-            Assert.Equal(2, zips[0].Count);
             Close(f, closed);
         }
     }

@@ -244,6 +244,8 @@ namespace FENVIVIA.CardRecognizer.UI
             }
             GlobalParams.StartGoOnZip = false;
             c.ResetModel();
+            // 清空的卡的识别记录不再使用
+            AccessDbHelper.Instance.DeleteRecognizeResult();
             treeView.Nodes.Clear();
             lblStatus.Text = "状态：";
             RefreshUploadArea();
