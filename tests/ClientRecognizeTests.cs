@@ -252,6 +252,16 @@ namespace Tests
                 Assert.Single(abnormal);
                 Assert.Equal(AbnormalType.ExamNoUnrecognized, abnormal[0].abnormalType);
                 Assert.Equal(c.Model.LocalPathList[2], abnormal[0].frontPath);
+
+                // 重置, answered OK: the sheets it clears leave the abnormal list with it.
+                var ok = new System.Windows.Forms.Timer { Interval = 100 };
+                ok.Tick += (s, e) => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm")
+                    .SelectMany(f => f.Controls.OfType<System.Windows.Forms.Button>()).FirstOrDefault(b => b.Text == "OK")?.PerformClick();
+                ok.Start();
+                c.View.Controls.Cast<System.Windows.Forms.Control>().SelectMany(p => p.Controls.OfType<System.Windows.Forms.Button>()).First(b => b.Text == "重置").PerformClick();
+                ok.Dispose();
+                Assert.Empty(c.Model.LocalPathList);
+                Assert.Empty((List<RecognizeRecord>)db.GetMethod("QueryAbnormalResult").Invoke(db.GetProperty("Instance").GetValue(null), null));
                 c.View.Close();
             }
             finally
