@@ -248,7 +248,8 @@ namespace Tests
                     .Select(q => string.Concat(q.q_options.Where(o => o.Value == Constant.OPTION_SELECTED).Select(o => o.Key))));
                 Assert.NotNull(saved[0].OriServerPath);
                 var db = typeof(ServerProxy).Assembly.GetType("FENVIVIA.CardRecognizer.Util.AccessDbHelper");
-                var abnormal = (List<RecognizeRecord>)db.GetMethod("QueryAbnormalResult").Invoke(db.GetProperty("Instance").GetValue(null), null);
+                Func<List<RecognizeRecord>> queryAbnormal = () => (List<RecognizeRecord>)db.GetMethod("QueryAbnormalResult").Invoke(db.GetProperty("Instance").GetValue(null), null);
+                var abnormal = queryAbnormal();
                 Assert.Single(abnormal);
                 Assert.Equal(AbnormalType.ExamNoUnrecognized, abnormal[0].abnormalType);
                 Assert.Equal(c.Model.LocalPathList[2], abnormal[0].frontPath);
@@ -261,7 +262,7 @@ namespace Tests
                 c.View.Controls.Cast<System.Windows.Forms.Control>().SelectMany(p => p.Controls.OfType<System.Windows.Forms.Button>()).First(b => b.Text == "重置").PerformClick();
                 ok.Dispose();
                 Assert.Empty(c.Model.LocalPathList);
-                Assert.Empty((List<RecognizeRecord>)db.GetMethod("QueryAbnormalResult").Invoke(db.GetProperty("Instance").GetValue(null), null));
+                Assert.Empty(queryAbnormal());
                 c.View.Close();
             }
             finally
