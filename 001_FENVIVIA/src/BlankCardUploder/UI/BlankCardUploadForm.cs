@@ -286,6 +286,7 @@ namespace BlankCardUploder.UI
             // RotateFlip turns the displayed image in place and returns the same instance.
             // Rotation swaps width and height, so the box is resized before the result is written
             // back over the file at ImageLocation in its own format.
+            var format = picBoxFront.Image != null ? picBoxFront.Image.RawFormat : null;
             Image img = RotateLeft(picBoxFront.Image);
             if (img == null)
             {
@@ -294,7 +295,7 @@ namespace BlankCardUploder.UI
             }
             PicSizeAutoFit(picBoxFront, img);
             //保存
-            img.Save(picBoxFront.ImageLocation, img.RawFormat);
+            img.Save(picBoxFront.ImageLocation, format);
             
             enableButton();
         }
@@ -303,6 +304,7 @@ namespace BlankCardUploder.UI
         private void btnRotateRightFront_Click(object sender, EventArgs e)
         {
             if (!disableButton()) return;
+            var format = picBoxFront.Image != null ? picBoxFront.Image.RawFormat : null;
             Image img = RotateRight(picBoxFront.Image);
             if (img == null)
             {
@@ -311,7 +313,7 @@ namespace BlankCardUploder.UI
             }
             PicSizeAutoFit(picBoxFront, img);
             //保存
-            img.Save(picBoxFront.ImageLocation, img.RawFormat);
+            img.Save(picBoxFront.ImageLocation, format);
             
             enableButton();
         }
@@ -320,6 +322,7 @@ namespace BlankCardUploder.UI
         private void btnRotateLeftBack_Click(object sender, EventArgs e)
         {
             if (!disableButton()) return;
+            var format = picBoxBack.Image != null ? picBoxBack.Image.RawFormat : null;
             Image img = RotateLeft(picBoxBack.Image);
             if (img == null)
             {
@@ -328,7 +331,7 @@ namespace BlankCardUploder.UI
             }
             PicSizeAutoFit(picBoxBack, img);
             //保存
-            img.Save(picBoxBack.ImageLocation, img.RawFormat);
+            img.Save(picBoxBack.ImageLocation, format);
             
             enableButton();
         }
@@ -337,6 +340,7 @@ namespace BlankCardUploder.UI
         private void btnRotateRightBack_Click(object sender, EventArgs e)
         {
             disableButton();
+            var format = picBoxBack.Image != null ? picBoxBack.Image.RawFormat : null;
             Image img = RotateRight(picBoxBack.Image);
             if (img == null)
             {
@@ -345,7 +349,7 @@ namespace BlankCardUploder.UI
             }
             PicSizeAutoFit(picBoxBack, img);
             //保存
-            img.Save(picBoxBack.ImageLocation, img.RawFormat);
+            img.Save(picBoxBack.ImageLocation, format);
             
             enableButton();
         }
