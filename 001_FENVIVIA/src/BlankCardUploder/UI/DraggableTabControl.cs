@@ -114,6 +114,8 @@ namespace BlankCardUploder.UI
                 // Only the selected tab's close area is hit-tested. It is 15x15, 18px left of the
                 // tab's right edge and 2px down. For a tab at X=100 with width 120, a click must
                 // fall strictly between x 202 and 217.
+                if (SelectedIndex == -1)
+                    return;
                 int deleteTabIndex = SelectedIndex;
                 Rectangle closeRec = GetTabRect(SelectedIndex);
                 closeRec.Offset(closeRec.Width - 18, 2);
