@@ -41,7 +41,7 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                     // Matches the template page by paper number through GlobalParams.tmplDto,
                     // which must be loaded before this runs.
                     var t = GlobalParams.tmplDto.Pages.Find(pageItem => pageItem.pageNo == item.Value.paper_number.value);
-                    if (t.FuZhuDingWei != null && t.FuZhuDingWei.Count != 0)
+                    if (t != null && t.FuZhuDingWei != null && t.FuZhuDingWei.Count != 0)
                     {
                         needProcess = false;
                     }
