@@ -78,12 +78,14 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                         {
                             foreach (ObjQuestionItem item in objQs.value)
                             {
+                                if (!item.ExistedUResult())
+                                    continue;
                                 Dictionary<string, string> tmpOptions = new Dictionary<string, string>();
 
                                 foreach (var pair in item.q_options)
                                 {
-                                    // The E marker is appended to every option value, not only the
-                                    // lightly filled ones.
+                                    // The E marker is appended to every option value of a lightly
+                                    // filled item.
                                     tmpOptions.Add(pair.Key, pair.Value + Constant.OPTION_EXCEPTION_E);
                                 }
                                 item.q_options = tmpOptions;
