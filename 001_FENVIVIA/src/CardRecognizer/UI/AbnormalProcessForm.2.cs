@@ -231,11 +231,11 @@ namespace FENVIVIA.CardRecognizer.UI
                     doItemReadOnly.Id = AbnormalProcessFormCutModel.AFFINE_TYPE + (3 + count);
                     this.cutModelTmpl.AddDrawObject(pageNo, AbnormalProcessFormCutModel.AFFINE_TYPE + (3 + count), doItemReadOnly);
                 }
-                if (okAffineList != null && okAffineList.Count > 0)
+                if (okAffineList != null && okAffineList.Count >= count)
                 {
                     // Picks the recognized rectangle at the template mark's position. This assumes
-                    // both lists were sorted by quadrant and hold the same number of entries. If
-                    // fewer marks were recognized than the template has, this indexing throws.
+                    // both lists were sorted by quadrant. Template marks past the number of
+                    // recognized marks are skipped.
                     RectangleF okRec = okAffineList[count - 1];
                     // The editable copy is built from the template feature, not from okRec. It is
                     // added to cutModel only when recognition found marks, so submit counts start
@@ -477,6 +477,10 @@ namespace FENVIVIA.CardRecognizer.UI
             string lblName = ((Label)sender).Name;
             //在lblAffine1-lblAffine6中获取序号，从1编号进行处理
             int index = Int32.Parse(lblName.Substring(lblName.Length - 1));
+            if ((index <= 3 ? frontAffineList : backAffineList).Count <= (index - 1) % 3)
+            {
+                return;
+            }
             // Labels lblAffine1 to lblAffine3 map to front list indexes 0 to 2, and lblAffine4 to
             // lblAffine6 map to back list indexes 0 to 2. The index is the last character of the
             // control name, so it only works for single-digit suffixes.
@@ -500,6 +504,10 @@ namespace FENVIVIA.CardRecognizer.UI
             button = (Button)sender;
             string name = button.Name;
             int index = Int32.Parse(name.Substring(name.Length - 1));
+            if ((index <= 3 ? frontAffineList : backAffineList).Count <= (index - 1) % 3)
+            {
+                return;
+            }
             ChangeImageNoOk(index, button);
             // The id is AFFINE_TYPE plus the button digit. This is the same scheme used when marks
             // were first added, so deleting by this id removes both the old editable mark and its
