@@ -319,6 +319,11 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 return;
             }
+            if (list.Count == 0)
+            {
+                MessageBox.Show("未查询到考生！");
+                return;
+            }
             if(list.Count > 1)
             {
                 // More than one match: the operator picks a student. Closing the dialog without
@@ -371,9 +376,9 @@ namespace FENVIVIA.CardRecognizer.UI
                 MessageBox.Show("请查询考生！");
                 return;
             }
-            // int.Parse throws on any non-digit text. The stored value is the integer's text, not
+            // long.Parse throws on any non-digit text. The stored value is the number's text, not
             // the raw box text.
-            int examNo = int.Parse(tbExamNo.Text);
+            long examNo = long.Parse(tbExamNo.Text);
             string targetCardPath = cardSelIndex == 0 ? abnormalChain.GetCurrentRecord().GetRealFrontPath() : abnormalChain.GetCurrentRecord().GetRealFrontPath();
             RecognizeResult recResult = RecognizeResult.FromJson(abnormalChain.GetCurrentRecord().recognizeResult);
             // Results are keyed by card file name. The indexer throws if the chosen side's file
