@@ -458,9 +458,9 @@ namespace FENVIVIA.CardRecognizer.UI
                     false);
 
                 backCardShow.Dock = DockStyle.Fill;
-                // This second call also targets frontCardShow, so the back viewer never has
+                // This second call targets backCardShow, so the back viewer also has
                 // ChangePicBoxState applied to it.
-                frontCardShow.ChangePicBoxState();//设置图片旋转为horizontal
+                backCardShow.ChangePicBoxState();//设置图片旋转为horizontal
                 cardShowTable.Controls.Add(backCardShow);
                 backCardShow.ChangeFunctionalPosition();
 
@@ -936,10 +936,10 @@ namespace FENVIVIA.CardRecognizer.UI
                 return;
             }
 
-            // Both branches return the front image path, so the recognition result is always
-            // looked up under the front file name whichever page is selected.
+            // Index 0 returns the front image path and index 1 the back image path, so the
+            // recognition result is looked up under the file name of the selected page.
             string filePath = pageIndex == 0 ? this.abnormalChain.GetCurrentRecord().GetRealFrontPath()
-                : this.abnormalChain.GetCurrentRecord().GetRealFrontPath();
+                : this.abnormalChain.GetCurrentRecord().GetRealBackPath();
 
 
             RecognizeResult result = RecognizeResult.FromJson(this.abnormalChain.GetCurrentRecord().recognizeResult);
