@@ -85,8 +85,13 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 // With several matches the staff member picks one in a modal dialog, and the code
                 // below reads selectedStudent once the dialog closes.
+                this.selectedStudent = null;
                 ExamNoSelectForm examNoSelectForm = new ExamNoSelectForm(this, list);
                 examNoSelectForm.ShowDialog();
+                if (this.selectedStudent == null)
+                {
+                    return;
+                }
             }
             this.lblSearchStuSchool.Text = this.selectedStudent.orgName;
             this.lblSearchStuGrade.Text = this.selectedStudent.gradeName;
