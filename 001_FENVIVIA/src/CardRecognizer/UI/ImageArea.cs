@@ -33,9 +33,10 @@ namespace FENVIVIA.CardRecognizer.UI
         /// </summary>
         public void UpsideDownImage(int cardShowZoomHeight)
         {
-            Image sourceImage = System.Drawing.Image.FromFile(currentPath);
+            Image sourceImage = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(currentPath)));
+            var format = sourceImage.RawFormat;
             Image newImage = RotateRight(sourceImage);
-            newImage.Save(currentPath, newImage.RawFormat);
+            newImage.Save(currentPath, format);
             newImage.Dispose();
             this.ReloadNewImage(currentPath, currentCutList, cardShowZoomHeight, true);
         }
@@ -53,10 +54,8 @@ namespace FENVIVIA.CardRecognizer.UI
             // always passes a non-null list.
             currentCutList = loadCutList == null ? new List<DrawObject>() : loadCutList;
 
-            FileStream fs = new FileStream(loadPath, FileMode.Open);
-
             //图像
-            Image show = Image.FromStream(fs);
+            Image show = Image.FromStream(new MemoryStream(File.ReadAllBytes(loadPath)));
             this.Controls.Clear();
 
             //图片控件
@@ -89,8 +88,6 @@ namespace FENVIVIA.CardRecognizer.UI
 
             //加载图像
             this.picBox.Image = show;
-            fs.Close();
-            fs.Dispose();
 
             if (!isPageNo)
             {
