@@ -53,12 +53,12 @@ namespace FENVIVIA.CardRecognizer.Util
         void IStep.Add(object obj)
         {
             var uploadTask = obj as RclUploadTask;
-            cache.Enqueue(uploadTask);
+            lock (cache) { cache.Enqueue(uploadTask); }
         }
 
         public void Reset()
         {
-            cache.Clear();
+            lock (cache) { cache.Clear(); }
         }
 
         void IStep.Restart()
@@ -78,13 +78,16 @@ namespace FENVIVIA.CardRecognizer.Util
         /// </summary>
         public RclUploadTask Take()
         {
-            if (cache.Count > 0)
+            lock (cache)
             {
-                return cache.Dequeue();
-            }
-            else
-            {
-                return null;
+                if (cache.Count > 0)
+                {
+                    return cache.Dequeue();
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
