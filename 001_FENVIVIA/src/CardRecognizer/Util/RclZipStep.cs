@@ -43,9 +43,15 @@ namespace FENVIVIA.CardRecognizer.Util
             // overlaps the previous one, even if zipping takes longer than the interval.
             timer.Elapsed += new ElapsedEventHandler((sender, eventArgs) =>
             {
-                UpdateStatus(uploadFileStatus);
-                DoZipAndConnectToNextStep();
-                timer.Start();
+                try
+                {
+                    UpdateStatus(uploadFileStatus);
+                    DoZipAndConnectToNextStep();
+                }
+                finally
+                {
+                    timer.Start();
+                }
             });
             timer.Interval = TimeSpan.FromSeconds(1).TotalMilliseconds;
             timer.AutoReset = false;
@@ -73,7 +79,9 @@ namespace FENVIVIA.CardRecognizer.Util
             // added for 5 s.
             while (cache.Count >= max_img_in_zip || cache.Count > 0 && Environment.TickCount - addTimeMS >= timeout_ms)
             {
-                var filesToZip = CheckImageAndTake();
+                List<string> filesToZip;
+                lock (cache)
+                    filesToZip = CheckImageAndTake();
 
                 // A null or empty list means no valid pair could be taken, so stop this tick
                 // rather than spin.
@@ -81,6 +89,11 @@ namespace FENVIVIA.CardRecognizer.Util
                     break;
 
                 var zipPath = Zip(filesToZip);
+                if (zipPath == null)
+                {
+                    PutBack(filesToZip);
+                    break;
+                }
                 logger.Info($"***************缓存中积压图片数大于{max_img_in_zip}张,打包zip文件路径:{zipPath}");
 
                 var task = new RclUploadTask(zipPath, filesToZip.Count());
@@ -88,18 +101,36 @@ namespace FENVIVIA.CardRecognizer.Util
             }
         }
 
+        // Puts images whose zip failed back at the head of the queue, to try again on a later tick.
+        private void PutBack(List<string> files)
+        {
+            lock (cache)
+            {
+                var rest = cache.ToArray();
+                cache.Clear();
+                foreach (var file in files.Concat(rest))
+                    cache.Enqueue(file);
+            }
+        }
+
         void IStep.Add(object obj)
         {
-            // Nothing here locks the queue, while the timer thread dequeues from it.
-            cache.Enqueue(obj as string);
-            addTimeMS = Environment.TickCount;
-            total++;
+            // The queue is locked here because the timer thread dequeues from it.
+            lock (cache)
+            {
+                cache.Enqueue(obj as string);
+                addTimeMS = Environment.TickCount;
+                total++;
+            }
         }
 
         public void Reset()
         {
-            cache.Clear();
-            total = 0;
+            lock (cache)
+            {
+                cache.Clear();
+                total = 0;
+            }
         }
 
         void IStep.Restart()
@@ -235,6 +266,7 @@ namespace FENVIVIA.CardRecognizer.Util
             catch (Exception ex)
             {
                 Console.WriteLine("Exception during processing {0}", ex);
+                return null;
             }
 
             return zipFileName;
@@ -272,11 +304,11 @@ namespace FENVIVIA.CardRecognizer.Util
             {
                 // Kept as a lazy enumeration, so ContinueLastTimeUpload lists the folder again
                 // when it runs.
-                remainZips = Directory.EnumerateFiles(zipDir, "*.zip");
+                remainZips = Directory.EnumerateFiles(zipDir, "*.zip").Where(z => File.Exists(Path.ChangeExtension(z, ".lst")));
                 foreach(var remainZip in remainZips)
                 {
                     var lst = remainZip.Replace(".zip", ".lst");
-                    // Every leftover zip needs its .lst beside it, or this read throws.
+                    // Leftover zips without a .lst beside them are skipped.
                     lstAllPages.AddRange(File.ReadAllLines(lst));
                 }
             }
