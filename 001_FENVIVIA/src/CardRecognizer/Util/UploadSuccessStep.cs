@@ -39,8 +39,9 @@ namespace FENVIVIA.CardRecognizer.Util
 
 
                 // The flag is read at deletion time, so the original zip is removed only if client
-                // recognition is on when the upload succeeds.
-                if (FENVIVIA.CardRecognizer.Model.ClientRecognize.GlobalParams.IsClientRecognize)
+                // recognition is on when the upload succeeds and the original has a server path.
+                if (FENVIVIA.CardRecognizer.Model.ClientRecognize.GlobalParams.IsClientRecognize
+                    && !string.IsNullOrEmpty(uploadTask.OriServerZipPath))
                     System.IO.File.Delete(uploadTask.OriZipFilePath);
                        
             }
