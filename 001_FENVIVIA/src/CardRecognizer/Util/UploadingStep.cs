@@ -67,7 +67,7 @@ namespace FENVIVIA.CardRecognizer.Util
                     {
                         // If Dequeue throws, only this tick ends; with AutoReset true, the timer
                         // keeps firing.
-                        uplTask = clientCache.Dequeue();
+                        lock (clientCache) uplTask = clientCache.Dequeue();
                     }
                     catch (Exception ex)
                     {
@@ -161,7 +161,7 @@ namespace FENVIVIA.CardRecognizer.Util
 
 
                 // 客户端识别任务放到队列里
-                clientCache.Enqueue(uploadTask);
+                lock (clientCache) clientCache.Enqueue(uploadTask);
             }
         }
 
@@ -198,7 +198,7 @@ namespace FENVIVIA.CardRecognizer.Util
             }
             // Emptying the client queue stops the timer from picking up tasks that Reset has
             // already dropped.
-            clientCache.Clear();
+            lock (clientCache) clientCache.Clear();
             cache.Clear();
 
         }
