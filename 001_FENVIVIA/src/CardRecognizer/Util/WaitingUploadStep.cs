@@ -53,12 +53,12 @@ namespace FENVIVIA.CardRecognizer.Util
         void IStep.Add(object obj)
         {
             var uploadTask = obj as UploadTask;
-            cache.Enqueue(uploadTask);
+            lock (cache) cache.Enqueue(uploadTask);
         }
 
         public void Reset()
         {
-            cache.Clear();
+            lock (cache) cache.Clear();
         }
 
         void IStep.Restart()
@@ -78,6 +78,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// </summary>
         public UploadTask Take()
         {
+            lock (cache)
             if (cache.Count > 0)
             {
                 return cache.Dequeue();
