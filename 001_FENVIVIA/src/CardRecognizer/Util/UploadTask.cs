@@ -151,10 +151,10 @@ namespace FENVIVIA.CardRecognizer.Util
                     string filePath = serverProxy.UploadFile(TaskId, ZipFilePath, ProcessCallBack, cts);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        // The original-image archive is uploaded only after the main one succeeds.
-                        // Its path is stored as returned, even if empty, and it does not affect
-                        // Success.
-                        if (GlobalParams.IsClientRecognize)
+                        // The original-image archive, when it could be built, is uploaded only after
+                        // the main one succeeds. Its path is stored as returned, even if empty, and
+                        // it does not affect Success.
+                        if (GlobalParams.IsClientRecognize && OriZipFilePath != null)
                         {
                             OriServerZipPath =
                                 serverProxy.UploadFile(TaskId, OriZipFilePath, ProcessCallBack, cts);

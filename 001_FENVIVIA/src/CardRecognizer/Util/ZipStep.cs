@@ -56,13 +56,15 @@ namespace FENVIVIA.CardRecognizer.Util
                         DoZipAndConnectToNextStep();
                     }
                     
-                    // An exception thrown before this line skips the restart, and that ends
-                    // further zipping.
-                    timer.Start();
                 }
                 catch (Exception ex)
                 {
                     logger.Error(ex ,"**********打zip包的线程出现异常**********");
+                }
+                finally
+                {
+                    // The restart runs in finally, so an exception does not end further zipping.
+                    timer.Start();
                 }
             });
             timer.Interval = TimeSpan.FromSeconds(1).TotalMilliseconds;
@@ -77,12 +79,22 @@ namespace FENVIVIA.CardRecognizer.Util
             clientTimer = new System.Timers.Timer();
             clientTimer.Elapsed += new ElapsedEventHandler((sender, eventArgs) =>
             {
-                if (GlobalParams.IsClientRecognize && GlobalParams.StartGoOnZip)
+                try
                 {
-                    UpdateStatus(uploadFileStatus);
-                    ClientDoZipAndConnectToNextStep();
+                    if (GlobalParams.IsClientRecognize && GlobalParams.StartGoOnZip)
+                    {
+                        UpdateStatus(uploadFileStatus);
+                        ClientDoZipAndConnectToNextStep();
+                    }
                 }
-                clientTimer.Start();
+                catch (Exception ex)
+                {
+                    logger.Error(ex ,"**********打zip包的线程出现异常**********");
+                }
+                finally
+                {
+                    clientTimer.Start();
+                }
             });
             // Client mode polls every 0.2 s so single pairs go out with little delay.
             clientTimer.Interval = TimeSpan.FromSeconds(0.2).TotalMilliseconds;
@@ -109,12 +121,19 @@ namespace FENVIVIA.CardRecognizer.Util
             var count = max_img_in_zip;
             while (cache.Count >= count || cache.Count > 0 && Environment.TickCount - addTimeMS >= timeout_ms)
             {
-                var filesToZip = CheckImageAndTake();
+                List<string> filesToZip;
+                lock (cache)
+                    filesToZip = CheckImageAndTake();
 
                 if (filesToZip == null || filesToZip.Count == 0)
                     break;
 
                 var zipPath = Zip(filesToZip);
+                if (zipPath == null)
+                {
+                    PutBack(filesToZip);
+                    break;
+                }
                 logger.Info($"***************缓存中积压图片数大于{count}张,打包zip文件路径:{zipPath}");
 
                 var task = new UploadTask(zipPath, filesToZip.Count());
@@ -129,12 +148,19 @@ namespace FENVIVIA.CardRecognizer.Util
 
             while (cache.Count >= client_max_img_in_zip || cache.Count > 0 && Environment.TickCount - addTimeMS >= timeout_ms)
             {
-                var filesToZip = CheckImageAndTake();
+                List<string> filesToZip;
+                lock (cache)
+                    filesToZip = CheckImageAndTake();
 
                 if (filesToZip == null || filesToZip.Count == 0)
                     break;
 
                 var zipPath = Zip(filesToZip);
+                if (zipPath == null)
+                {
+                    PutBack(filesToZip);
+                    break;
+                }
                 //构建上报识别结果文件的参数
                 var task = new UploadTask(zipPath, filesToZip.Count());
                 if (GlobalParams.IsClientRecognize)
@@ -147,6 +173,18 @@ namespace FENVIVIA.CardRecognizer.Util
                     task.RecognizeRecord = AccessDbHelper.Instance.GetRecognizeRecord(filesToZip[0]);
                 }
                 nextStep.Add(task);
+            }
+        }
+
+        // Puts images whose zip failed back at the head of the queue, to try again on a later tick.
+        private void PutBack(List<string> files)
+        {
+            lock (cache)
+            {
+                var rest = cache.ToArray();
+                cache.Clear();
+                foreach (var file in files.Concat(rest))
+                    cache.Enqueue(file);
             }
         }
 
@@ -182,17 +220,23 @@ namespace FENVIVIA.CardRecognizer.Util
 
         public void Add(object obj)
         {
-            cache.Enqueue(obj as string);
-            AddedItemSet.Add(obj as string);
-            addTimeMS = Environment.TickCount;
-            total++;
+            lock (cache)
+            {
+                cache.Enqueue(obj as string);
+                AddedItemSet.Add(obj as string);
+                addTimeMS = Environment.TickCount;
+                total++;
+            }
         }
 
         public void Reset()
         {
-            cache.Clear();
-            AddedItemSet.Clear();
-            total = 0;
+            lock (cache)
+            {
+                cache.Clear();
+                AddedItemSet.Clear();
+                total = 0;
+            }
         }
 
         void IStep.Restart()
@@ -333,6 +377,7 @@ namespace FENVIVIA.CardRecognizer.Util
             catch (Exception ex)
             {
                 logger.Error(ex, "Exception during processing zip() .");
+                return null;
             }
 
             return zipFileName;
@@ -355,7 +400,9 @@ namespace FENVIVIA.CardRecognizer.Util
             {
                 // Scans the whole queue, so the cost grows with its length. ExistedInSet also
                 // covers items already taken.
-                var result = cache.FirstOrDefault(item => item.Equals(path));
+                string result;
+                lock (cache)
+                    result = cache.FirstOrDefault(item => item.Equals(path));
                 if(result!=null)
                     return true;
             }
