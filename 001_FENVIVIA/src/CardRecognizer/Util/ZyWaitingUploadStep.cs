@@ -54,12 +54,18 @@ namespace FENVIVIA.CardRecognizer.Util
         void IStep.Add(Object obj)
         {
             var zipFilePath = obj as ZyUploadTask;
-            cache.Enqueue(zipFilePath);
+            lock (cache)
+            {
+                cache.Enqueue(zipFilePath);
+            }
         }
 
         public void Reset()
         {
-            cache.Clear();
+            lock (cache)
+            {
+                cache.Clear();
+            }
         }
 
         void IStep.Restart()
@@ -77,11 +83,14 @@ namespace FENVIVIA.CardRecognizer.Util
         /// </summary>
         public ZyUploadTask Take()
         {
-            if (cache.Count > 0)
+            lock (cache)
             {
-                return cache.Dequeue();
+                if (cache.Count > 0)
+                {
+                    return cache.Dequeue();
+                }
+                return null;
             }
-            return null;
         }
 
         public void ReduceOne()
