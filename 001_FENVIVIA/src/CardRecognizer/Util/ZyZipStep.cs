@@ -25,6 +25,7 @@ namespace FENVIVIA.CardRecognizer.Util
         private int addTimeMS;
         private int total;
         private Queue<string> cache;
+        private readonly object cacheLock = new object();
         private Timer timer;
         private IStep nextStep;
         /// <summary>
@@ -40,11 +41,17 @@ namespace FENVIVIA.CardRecognizer.Util
             timer = new Timer();
             timer.Elapsed += (object sender, ElapsedEventArgs eventArgs) =>
             {
-                UpdateStatus(uploadFileStatus);
-                DoZipAndConnectToNextStep();
-                // AutoReset is false and the timer is restarted here, so ticks never overlap, even
-                // when a zip is slow.
-                timer.Start();
+                try
+                {
+                    UpdateStatus(uploadFileStatus);
+                    DoZipAndConnectToNextStep();
+                }
+                finally
+                {
+                    // AutoReset is false and the timer is restarted here, so ticks never overlap,
+                    // even when a zip is slow.
+                    timer.Start();
+                }
             };
             timer.Interval = TimeSpan.FromSeconds(1).TotalMilliseconds;
             timer.AutoReset = false;
@@ -72,7 +79,11 @@ namespace FENVIVIA.CardRecognizer.Util
             // 5 s. For example, 4 images that have been idle 5 s are zipped as 2 pairs.
             while (cache.Count >= max_img_in_zip || ((cache.Count > 0) && Environment.TickCount - addTimeMS >= timeout_ms))
             {
-                List<string> imgs = CheckImageAndTake();
+                List<string> imgs;
+                lock (cacheLock)
+                {
+                    imgs = CheckImageAndTake();
+                }
                 if (imgs == null || imgs.Count == 0)
                 {
                     // A lone front image with nothing after it stays queued until more images
@@ -80,6 +91,15 @@ namespace FENVIVIA.CardRecognizer.Util
                     return;
                 }
                 string zipFilePath = Zip(imgs);
+                if (zipFilePath == null)
+                {
+                    // Put the images back at the head of the queue and try again on a later tick.
+                    lock (cacheLock)
+                    {
+                        cache = new Queue<string>(imgs.Concat(cache));
+                    }
+                    return;
+                }
 
                 logger.Info("***************" + "缓存中积压图片数大于"+ max_img_in_zip+"张,打包zip文件路径:" + zipFilePath);
                 var zipTask = new ZyUploadTask(zipFilePath, imgs.Count());
@@ -91,15 +111,21 @@ namespace FENVIVIA.CardRecognizer.Util
 
         void IStep.Add(Object obj)
         {
-            cache.Enqueue(obj as string);
-            addTimeMS = Environment.TickCount;
-            total++;
+            lock (cacheLock)
+            {
+                cache.Enqueue(obj as string);
+                addTimeMS = Environment.TickCount;
+                total++;
+            }
         }
 
         public void Reset()
         {
-            cache.Clear();
-            total = 0;
+            lock (cacheLock)
+            {
+                cache.Clear();
+                total = 0;
+            }
         }
 
         void IStep.Restart()
@@ -247,6 +273,7 @@ namespace FENVIVIA.CardRecognizer.Util
             catch (Exception ex)
             {
                 Console.WriteLine("Exception during processing {0}", ex);
+                return null;
             }
             return zipFilePath;
         }
@@ -286,11 +313,11 @@ namespace FENVIVIA.CardRecognizer.Util
             {
                 // EnumerateFiles is lazy, so ContinueLastTimeUpload lists the folder again when it
                 // runs.
-                remainZips = Directory.EnumerateFiles(zipDir, "*.zip");
+                remainZips = Directory.EnumerateFiles(zipDir, "*.zip").Where(z => File.Exists(Path.ChangeExtension(z, ".lst")));
                 foreach (var zip in remainZips)
                 {
                     var listFile = zip.Replace(".zip", ".lst");
-                    // Each zip must have its .lst file beside it, or ReadAllLines throws.
+                    // Leftover zips without a .lst beside them are skipped.
                     lst.AddRange(File.ReadAllLines(listFile));
                 }
             }
