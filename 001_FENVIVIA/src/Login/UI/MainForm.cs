@@ -44,7 +44,9 @@ namespace FENVIVIA.Login.UI
                 options.EnableWebSecurity = false;
                 EO.WebEngine.EngineOptions.Default.SetDefaultBrowserOptions(options);
 
+#if DEBUG
                 EO.WebBrowser.Runtime.RemoteDebugPort = 1234;
+#endif
             }
             catch (Exception e)
             {
