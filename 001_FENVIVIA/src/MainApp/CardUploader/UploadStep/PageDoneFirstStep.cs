@@ -52,7 +52,10 @@ namespace FENVIVIA.MainApp.CardUploader.UploadStep
 
         void IStep.Add(Object obj)
         {
-            cache.Enqueue(obj as String);
+            lock (cache)
+            {
+                cache.Enqueue(obj as String);
+            }
         }
 
         /// <summary>
@@ -69,7 +72,10 @@ namespace FENVIVIA.MainApp.CardUploader.UploadStep
         /// </summary>
         public void Reset()
         {
-            cache.Clear();
+            lock (cache)
+            {
+                cache.Clear();
+            }
         }
 
         void IStep.Destroy()
