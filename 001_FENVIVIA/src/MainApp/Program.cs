@@ -189,9 +189,9 @@ namespace FENVIVIA.MainApp
             KillRecognizeExe();
 
             ProcessStartInfo startInfo = new ProcessStartInfo();
-            startInfo.WorkingDirectory = Environment.CurrentDirectory;
-            // Resolved from the current directory, not the executable's folder, so starting from
-            // elsewhere fails quietly.
+            startInfo.WorkingDirectory = Application.StartupPath;
+            // Resolved from the executable's folder, so the working folder at launch does not
+            // matter.
             startInfo.FileName = startInfo.WorkingDirectory + "\\" + "AscClientRecognize.exe";
             startInfo.UseShellExecute = false; // 不使用操作系统外壳程序启动进程.
             startInfo.RedirectStandardInput = false; // 不从流中读取输入
