@@ -550,9 +550,8 @@ namespace FENVIVIA.MainApp.Testlet.Controller
             var coord = FindeCoordObjByCoordObjId(guid);
             if (coord != null)
             {
-                // Relies on group ids running 1, 2, 3… in the same order as GroupList; for
-                // example, group id 5 is read as index 4.
-                Model.GroupList[coord.GroupId - 1].AnswerCardInfos.Remove(coord);
+                // The area is removed from the group whose list holds it.
+                Model.GroupList.First(g => g.AnswerCardInfos.Contains(coord)).AnswerCardInfos.Remove(coord);
                 FairCoordObjectDeleted(guid);
             }
             else
