@@ -105,7 +105,7 @@ namespace FENVIVIA.MainApp.Testlet.UI
             bool fullSelected = false;
             foreach (var item in this.List)
             {
-                fullSelected = fullSelected || item.UnSelect();
+                fullSelected = item.UnSelect() || fullSelected;
             }
             this.HasSelected = false;
             PointF point = new PointF(x, y);
