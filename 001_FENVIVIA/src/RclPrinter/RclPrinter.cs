@@ -59,7 +59,9 @@ namespace RclPrinter
                 // created afterwards, not just this one.
                 EO.WebEngine.EngineOptions.Default.SetDefaultBrowserOptions(op);
 
+#if DEBUG
                 EO.WebBrowser.Runtime.RemoteDebugPort = 1235;
+#endif
             }
             catch (Exception e)
             {
@@ -155,14 +157,28 @@ namespace RclPrinter
         /// </summary>
         public async void DownloadAndPrintRclPaper(string paperId, string fileName)
         {
-            var result = await DownloadRclPaper(paperId, fileName);
-            if (!string.IsNullOrEmpty(result)) OpenWordPdf(result);
+            try
+            {
+                var result = await DownloadRclPaper(paperId, fileName);
+                if (!string.IsNullOrEmpty(result)) OpenWordPdf(result);
+            }
+            catch (Exception e)
+            {
+                logger.Error(e, "DownloadAndPrintRclPaper error. ");
+            }
         }
 
         public async void DownloadAndPrintRclCard(string dlyptId, string fileName)
         {
-            var result = await DownloadRclCard(dlyptId, fileName);
-            if (!string.IsNullOrEmpty(result)) OpenPdf(result);
+            try
+            {
+                var result = await DownloadRclCard(dlyptId, fileName);
+                if (!string.IsNullOrEmpty(result)) OpenPdf(result);
+            }
+            catch (Exception e)
+            {
+                logger.Error(e, "DownloadAndPrintRclCard error. ");
+            }
         }
 
         private async Task<string> DownloadRclPaper(string paperId, string fileName)
