@@ -140,8 +140,8 @@ namespace FENVIVIA.TemplateBuilder.CV
         {
             int xDis = Math.Abs(cutMat.Width - smallMat.Width);
             int yDis = Math.Abs(cutMat.Height - smallMat.Height);
-            double ratio = getDotRatio(cutMat, 0, 0, cutMat.Width, cutMat.Height);
-            double s2ratio = getDotRatio(smallMat, 0, 0, smallMat.Width, smallMat.Height);
+            double ratio = getDotRatio(cutMat.Clone(), 0, 0, cutMat.Width, cutMat.Height);
+            double s2ratio = getDotRatio(smallMat.Clone(), 0, 0, smallMat.Width, smallMat.Height);
             // This fallback accepts a candidate when its size is within 5 px of the feature and
             // both are more than 85% dark after thresholding.
             if (xDis <= 5 && yDis <= 5 && ratio > 0.85 && s2ratio > 0.85) { return true; }
@@ -1264,6 +1264,10 @@ namespace FENVIVIA.TemplateBuilder.CV
                     i = hierarchyIndexes[i].Next;
                 }
 
+            }
+            if (maxAreaHeight == 0)
+            {
+                return false;
             }
             x = x + maxAreaX;
             y = y + maxAreaY;
