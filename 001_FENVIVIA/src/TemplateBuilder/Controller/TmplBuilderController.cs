@@ -2052,7 +2052,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
             this.veryResultForm.initFontColor();
             this.veryResultForm.displayText();
             // Polls every 300 ms on a timer thread until one of the outcomes in asyncGetVeryResult
-            // disables it. A new timer is created on every save.
+            // disables it or the result form is closed. A new timer is created on every save.
             this.getTmplVeryResultTimer = new System.Timers.Timer(300);
             this.getTmplVeryResultTimer.Elapsed += new ElapsedEventHandler(this.asyncGetVeryResult);
             this.getTmplVeryResultTimer.AutoReset = true;
@@ -2060,6 +2060,8 @@ namespace FENVIVIA.TemplateBuilder.Controller
             // Blocks until the user closes the result form. The timer keeps polling and updating
             // the form while it is open.
             this.veryResultForm.ShowDialog();
+            this.getTmplVeryResultTimer.Enabled = false;
+            this.getTmplVeryResultTimer.Close();
             return true;
         }
 
@@ -2069,6 +2071,10 @@ namespace FENVIVIA.TemplateBuilder.Controller
             try
             {
                 string forVery = await ServerProxy.VerifyIdentPoint(this.HttpModel.PaperId);
+                if (source != this.getTmplVeryResultTimer)
+                {
+                    return;
+                }
                 string resultVeryForm = forVery;
                 JToken veryResult = JToken.Parse(resultVeryForm);
 
