@@ -135,8 +135,8 @@ namespace FENVIVIA.TemplateBuilder.Model
         {
             ABModel model = new ABModel();
             model.Border = RectModel.FromRect(this.border);
-            // A and B stay unset when there are not two options, and LoadTmpl then needs them to
-            // be non-null.
+            // A and B stay unset when there are not two options, and LoadTmpl then leaves the
+            // options empty.
             if (options.Count == 2)
             {
                 model.A = RectModel.FromRect(options[0]);
@@ -150,9 +150,13 @@ namespace FENVIVIA.TemplateBuilder.Model
         {
             ABModel config = tmpl as ABModel;
             this.border = config.Border.ToRect();
-            RectangleF option_A = config.A.ToRect();
-            RectangleF option_B = config.B.ToRect();
-            this.options = new List<RectangleF> { option_A, option_B };
+            this.options = new List<RectangleF>();
+            if (config.A != null && config.B != null)
+            {
+                RectangleF option_A = config.A.ToRect();
+                RectangleF option_B = config.B.ToRect();
+                this.options = new List<RectangleF> { option_A, option_B };
+            }
             return this;
         }
 
