@@ -262,11 +262,8 @@ namespace FENVIVIA.TemplateBuilder.Model
             {
                 for (int j = 0; j < roiMat.Rows; j++)
                 {
-                    if (i > colYuZhi && i < roiMat.Cols - colYuZhi)
-                    {
-                        continue;
-                    }
-                    if (j > rowYuZhi && j < roiMat.Rows - rowYuZhi)
+                    if (i > colYuZhi && i < roiMat.Cols - colYuZhi
+                        && j > rowYuZhi && j < roiMat.Rows - rowYuZhi)
                     {
                         continue;
                     }
