@@ -150,12 +150,12 @@ namespace FENVIVIA.TemplateBuilder.Model
                 item.Y = item.Y + (int)y;
                 var model = new KeGuanTiBatchBlock();
                 model.BlockRect = item;
-                model.QuestionNos = QuestionNos.GetRange(num * block.Value, block.Value);
-                model.QuestionNames = QuestionNames.GetRange(num * block.Value, block.Value);
+                model.QuestionNos = QuestionNos.GetRange(num, block.Value);
+                model.QuestionNames = QuestionNames.GetRange(num, block.Value);
                 model.QsCount = block.Value;
 
                 BlockModelList.Add(model);
-                num++;
+                num += block.Value;
             }
         }
     }
