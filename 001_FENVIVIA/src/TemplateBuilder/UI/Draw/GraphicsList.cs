@@ -123,7 +123,7 @@ namespace FENVIVIA.TemplateBuilder.UI.Draw
             bool hasUnselect = false;
             foreach (var item in List)
             {
-                hasUnselect = hasUnselect || item.UnSelect();
+                hasUnselect = item.UnSelect() || hasUnselect;
             }
             this.HasSelected = false;
             GlobalParams.HasSelected = false;
