@@ -337,7 +337,7 @@ namespace FENVIVIA.TemplateBuilder.UI
             this.ConMemuStrip_Level0.Items.AddRange(new ToolStripItem[] {
                 this.ToolStripMenuItem_Barcode,
                 this.ToolStripMenuItem_AB,
-                this.ToolStripMenuItem_Absent,
+                this.ToolStripMenuItem_Absence,
                 this.ToolStripMenuItem_WaterMark,
                 this.ToolStripMenuItem_ShiBieLine});
             this.ConMemuStrip_Level0.Name = "contextMenuStrip1";
