@@ -222,11 +222,14 @@ namespace TestOpenCV
 
                 row.Sort((a, b) => a.X - b.X);
 
-                rows.Add(row);
+                if (row.Count > 0)
+                {
+                    rows.Add(row);
+                }
             }
 
-            // Rows are ordered by the Y of their leftmost rectangle. An empty row would make a[0]
-            // throw here.
+            // Rows are ordered by the Y of their leftmost rectangle. Empty rows are not kept, so
+            // a[0] always exists here.
             rows.Sort((a, b) => { OpenCvSharp.Rect rectA = a[0]; return rectA.Location.Y - b[0].Location.Y; });
 
             #endregion
