@@ -347,9 +347,9 @@ namespace FENVIVIA.Common.Http
             }
             else
             {
-                // No configured server matched, so callers receive null.
+                // No configured server matched, so callers receive an empty container.
                 Console.WriteLine("getCookie  dont find" + url + " ");
-                return null;
+                return new CookieContainer();
             }
         }
 
@@ -575,7 +575,13 @@ namespace FENVIVIA.Common.Http
             using (var logger = new HttpClientLoggingHandler(httpClientHandler))
             using (HttpClient httpClient = new HttpClient(logger) { BaseAddress = this.domain })
             {
-                return await httpClient.GetStreamAsync(url);
+                using (var stream = await httpClient.GetStreamAsync(url))
+                {
+                    var memory = new MemoryStream();
+                    await stream.CopyToAsync(memory);
+                    memory.Position = 0;
+                    return memory;
+                }
             }
         }
 
