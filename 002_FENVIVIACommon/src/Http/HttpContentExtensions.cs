@@ -27,6 +27,7 @@ namespace FENVIVIA.Common.Http
             Action<Task> usingRequest = delegate(Task copyTask)  
                 {
                     fileStream.Close();
+                    copyTask.GetAwaiter().GetResult();
                 };
             try
             {
