@@ -312,7 +312,7 @@ namespace FENVIVIA.Common.Twain
         private void On_Twain_DataTransferError(object sender, TransferErrorEventArgs e)
         {
             // error during transfer
-            logger.Info("On_Twain_DataTransferError" + e.Exception.ToString() + " ReturnCode : " + e.ReturnCode.ToString() + " SourceStatus : " + e.SourceStatus.ToString());
+            logger.Info("On_Twain_DataTransferError" + e.Exception + " ReturnCode : " + e.ReturnCode.ToString() + " SourceStatus : " + e.SourceStatus.ToString());
         }
 
         private void On_Twain_DataTransferred(object sender, DataTransferredEventArgs e)
@@ -331,8 +331,8 @@ namespace FENVIVIA.Common.Twain
                 int desireDpi = is200Dpi ? 200 : 300;
                 // Resolution is a float, and adding 0.5 before the int cast rounds to nearest. For
                 // example, 299.6 becomes 300 and 200.4 becomes 200.
-                int xDpi = (int)(img.HorizontalResolution + 0.5);   // 与HorizontalResolution 和 VerticalResolution清一色后缀为0
-                int yDpi = (int)(img.VerticalResolution + 0.5);
+                int xDpi = img == null ? desireDpi : (int)(img.HorizontalResolution + 0.5);   // 与HorizontalResolution 和 VerticalResolution清一色后缀为0
+                int yDpi = img == null ? desireDpi : (int)(img.VerticalResolution + 0.5);
                 // A page whose rounded x or y DPI differs from the requested value never reaches
                 // PageDone, because img is set to null below.
                 if (xDpi != desireDpi || yDpi != desireDpi)
