@@ -8,9 +8,11 @@ namespace FENVIVIA.Common.Util {
 
         public void SortDictonaryByKeyAsc(Dictionary<string, string> dic) {
             // Keys are compared after trimming surrounding whitespace.
-            dic.OrderBy(objDic => {
+            var sorted = dic.OrderBy(objDic => {
                 return objDic.Key.Trim();
-            });
+            }).ToList();
+            dic.Clear();
+            foreach (var objDic in sorted) dic.Add(objDic.Key, objDic.Value);
         }
 
     }
