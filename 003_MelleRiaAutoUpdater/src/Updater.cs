@@ -101,7 +101,7 @@ namespace MelleRiaAutoUpdater
         {
             sw.Reset();
 
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 updateForm.downloadBtn.Enabled = true;
                 updateForm.cancelBtn.Text = @"关闭";
