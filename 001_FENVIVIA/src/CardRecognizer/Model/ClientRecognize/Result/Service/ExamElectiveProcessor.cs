@@ -79,12 +79,12 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
         /// <param name="electiveQs"></param>
         private void ProcessElectiveResult(int pageNo, RecElectiveQuestion electiveQs)
         {
-            // Assumes the template has a page with this number; a missing page would make tmpPage
-            // null.
             PageDto tmpPage = GlobalParams.tmplDto.Pages.Find(delegate (PageDto item)
             {
                 return item.pageNo == pageNo;
             });
+            if (tmpPage == null)
+                return;
 
             foreach (var tmplXkItem in tmpPage.XuanKaoTi)
             {

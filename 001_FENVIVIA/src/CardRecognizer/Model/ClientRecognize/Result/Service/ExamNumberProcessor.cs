@@ -35,13 +35,11 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                     {
                         /*三期  识别异常的  ，由于切卡时找不到坐标位置，需再次重识别*/
                         List<PageDto> pageList = GlobalParams.tmplDto.Pages;
-                        // Find returns null when no template page matches the page number, and the
-                        // Barcode check below would then throw.
                         PageDto pageModel = pageList.Find((PageDto pageItem) =>
                         {
                             return pageItem.pageNo == keyValuePair.Value.paper_number.value;
                         });
-                        if (pageModel.Barcode == null)
+                        if (pageModel == null || pageModel.Barcode == null)
                         {
                             // Some sheet layouts have no barcode area on the template, so the page
                             // is left as it is.
@@ -154,7 +152,8 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                             {
                                 return subItem.pageNo == pageNo;
                             });
-                            keyValuePair.Value.exam_number.examNumberBorder = pageModel.Barcode.Border.ToRect();
+                            if (pageModel != null && pageModel.Barcode != null)
+                                keyValuePair.Value.exam_number.examNumberBorder = pageModel.Barcode.Border.ToRect();
                         }
 
                     }

@@ -156,6 +156,8 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
         private void ProcessObjectiveResult(int pageNo, ObjectiveQuestion objQs)
         {
             PageDto pageDto = GlobalParams.tmplDto.Pages.Find(item => item.pageNo.Equals(pageNo));
+            if (pageDto == null)
+                return;
 
             foreach (var tmplKgGroup in pageDto.KeGuanTi)
             {

@@ -62,9 +62,9 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
 
         private void ProcessSubjectiveResult(int pageNo, SubjectiveQuestion subjQs)
         {
-            // Assumes the template has a page with this number; Find returns null otherwise and
-            // the loop below would throw.
             PageDto pageDto = GlobalParams.tmplDto.Pages.Find(item => item.pageNo.Equals(pageNo));
+            if (pageDto == null)
+                return;
             foreach (var tmplZgGroup in pageDto.SubjectiveScore)
             {
                 for (int i = 0; i < tmplZgGroup.No.Count; i++)
