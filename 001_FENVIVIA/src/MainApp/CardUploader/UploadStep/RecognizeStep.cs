@@ -236,7 +236,10 @@ namespace FENVIVIA.MainApp.CardUploader.UploadStep
         /// </summary>
         public void Reset()
         {
-            cache.Clear();
+            lock (cache)
+            {
+                cache.Clear();
+            }
         }
 
         void IStep.Destroy()
