@@ -124,9 +124,12 @@ namespace TestOpenCV
                     }
                 }
                 rowList.Sort((a, b) => { return a.X - b.X; });
-                allRowList.Add(rowList);
+                if (rowList.Count > 0)
+                {
+                    allRowList.Add(rowList);
+                }
             }
-            // This throws if any band caught no rect, because a[0] would not exist.
+            // Bands that caught no rect are not kept, so a[0] always exists here.
             allRowList.Sort((a, b) => { var ra = a[0]; var rb = b[0]; return ra.Location.Y - rb.Location.Y; });
             return allRowList;
         }
