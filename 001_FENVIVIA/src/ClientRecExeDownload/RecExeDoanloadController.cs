@@ -39,7 +39,7 @@ namespace FENVIVIA.ClientRecExeDownload
                     return false;
                 }
             }
-            string localPath = Path.Combine(Environment.CurrentDirectory, exeName);
+            string localPath = Path.Combine(System.Windows.Forms.Application.StartupPath, exeName);
             string localVersion = File.Exists(localPath) ? FileVersionInfo.GetVersionInfo(localPath).FileVersion : null;
             return !offer.Version.Equals(localVersion);
         }
@@ -54,7 +54,7 @@ namespace FENVIVIA.ClientRecExeDownload
             {
                 try
                 {
-                    wc.DownloadFile(offerUrl.Substring(0, pos + 1) + offer.File, Path.Combine(Environment.CurrentDirectory, exeName));
+                    wc.DownloadFile(offerUrl.Substring(0, pos + 1) + offer.File, Path.Combine(System.Windows.Forms.Application.StartupPath, exeName));
                 }
                 catch (Exception ex)
                 {
