@@ -98,6 +98,9 @@ namespace Tests
             var missing = Process(false, "['a.png'].objective_question.value", "[]");
             Assert.Equal(AbnormalType.ObjectiveQuestionUnrecognized, missing.abnormalType);
             Assert.Equal(new[] { "q1", "q2" }, RecognizeResult.FromJson(missing.recognizeResult).FindAllAbnormalObjQs().Select(q => q.q_id).OrderBy(q => q));
+            // A light fill on one of the two questions (more than a third) makes that question abnormal alone.
+            var light = Process(false, "['a.png'].objective_question.value[0].q_options.A", "'U'");
+            Assert.Equal(new[] { "q1" }, RecognizeResult.FromJson(light.recognizeResult).FindAllAbnormalObjQs().Select(q => q.q_id));
         }
 
         [Fact]
