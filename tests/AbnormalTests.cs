@@ -221,6 +221,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AbPaperIsChosenOnTheBackPage()
+        {
+            Open("['1_1B.png'].abpaper_mark", "{code:'S_6000',value:['Y','Y']}", AbnormalType.ABPaperUnrecognized);
+            Ctl<ComboBox>("cbbAbSelectPage").SelectedIndex = 1;
+            Ctl<RadioButton>("rbtnA").Checked = true;
+            Click("btnSubmitAb_Click");
+            Assert.Equal(new[] { "Y", "N" }, StoredResult("['1_1B.png'].abpaper_mark.value").Values<string>());
+            AssertSettled();
+        }
+
+        [Fact]
         public void ObjectiveAnswerIsCorrectedOnItsTab()
         {
             // Question 1 takes one answer; A and B are both read as marked. Offline mode, whose chain ends
