@@ -1,7 +1,7 @@
 # Shared settings for build.sh, test.sh, start.sh and .ci/run (sourced, not run).
 export DESKTOP_SESSION=kde MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
-APP_DIR="$ROOT/001_FENVIVIA/bin/Debug"
+APP_DIR="$ROOT/FENVIVIA/bin/Debug"
 SERVER_EXE="$ROOT/stubs/server/bin/Debug/StubServer.exe"
 HOST_NAMES="www update khd pc tmpl rclsj rcldtk rcldtksc zylc syck kssj xsk gk"
 

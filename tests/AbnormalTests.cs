@@ -120,7 +120,7 @@ namespace Tests
         {
             Func<bool> running = () => System.Threading.Tasks.Task.Run(() => new ServerProxy().CheckRecognizeExe()).Result;
             if (running()) return true;
-            var exe = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(CardUploaderTests.ScannerPage("card-1A.png")))), "001_FENVIVIA", "bin", "Debug", "AscClientRecognize.exe");
+            var exe = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(CardUploaderTests.ScannerPage("card-1A.png")))), "FENVIVIA", "bin", "Debug", "AscClientRecognize.exe");
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(exe) { UseShellExecute = false });
             return CardUploaderTests.WaitFor(running, 30);
         }

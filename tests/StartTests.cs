@@ -19,7 +19,7 @@ namespace Tests
     public class StartTests : IDisposable, IClassFixture<StartTests.NewerServer>
     {
         static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
-        static readonly string AppDir = Path.Combine(Root, "001_FENVIVIA", "bin", "Debug");
+        static readonly string AppDir = Path.Combine(Root, "FENVIVIA", "bin", "Debug");
         const string Title = "答题卡智能云识别客户端";
         readonly string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         readonly List<Process> apps = new List<Process>();
