@@ -19,7 +19,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The abnormal card window (issue 8), opened from the card uploader with client recognition on an
+    /// The abnormal card window, opened from the card uploader with client recognition on an
     /// abnormal sheet that the processor chain made from a recognition result; each job through the
     /// window's own handlers. Template: page 0 holds barcode, AB and absent marks, objective q1 q2,
     /// elective e1; page 1 the subjective q6; both the corner marks of the

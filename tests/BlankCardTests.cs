@@ -19,7 +19,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The blank card window (issue 4) as MainController opens it, against the stand-in server that
+    /// The blank card window as MainController opens it, against the stand-in server that
     /// test.sh starts and the folder scanner. Dialogs (scanner choice, message boxes) are answered by a
     /// timer inside the window's modal loop; the messages they showed are kept in Shown.
     /// </summary>

@@ -17,7 +17,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The card uploader (issue 6) against the stand-in server that test.sh starts: the controller as
+    /// The card uploader against the stand-in server that test.sh starts: the controller as
     /// MainController makes it, its window and the upload pipeline.
     /// </summary>
     public class CardUploaderTests : IDisposable

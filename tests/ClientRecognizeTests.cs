@@ -18,7 +18,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Client recognition (issue 7): the processor chain on recognition results made here, with the
+    /// Client recognition: the processor chain on recognition results made here, with the
     /// seed's exam paper and a two-page template (page 0: objective q1 q2, elective e1 and a positioning
     /// feature; page 1: subjective q6).
     /// </summary>

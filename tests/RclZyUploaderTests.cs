@@ -17,7 +17,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The daily practice (Rcl) and homework (Zy) uploaders (issue 9): each window opened as MainController
+    /// The daily practice (Rcl) and homework (Zy) uploaders: each window opened as MainController
     /// opens it (the controller's constructor, modal, on the program's window thread), pages scanned with the
     /// folder scanner, uploads to the stand-in server that test.sh starts.
     /// </summary>

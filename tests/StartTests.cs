@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The program's start and the jobs of its main window (issue 3). The app runs as its own process in a
+    /// The program's start and the jobs of its main window. The app runs as its own process in a
     /// copy of its folder (its working folder) under the test's display, as start.sh starts it; the site's
     /// buttons are clicked with xdotool; effects are read from the stand-in server's log, files, processes.
     /// </summary>

@@ -16,7 +16,7 @@ using static FENVIVIA.MainApp.Testlet.Constent;
 namespace Tests
 {
     /// <summary>
-    /// The testlet window (issue 10) as MainController.ShowTestletForm opens it, on blank cards stored on the
+    /// The testlet window as MainController.ShowTestletForm opens it, on blank cards stored on the
     /// stand-in server, with the question groups the site's page hands over.
     /// </summary>
     public class TestletTests
