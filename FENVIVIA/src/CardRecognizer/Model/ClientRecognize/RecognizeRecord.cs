@@ -115,20 +115,20 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize
             {
                 if (!keyValuePair.Value.paper_number.code.Equals(Constant.S_1001))
                 {
-                    bool flag = keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION)
+                    bool positioned = keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION)
                         || keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OBJ)
                         || keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OPT);
-                    if (!flag)//不包含上述关键词取出
+                    if (!positioned)//不包含上述关键词取出
                     {
                         // The page is abnormal unless every component carries its expected code;
                         // any null component here throws.
-                        bool bflag = keyValuePair.Value.subject_mark.code.Equals(Constant.S_8001)
+                        bool nothingToRecognize = keyValuePair.Value.subject_mark.code.Equals(Constant.S_8001)
                             && keyValuePair.Value.exam_number.code.Equals(Constant.S_2001)
                             && keyValuePair.Value.objective_question.code.Equals(Constant.S_3001)
                             && keyValuePair.Value.elective_question.code.Equals(Constant.S_4001)
                             && keyValuePair.Value.absent_mark.code.Equals(Constant.S_5001)
                             && keyValuePair.Value.abpaper_mark.code.Equals(Constant.S_6001);
-                        if (!bflag)
+                        if (!nothingToRecognize)
                         {
                             return true;
                         }                        

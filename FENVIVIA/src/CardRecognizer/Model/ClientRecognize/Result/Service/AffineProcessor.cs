@@ -30,13 +30,13 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                     continue;
                 }
 
-                bool affineFailed = item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION) //定位失败
+                bool positioned = item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION) //定位失败
                     || item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OBJ)
                     || item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OPT);
-                // A page with no positioning-failure marker whose template page has FuZhuDingWei
+                // A page that reports no positioning and whose template page has FuZhuDingWei
                 // entries ends the chain as Abnormal/AffineUnrecognized. The loop does not break,
                 // and later pages cannot undo this.
-                if (!affineFailed)
+                if (!positioned)
                 {
                     // Matches the template page by paper number through GlobalParams.tmplDto,
                     // which must be loaded before this runs.

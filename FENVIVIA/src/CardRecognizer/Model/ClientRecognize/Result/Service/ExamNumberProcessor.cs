@@ -33,7 +33,7 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
 
                     if (exam_number != null && Constant.E_2001.Equals(exam_number.code))
                     {
-                        /*三期  识别异常的  ，由于切卡时找不到坐标位置，需再次重识别*/
+                        /*识别异常的  ，由于切卡时找不到坐标位置，需再次重识别*/
                         List<PageDto> pageList = GlobalParams.tmplDto.Pages;
                         PageDto pageModel = pageList.Find((PageDto pageItem) =>
                         {
@@ -60,7 +60,7 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                         string studentNum = null;
                         try
                         {
-                            //三期二维码格式
+                            //二维码格式
                             string barcodeInfo = result.Text.Split(new char[] { '?' })[1];
                             studentNum = barcodeInfo.Split(new char[] { '#' })[0];
                         }
@@ -91,10 +91,10 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                     {
                         try
                         {
-                            var str=GlobalParams.ServerProxy.CheckStudentId(exam_number.value);
+                            var checkResult=GlobalParams.ServerProxy.CheckStudentId(exam_number.value);
                             // Only the exact string "true" from the server counts as a valid
                             // candidate number.
-                            if (str.Equals("true"))
+                            if (checkResult.Equals("true"))
                             {
                                 isRecognizeSuc = true;
                             }

@@ -115,10 +115,10 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
                 }
             }
 
-            int eTotalCount = items.FindAll((item) => item.nonSelectOption()).Count();
+            int nonSelectedCount = items.FindAll((item) => item.nonSelectOption()).Count();
             // Same ratio rule as CheckUResult, with a threshold of one half; for example, 6
             // non-selected items out of 10 gives 0.6 and flags them.
-            if ((double)eTotalCount / items.Count > 0.5)
+            if ((double)nonSelectedCount / items.Count > 0.5)
             {
                 foreach (KeyValuePair<string, SingleRecognizeResult> kvp in recognizeResult.RecognizeResults)
                 {

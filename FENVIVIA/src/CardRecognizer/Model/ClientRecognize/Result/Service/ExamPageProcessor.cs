@@ -76,10 +76,10 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
             {
                 if (!keyValuePair.Value.paper_number.code.Equals(Constant.S_1001))
                 {
-                    bool flag = keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION)
+                    bool positioned = keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION)
                         || keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OBJ)
                         || keyValuePair.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OPT);
-                    if (!flag)//不包含上述关键词取出
+                    if (!positioned)//不包含上述关键词取出
                     {
                         ProcessNormalToAbnormal(keyValuePair.Value);
                     }

@@ -220,9 +220,9 @@ namespace FENVIVIA.CardRecognizer.Model.ClientRecognize.Result.Service
             // Option keys are expected to be numeric scores; a non-numeric key makes float.Parse
             // throw.
             List<float> list = resultList.Select(item => float.Parse(item)).ToList();
-            int over0_1Count = list.FindAll(item => item >= 1 && item < 10).Count;
-            int over1Count = list.FindAll(item => item >= 10).Count;
-            if (over0_1Count <= 1 && over1Count <= 1)
+            int onesCount = list.FindAll(item => item >= 1 && item < 10).Count;
+            int tensCount = list.FindAll(item => item >= 10).Count;
+            if (onesCount <= 1 && tensCount <= 1)
             {
                 return list.Sum() <= totleScore;
             }
