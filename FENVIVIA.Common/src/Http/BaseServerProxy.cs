@@ -90,13 +90,12 @@ namespace FENVIVIA.Common.Http
         //Get提交,并返回字符串
         public async Task<string> GetAndReturnString(string url)
         {
-            // Inside these using blocks, 'logger' is the logging handler and hides the class's
-            // NLog logger. The cookies are chosen by matching the URL against the configured
-            // servers, while a relative URL is sent to this.domain, so both must refer to the same
-            // server. The body is returned whatever the status code.
+            // The cookies are chosen by matching the URL against the configured servers, while a
+            // relative URL is sent to this.domain, so both must refer to the same server. The body
+            // is returned whatever the status code.
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient client = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient client = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             {
                 using (HttpResponseMessage response = await client.GetAsync(url))
                 {
@@ -361,8 +360,8 @@ namespace FENVIVIA.Common.Http
             // 200 or 201 gives an empty string, which cannot be told apart from an empty body.
             using (var httpClientHandler = new HttpClientHandler())
 
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient client = new HttpClient(logger))
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient client = new HttpClient(loggingHandler))
             {
                 using (HttpResponseMessage response = client.GetAsync(url).Result)
                 {
@@ -385,8 +384,8 @@ namespace FENVIVIA.Common.Http
             // Same flow as GetAndReturnStringAtOnece, but with the matched cookie container and
             // this.domain as the base address.
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient client = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient client = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             {
                 using (HttpResponseMessage response = client.GetAsync(url).Result)
                 {
@@ -413,8 +412,8 @@ namespace FENVIVIA.Common.Http
             // cookies are sent.
             using (var httpClientHandler = new HttpClientHandler())
 
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger))
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler))
             {
                 try
                 {
@@ -437,8 +436,8 @@ namespace FENVIVIA.Common.Http
         public async Task<string> GetAndReturnFile(string url, string parentDir)
         {
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient client = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient client = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             {
                 using (HttpResponseMessage response = await client.GetAsync(url))
                 {
@@ -457,8 +456,8 @@ namespace FENVIVIA.Common.Http
             // returned whatever the status code.
             var content = new StringContent(contentString);
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             using (var response = await httpClient.PostAsync(url, content))
             {
                 String result = await response.Content.ReadAsStringAsync();
@@ -471,8 +470,8 @@ namespace FENVIVIA.Common.Http
         public async Task<string> PostJsonAndReturnString(string url, string contentString)
         {
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             using (var content = new StringContent(contentString, Encoding.UTF8, "application/json"))
             using (var response = await httpClient.PostAsync(url, content))
             {
@@ -488,8 +487,8 @@ namespace FENVIVIA.Common.Http
             // url must be absolute, because no base address is set, and none of the stored cookies
             // are sent.
             using (var httpClientHandler = new HttpClientHandler())
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger))
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler))
             using (var content = new StringContent(contentString, Encoding.UTF8, "application/json"))
             using (var response = await httpClient.PostAsync(url, content))
             {
@@ -505,8 +504,8 @@ namespace FENVIVIA.Common.Http
             // other status returns an empty string.
             using (var httpClientHandler = new HttpClientHandler())
 
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger))
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler))
             using (var content = new StringContent(contentString, Encoding.UTF8, "application/json"))
             using (var response = httpClient.PostAsync(url, content).Result)
             {
@@ -528,8 +527,8 @@ namespace FENVIVIA.Common.Http
         public async Task<string> PutJsonAndReturnString(string url, string contentString)
         {
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             using (var content = new StringContent(contentString, Encoding.UTF8, "application/json"))
             using (var response = await httpClient.PutAsync(url, content))
             {
@@ -545,8 +544,8 @@ namespace FENVIVIA.Common.Http
             // A plain-text PUT, sent the same way as PostAndReturnString.
             var content = new StringContent(contentString);
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             using (var response = await httpClient.PutAsync(url, content))
             {
                 String result = await response.Content.ReadAsStringAsync();
@@ -559,8 +558,8 @@ namespace FENVIVIA.Common.Http
         public async Task<byte[]> GetAndReturnByteArray(string url)
         {
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             {
                 // GetByteArrayAsync throws HttpRequestException on a non-success status instead of
                 // returning the body.
@@ -572,8 +571,8 @@ namespace FENVIVIA.Common.Http
         public async Task<Stream> GetAndReturnStream(string url)
         {
             using (var httpClientHandler = new HttpClientHandler() { CookieContainer = getCookie(url) })
-            using (var logger = new HttpClientLoggingHandler(httpClientHandler))
-            using (HttpClient httpClient = new HttpClient(logger) { BaseAddress = this.domain })
+            using (var loggingHandler = new HttpClientLoggingHandler(httpClientHandler))
+            using (HttpClient httpClient = new HttpClient(loggingHandler) { BaseAddress = this.domain })
             {
                 using (var stream = await httpClient.GetStreamAsync(url))
                 {
@@ -610,8 +609,8 @@ namespace FENVIVIA.Common.Http
 
                 using (var response = httpClient.PostAsync(url, httpContent, cancel.Token).Result)
                 {
-                    // Here 'logger' is the class's NLog logger. The status is logged before the
-                    // body is read, so a failed upload still leaves a line under its taskId.
+                    // The status is logged before the body is read, so a failed upload still leaves
+                    // a line under its taskId.
                     logger.Info("****taskId "+ taskId + " 上传zip后台返回状态码 : " + response.StatusCode);
                     if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Created)
                     {

@@ -272,7 +272,7 @@ namespace FENVIVIA.Common.Twain
             capY.Set(dpi);
         }
 
-        private void SetBlackAndWhite(DataSource ds)
+        private void SetRgb(DataSource ds)
         {
             CapVM vm = new CapVM(ds, CapabilityId.ICapPixelType);
             vm.Set(PixelType.RGB);

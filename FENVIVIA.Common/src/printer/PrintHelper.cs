@@ -76,10 +76,10 @@ namespace FENVIVIA.Common.printer
             // Pausing first makes the next job wait in printDoc_BeginPrint while the confirm
             // dialog is open. A page that is already spooling is not held.
             PausePrint();
-            ConfirmMessageBox m = new ConfirmMessageBox();
-            m.ShowDialog();
+            ConfirmMessageBox confirmBox = new ConfirmMessageBox();
+            confirmBox.ShowDialog();
 
-            if (m.IsOk)
+            if (confirmBox.IsOk)
             {
                 cancelPrint = true;
                 CancelPrintJob();//主动取消    
@@ -108,7 +108,7 @@ namespace FENVIVIA.Common.printer
             {
                 // The chosen copy count is kept here and Copies is reset to 1, so the loop below
                 // makes the copies, not the driver.
-                short printCurrePage = dialog.PrinterSettings.Copies;
+                short copies = dialog.PrinterSettings.Copies;
                 dialog.PrinterSettings.Copies = 1;
                 printDoc.PrinterSettings.Copies = 1;
                 printDoc.PrintPage += new PrintPageEventHandler(printDoc_PrintPage);
@@ -126,9 +126,9 @@ namespace FENVIVIA.Common.printer
                     m_Image = Image.FromFile(localpath);
                     // Total pages for the progress form. For example, a 3-frame image with 2
                     // copies gives 6.
-                    PageCount = this.m_Image.GetFrameCount(FrameDimension.Page) * printCurrePage;
+                    PageCount = this.m_Image.GetFrameCount(FrameDimension.Page) * copies;
                     pringPageCount = this.m_Image.GetFrameCount(FrameDimension.Page);
-                    for (int i = 0; i < printCurrePage; i++)
+                    for (int i = 0; i < copies; i++)
                     {
                         printPage = 0;
                         for (int j = 0; j < pringPageCount; j++)

@@ -54,7 +54,7 @@ namespace FENVIVIA.MainApp
                     RecExeDoanloadController.DownloadNewExe();
                 }
 
-                bool flag = false;
+                bool anotherInstanceRunning = false;
                 Process currentProcess = Process.GetCurrentProcess();
                 Process[] processes = Process.GetProcesses();
                 foreach (Process item in processes)
@@ -63,10 +63,10 @@ namespace FENVIVIA.MainApp
                     // name, even from another folder, counts as a running copy.
                     if (item.ProcessName == currentProcess.ProcessName && item.Id != currentProcess.Id)
                     {
-                        flag = true;
+                        anotherInstanceRunning = true;
                     }
                 }
-                if (flag)
+                if (anotherInstanceRunning)
                 {
                     MessageBox.Show("检测到本程序的另一实例正在运行, 请退出后再次启动本程序.", "确认");
                     return;

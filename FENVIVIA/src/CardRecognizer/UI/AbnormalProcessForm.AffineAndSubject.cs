@@ -501,14 +501,14 @@ namespace FENVIVIA.CardRecognizer.UI
         private void btnRedrawAffine_Click(object sender, EventArgs e)
         {
             //每次绘制之前对变量进行赋值
-            button = (Button)sender;
-            string name = button.Name;
+            redrawAffineButton = (Button)sender;
+            string name = redrawAffineButton.Name;
             int index = Int32.Parse(name.Substring(name.Length - 1));
             if ((index <= 3 ? frontAffineList : backAffineList).Count <= (index - 1) % 3)
             {
                 return;
             }
-            ChangeImageNoOk(index, button);
+            ChangeImageNoOk(index, redrawAffineButton);
             // The id is AFFINE_TYPE plus the button digit. This is the same scheme used when marks
             // were first added, so deleting by this id removes both the old editable mark and its
             // canvas drawing.
@@ -545,15 +545,14 @@ namespace FENVIVIA.CardRecognizer.UI
         //绘制结束，回调
         public void CallBackAfterDrawingAffine(RectangleF rect)
         {
-            // This relies on the button field set by the last redraw click, and has no other
+            // This relies on the redrawAffineButton field set by the last redraw click, and has no other
             // record of which slot is being drawn.
-            string name = button.Name;
+            string name = redrawAffineButton.Name;
             int index = Int32.Parse(name.Substring(name.Length - 1));
-            bool r = DrawNewAffine(rect, index, DrawingQsId, DrawingPageNo, cutModel);
             //因为不能涂改框让他没过就没过
-            if (r)
+            if (DrawNewAffine(rect, index, DrawingQsId, DrawingPageNo, cutModel))
             {
-                ChangeImageOk(index, button);
+                ChangeImageOk(index, redrawAffineButton);
                 GlobalParams.HasSelected = false;
             }
             else

@@ -110,7 +110,7 @@ namespace FENVIVIA.CardRecognizer.UI
         private static string DrawingQsId = null;
         private static int DrawingPageNo = -1;
         private int minPageNo;
-        private Button button;
+        private Button redrawAffineButton;
 
         [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize")]
         private static extern bool SetProcessWorkingSetSize(IntPtr process, int minSize, int maxSize);
@@ -799,15 +799,15 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void btnDownload_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog ofd = new FolderBrowserDialog();
-            ofd.Description = "请选择文件路径";
-            if (ofd.ShowDialog() == DialogResult.OK)
+            FolderBrowserDialog folderDialog = new FolderBrowserDialog();
+            folderDialog.Description = "请选择文件路径";
+            if (folderDialog.ShowDialog() == DialogResult.OK)
             {
                 DateTime time = DateTime.Now;
                 // The folder name joins date and time parts without padding. For example, 1 Feb
                 // 12:03:05 gives "…21120 35" run together as "2112035", so different moments can
                 // produce the same name.
-                string path = ofd.SelectedPath + "\\模板" + time.Year + time.Month + time.Day +
+                string path = folderDialog.SelectedPath + "\\模板" + time.Year + time.Month + time.Day +
                     time.Hour + time.Minute + time.Second; //选择路径
                 if (!Directory.Exists(path))
                 {
@@ -817,7 +817,7 @@ namespace FENVIVIA.CardRecognizer.UI
                 // chosen folder.
                 if (!Directory.Exists(path))
                 {
-                    path = ofd.SelectedPath;
+                    path = folderDialog.SelectedPath;
                 }
                 //将templateInfo.json文件拷贝到模板同一个目录下
                 string sourceFile = Environment.CurrentDirectory + "\\templateInfo.json";

@@ -14,10 +14,10 @@ namespace FENVIVIA.CardRecognizer.UI
         [Category("Behavior")]
         public float ZoomOffset { get; set; }
 
-        //存储p1（鼠标落下点坐标）
-        Point p1 = new Point();
+        //存储mouseDownPoint（鼠标落下点坐标）
+        Point mouseDownPoint = new Point();
         //windows坐标系下的，缩放面板原点位置
-        Point p2 = new Point();
+        Point dragStartLocation = new Point();
 
         CardShow otherCardShow = null;
 
@@ -182,8 +182,8 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 // Records the pointer in panel coordinates and the first child's origin at press
                 // time; the move handler offsets from these.
-                p1 = this.PointToClient(MousePosition);
-                p2 = this.Controls[0].Location;
+                mouseDownPoint = this.PointToClient(MousePosition);
+                dragStartLocation = this.Controls[0].Location;
             }
 
             if (this.otherCardShow != null)
@@ -211,11 +211,11 @@ namespace FENVIVIA.CardRecognizer.UI
 
                 //鼠标现在的位置
                 Point p = this.PointToClient(MousePosition);
-                int cx = p.X - p1.X;
-                int cy = this.PointToClient(MousePosition).Y - p1.Y;
+                int cx = p.X - mouseDownPoint.X;
+                int cy = this.PointToClient(MousePosition).Y - mouseDownPoint.Y;
                 // The child moves by the pointer's total travel since the press, not by the step
                 // since the last move, so rounding does not build up. Controls[0] must exist.
-                this.Controls[0].Location = new Point(p2.X + cx, p2.Y + cy);
+                this.Controls[0].Location = new Point(dragStartLocation.X + cx, dragStartLocation.Y + cy);
                 
                 if (this.otherCardShow != null)
                 {

@@ -64,8 +64,7 @@ namespace FENVIVIA.CardRecognizer.Util
         {
 
             string urlPath = String.Format("/khd-sb/ws/answersheetcloud/stuAsZipInfo?userId={0}&orgId={1}", userId, orgId);
-            string result = await PostJsonAndReturnString(urlPath, json);
-            return result;
+            return await PostJsonAndReturnString(urlPath, json);
         }
         /// <summary>
         /// 保存Zip信息并批量识别，并返回文件名
@@ -91,8 +90,7 @@ namespace FENVIVIA.CardRecognizer.Util
             // that configured value would make String.Format throw.
             String path = string.Format(SERVER_DOMAIN_SERVERTMPL+ "/aicr/recognition/template/{0}/templateVeryResult", paperId);
             System.Console.WriteLine(path);
-            string result = await GetAndReturnString(path);
-            return result;
+            return await GetAndReturnString(path);
         }
 
         /// <summary>
@@ -104,9 +102,8 @@ namespace FENVIVIA.CardRecognizer.Util
         {
             // The template goes to the recognition service on this machine without cookies, so the
             // session parameters given to the constructor do not reach it.
-            string str = "http://127.0.0.1:5000/template";
-            string result = await PostJsonAndReturnStringWithoutCookie(str, json);
-            return result;
+            string url = "http://127.0.0.1:5000/template";
+            return await PostJsonAndReturnStringWithoutCookie(url, json);
         }
 
 
@@ -133,13 +130,12 @@ namespace FENVIVIA.CardRecognizer.Util
             url = url + "?cardpath=" + imagesDirectoryStr;
            
             // The order of the names matters. The A image is always listed before the B image.
-            string cardpapers = url + "&cardpapers=" + aImageFileName + "," + bImageFileName;
-            cardpapers = cardpapers + "&type=" + type;
+            string requestUrl = url + "&cardpapers=" + aImageFileName + "," + bImageFileName;
+            requestUrl = requestUrl + "&type=" + type;
             // The call blocks until the service answers, because the AtOnece helper is
             // synchronous. Calling this from the UI thread freezes the form until recognition
             // finishes.
-            string cardInfoJsons = PostJsonAndReturnStringAtOnece(cardpapers, "");
-            return cardInfoJsons;
+            return PostJsonAndReturnStringAtOnece(requestUrl, "");
         }
 
         /// <summary>
@@ -158,13 +154,12 @@ namespace FENVIVIA.CardRecognizer.Util
             string aImageFileName = Path.GetFileName(aLocalPath);
             string bImageFileName = Path.GetFileName(bLocalPath);
             url = url + "?cardpath=" + imagesDirectoryStr;
-            string cardpapers = url + "&cardpapers=" + aImageFileName + "," + bImageFileName;
+            string requestUrl = url + "&cardpapers=" + aImageFileName + "," + bImageFileName;
             // The indexs values are sent in the same order as cardpapers. For example,
             // firstPageNo=2 and secondPageNo=1 gives "&indexs=2,1" paired with "a.jpg,b.jpg".
-            cardpapers = cardpapers + "&indexs=" + firstPageNo + "," + secondPageNo;
-            cardpapers = cardpapers + "&type=" + type;
-            string cardInfoJsons = PostJsonAndReturnStringAtOnece(cardpapers, "");
-            return cardInfoJsons;
+            requestUrl = requestUrl + "&indexs=" + firstPageNo + "," + secondPageNo;
+            requestUrl = requestUrl + "&type=" + type;
+            return PostJsonAndReturnStringAtOnece(requestUrl, "");
         }
         /// <summary>
         /// 人工干预后，通过API的方式识别图片（多份带分割线的图片）
@@ -183,13 +178,12 @@ namespace FENVIVIA.CardRecognizer.Util
             string aImageFileName = Path.GetFileName(aLocalPath);
             string bImageFileName = Path.GetFileName(bLocalPath);
             url = url + "?cardpath=" + imagesDirectoryStr;
-            string cardpapers = url + "&cardpapers=" + aImageFileName + "," + bImageFileName;
-            cardpapers = cardpapers + "&indexs=" + firstPageNo + "," + secondPageNo;
-            cardpapers = cardpapers + "&type=" + type;
+            string requestUrl = url + "&cardpapers=" + aImageFileName + "," + bImageFileName;
+            requestUrl = requestUrl + "&indexs=" + firstPageNo + "," + secondPageNo;
+            requestUrl = requestUrl + "&type=" + type;
             // The body carries the manual correction model as JSON. Unlike the other recognition
             // calls, it is not empty, so customeAffinModel must not be null.
-            string cardInfoJsons = PostJsonAndReturnStringAtOnece(cardpapers, customeAffinModel.ToJson());
-            return cardInfoJsons;
+            return PostJsonAndReturnStringAtOnece(requestUrl, customeAffinModel.ToJson());
         }
         /// <summary>
         /// 检查aicrpython.exe是否运行
@@ -200,8 +194,7 @@ namespace FENVIVIA.CardRecognizer.Util
             // A true result here only means the local recognition service at port 5000 answered
             // with a success code. It does not check that any template has been loaded.
             string link = "http://127.0.0.1:5000";
-            bool returnCodeIsOk = GetAndReturnCodeOkAtOnece(link);
-            return returnCodeIsOk;
+            return GetAndReturnCodeOkAtOnece(link);
         }
 
         /// <summary>
@@ -264,8 +257,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 string urlPath = "/khd-sb/ws/answersheetcloud/blankcard"
                      + String.Format("?userId={0}&orgId={1}", userId, orgId)
                      + String.Format("&examPlanId={0}&paperId={1}", examPlanId, paperId);
-                string textResult = await GetAndReturnString(urlPath);
-                return textResult;
+                return await GetAndReturnString(urlPath);
             }
             catch (HttpRequestException httpRequestError)
             {
@@ -282,8 +274,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 // imgServerPath is inserted without escaping. A path containing '&' or '=' would
                 // split into extra query parameters.
                 string urlPath = String.Format("/khd-sb/ws/answersheetcloud/blankcardFileByte?userId={0}&orgId={1}&imgServerPath={2}", userId, orgId, imgServerPath);
-                byte[] bytes = await GetAndReturnByteArray(urlPath);
-                return bytes;
+                return await GetAndReturnByteArray(urlPath);
             }
             catch (HttpRequestException httpRequestError)
             {
@@ -308,8 +299,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 // change the request. String.Format never returns null, so the "?? \"\"" has no
                 // effect.
                 string urlPath = String.Format(SERVER_DOMAIN_SYCK_SB+"syck-sb/aicr/abmansht/student/{0}/{1}?studentName={2}", examPlanId, paperId, studentName) ?? "";
-                string textResult = await GetAndReturnString(urlPath);
-                return textResult;
+                return await GetAndReturnString(urlPath);
             }
             catch (HttpRequestException httpRequestError)
             {
@@ -332,8 +322,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 // The student number becomes a path segment. A value containing '/' would add
                 // extra segments to the path.
                 string urlPath = String.Format(SERVER_DOMAIN_SYCK_SB + "syck-sb/aicr/abmansht/student/{0}/{1}/{2}", examPlanId, paperId, studentNumber) ?? "";
-                string textResult = await GetAndReturnString(urlPath);
-                return textResult;
+                return await GetAndReturnString(urlPath);
             }
             catch (HttpRequestException httpRequestError)
             {
@@ -351,8 +340,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 // The SERVER_DOMAIN_PC setting must end with '/', because "ws/..." is appended
                 // directly to it. The same applies to SERVER_DOMAIN_SYCK_SB above.
                 string urlPath = String.Format(SERVER_DOMAIN_PC + "ws/examroom/studentIdExist?studentId={0}&examId={1}", studentId, examPlanId) ?? "";
-                string textResult = GetAndReturnStringAtOnece2(urlPath);
-                return textResult;
+                return GetAndReturnStringAtOnece2(urlPath);
             }
             catch (HttpRequestException httpRequestError)
             {
@@ -373,8 +361,7 @@ namespace FENVIVIA.CardRecognizer.Util
             {
                 string SERVER_DOMAIN_KSSJ_KW = ConfigurationManager.AppSettings["SERVER_DOMAIN_KSSJ_KW"];
                 string urlPath = String.Format(SERVER_DOMAIN_KSSJ_KW+ "/kssj-kw/ws/paper/{0}", paperId) ?? "";
-                string textResult = await GetAndReturnString(urlPath);
-                return textResult;
+                return await GetAndReturnString(urlPath);
             }
             catch (HttpRequestException httpRequestError)
             {
@@ -396,8 +383,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 // examPlanId is sent as examId and orgId as schoolId, so the scan-control rules
                 // are looked up for this instance's exam and organisation.
                 string urlPath = string.Format(SERVER_DOMAIN_GK_ZNY + "/gk-zny/aicrcscancontrol?examId={0}&schoolId={1}&subjectId={2}&subjectTypeId={3}", examPlanId, orgId,subjectId, subjectTypeId) ?? "";
-                string textResult = GetAndReturnStringAtOnece2(urlPath);
-                return textResult;
+                return GetAndReturnStringAtOnece2(urlPath);
             }
             catch (HttpRequestException httpRequestError)
             {

@@ -1170,7 +1170,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                 message = String.Format("必须双面数据!");
                 return false;
             }
-            bool AbsentNone = false;
+            bool hasAbsent = false;
             int abExist = 0;//统计AB卷标识个数
             for (int i = 0; i < this.PageList.Count; i++)
             {//循环每一页
@@ -1263,7 +1263,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                                 return false;
                             }
                             else
-                                AbsentNone = true;
+                                hasAbsent = true;
                             continue;
                         case Constent.TmplType.ShiBie:
                             hasShiBie = true;
@@ -1558,7 +1558,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                 }
             }
             //验证纠偏点单独判断
-            bool hasABPaper = false;
+            bool anyPageHasFuZhuDingWei = false;
             foreach (TmplBuilderModel tmplModel in this.PageList)
             {
                 List<BaseTmpl> FuZhuDingWei = tmplModel.TmplList.FindAll(delegate(BaseTmpl item)
@@ -1567,7 +1567,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                 });
                 if (FuZhuDingWei.Count != 0)
                 {
-                    hasABPaper = true;
+                    anyPageHasFuZhuDingWei = true;
                 }
             }
             //每一页检查一次
@@ -1614,7 +1614,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                 // Otherwise subjective and score blocks also count.
                 if (this.HttpModel.SubjectMarkMode.Equals("online"))
                 {
-                    if (hasABPaper == false)
+                    if (anyPageHasFuZhuDingWei == false)
                     {
                         flagAnswer = false;
                     }
@@ -1706,7 +1706,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
             message = "信息完整!";
             // Checked last on purpose, so that SaveTmplInfoToDB can tell a template lacking only
             // an absent mark from one that failed another check.
-            if (!AbsentNone)
+            if (!hasAbsent)
             {
                 message = "AbsentNone";
                 return false;
