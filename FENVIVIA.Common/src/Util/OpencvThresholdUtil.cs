@@ -79,8 +79,7 @@ namespace FENVIVIA.Common.Util {
                 var threshold = new Mat();
                 Cv2.CvtColor(image, grayMat, ColorConversionCodes.BGR2GRAY);
                 Cv2.Threshold(grayMat, threshold, 0, 255, ThresholdTypes.Otsu);
-                var bmp = threshold.ToBitmap();
-                return bmp;
+                return threshold.ToBitmap();
             }
             return img;
         }

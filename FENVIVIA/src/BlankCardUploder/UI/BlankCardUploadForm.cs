@@ -192,8 +192,7 @@ namespace BlankCardUploder.UI
                 return;
             }
 
-            bool flag = await controller.WantDelete();
-            if (!flag)
+            if (!await controller.WantDelete())
             {
                 return;
             }
@@ -205,8 +204,7 @@ namespace BlankCardUploder.UI
                 return;
             }
 
-            bool b = await controller.SaveModel();
-            if (b)
+            if (await controller.SaveModel())
                 MessageBox.Show("数据保存成功.");
             else
                 MessageBox.Show("数据保存失败.");

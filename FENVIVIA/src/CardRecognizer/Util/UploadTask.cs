@@ -202,8 +202,7 @@ namespace FENVIVIA.CardRecognizer.Util
             // its final value.
             status = UploadTaskStatus.Uploading;
 
-            int da = Environment.TickCount - startMS;
-            double deta = Convert.ToDouble(da);
+            double deta = Convert.ToDouble(Environment.TickCount - startMS);
             if (deta == 0)
             {
                 this.speed = 0;

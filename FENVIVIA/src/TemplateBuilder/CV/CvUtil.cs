@@ -1117,8 +1117,8 @@ namespace FENVIVIA.TemplateBuilder.CV
             }
 
             int i = 0;
-            int minY = (int)denosieMat.Height;
-            int minX = (int)denosieMat.Width;
+            int minY = denosieMat.Height;
+            int minX = denosieMat.Width;
             int maxX = 0;
             int maxY = 0;
             // Walks only the top-level contours through the hierarchy's Next links, until it
@@ -1205,8 +1205,8 @@ namespace FENVIVIA.TemplateBuilder.CV
             int i = 0;
             int maxAreaHeight = 0;
             int maxAreaWidth = 0;
-            int maxAreaY = (int)denosieMat.Height;
-            int maxAreaX = (int)denosieMat.Width;
+            int maxAreaY = denosieMat.Height;
+            int maxAreaX = denosieMat.Width;
             int maxAreaLeft = 0;
             int maxAreaRight = 0;
 
@@ -1235,8 +1235,8 @@ namespace FENVIVIA.TemplateBuilder.CV
                 else
                 {
                     maxAreaHeight = re.Height * re.Width;
-                    maxAreaY = (int)denosieMat.Height;
-                    maxAreaX = (int)denosieMat.Width;
+                    maxAreaY = denosieMat.Height;
+                    maxAreaX = denosieMat.Width;
                     maxAreaLeft = 0;
                     maxAreaRight = 0;
                     foreach (var item in ps)//寻找边框

@@ -47,10 +47,10 @@ namespace FENVIVIA.TemplateBuilder.Model
                     // successfully.
                     RectangleF option = new RectangleF()
                     {
-                        X = (float)(border.X + border.Width / 4),
-                        Y = (float)(border.Y + border.Height / 4),
-                        Width = (float)(border.Width / 2),
-                        Height = (float)(border.Height / 2)
+                        X = border.X + border.Width / 4,
+                        Y = border.Y + border.Height / 4,
+                        Width = border.Width / 2,
+                        Height = border.Height / 2
                     };
                     options.Add(option);
                     IsCreatedSuccessful = false;
@@ -75,10 +75,10 @@ namespace FENVIVIA.TemplateBuilder.Model
             {
                 RectangleF option = new RectangleF()
                 {
-                    X = (float)(border.X + border.Width / 4),
-                    Y = (float)(border.Y + border.Height / 4),
-                    Width = (float)(border.Width / 2),
-                    Height = (float)(border.Height / 2)
+                    X = border.X + border.Width / 4,
+                    Y = border.Y + border.Height / 4,
+                    Width = border.Width / 2,
+                    Height = border.Height / 2
                 };
                 options.Add(option);
                 IsCreatedSuccessful = false;

@@ -37,19 +37,19 @@ namespace FENVIVIA.TemplateBuilder.Model
                 {
                     RectangleF option = new RectangleF()
                     {
-                        X = (float)(newBorder.X),
-                        Y = (float)(newBorder.Y),
-                        Width = (float)(newBorder.Width / 2 - 5),
-                        Height = (float)(newBorder.Height)
+                        X = newBorder.X,
+                        Y = newBorder.Y,
+                        Width = newBorder.Width / 2 - 5,
+                        Height = newBorder.Height
                     };
                     options.Add(option);
 
                     option = new RectangleF()
                     {
-                        X = (float)(newBorder.X + newBorder.Width / 2 + 5),
-                        Y = (float)(newBorder.Y),
-                        Width = (float)(newBorder.Width / 2 - 5),
-                        Height = (float)(newBorder.Height)
+                        X = newBorder.X + newBorder.Width / 2 + 5,
+                        Y = newBorder.Y,
+                        Width = newBorder.Width / 2 - 5,
+                        Height = newBorder.Height
                     };
                     options.Add(option);
                 }
@@ -57,19 +57,19 @@ namespace FENVIVIA.TemplateBuilder.Model
                 {
                     RectangleF option = new RectangleF()
                     {
-                        X = (float)(newBorder.X),
-                        Y = (float)(newBorder.Y),
-                        Width = (float)(newBorder.Width),
-                        Height = (float)(newBorder.Height / 2 - 5)
+                        X = newBorder.X,
+                        Y = newBorder.Y,
+                        Width = newBorder.Width,
+                        Height = newBorder.Height / 2 - 5
                     };
                     options.Add(option);
 
                     option = new RectangleF()
                     {
-                        X = (float)(newBorder.X),
-                        Y = (float)(newBorder.Y + newBorder.Height / 2 + 5),
-                        Width = (float)(newBorder.Width),
-                        Height = (float)(newBorder.Height / 2 - 5)
+                        X = newBorder.X,
+                        Y = newBorder.Y + newBorder.Height / 2 + 5,
+                        Width = newBorder.Width,
+                        Height = newBorder.Height / 2 - 5
                     };
                     options.Add(option);
                 }

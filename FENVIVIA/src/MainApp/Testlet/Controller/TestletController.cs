@@ -257,10 +257,10 @@ namespace FENVIVIA.MainApp.Testlet.Controller
                 {
                     foreach (JToken item in answerCardInfosToken)
                     {
-                        float tempX = (float)(float)item.SelectToken("rectangle").SelectToken("x");
-                        float tempY = (float)(float)item.SelectToken("rectangle").SelectToken("y");
-                        float tempWidth = (float)(float)item.SelectToken("rectangle").SelectToken("width");
-                        float tempHeight = (float)(float)item.SelectToken("rectangle").SelectToken("height");
+                        float tempX = (float)item.SelectToken("rectangle").SelectToken("x");
+                        float tempY = (float)item.SelectToken("rectangle").SelectToken("y");
+                        float tempWidth = (float)item.SelectToken("rectangle").SelectToken("width");
+                        float tempHeight = (float)item.SelectToken("rectangle").SelectToken("height");
                         // Every server value is multiplied by Constent.CONVERT_RATE before it is
                         // stored in the model.
                         var tempRectangle = new RectangleF(tempX * Constent.CONVERT_RATE, tempY * Constent.CONVERT_RATE, tempWidth * Constent.CONVERT_RATE, tempHeight * Constent.CONVERT_RATE);
