@@ -25,12 +25,12 @@ namespace FENVIVIA.CardRecognizer.UI
     {
         private static Logger logger = LogManager.GetCurrentClassLogger();
 
-        private CardUploaderController c;
+        private CardUploaderController controller;
         private bool isSynUpload;
 
         public CardUploaderController Controller
         {
-            get { return c; }
+            get { return controller; }
         }
 
         public TreeView treeView;
@@ -52,21 +52,21 @@ namespace FENVIVIA.CardRecognizer.UI
         private Label lblAbnormal;
         private Label lblStatus;
 
-        public CardUploaderForm(CardUploaderController c)
+        public CardUploaderForm(CardUploaderController controller)
         {
-            this.c = c;
+            this.controller = controller;
             InitializeComponent();
-            this.Text = "答题卡扫描上传 - " + c.Model.SubjectName;
+            this.Text = "答题卡扫描上传 - " + controller.Model.SubjectName;
         }
 
         private void CardUploaderForm_Load(object sender, EventArgs e)
         {
-            TwainHelper.Instance.Init(this, c.ScannerEvent_PageDone, onScanFinished, c.ScannerEvent_PageDPIError);
+            TwainHelper.Instance.Init(this, controller.ScannerEvent_PageDone, onScanFinished, controller.ScannerEvent_PageDPIError);
             // 新打开的界面还没有开始上传
             GlobalParams.StartGoOnZip = false;
-            c.Model.PropertyChanged += Model_PropertyChanged;
-            c.UploadFileService.UploadFileStatus.PropertyChanged += UploadFileStatus_PropertyChanged;
-            c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => c.SaveZips(zips);
+            controller.Model.PropertyChanged += Model_PropertyChanged;
+            controller.UploadFileService.UploadFileStatus.PropertyChanged += UploadFileStatus_PropertyChanged;
+            controller.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => controller.SaveZips(zips);
             this.btnAbnormal.Visible = GlobalParams.IsClientRecognize;
             // 离线模式强制客户端识别
             if (GlobalParams.IsXphy && !GlobalParams.IsClientRecognize)
@@ -78,8 +78,8 @@ namespace FENVIVIA.CardRecognizer.UI
         private void CardUploaderForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             TwainHelper.Instance.Clean();
-            c.closeCheckScanCountTimer();
-            c.Destroy();
+            controller.closeCheckScanCountTimer();
+            controller.Destroy();
         }
 
         #region 扫描
@@ -87,15 +87,15 @@ namespace FENVIVIA.CardRecognizer.UI
         private void btnScan_Click(object sender, EventArgs e)
         {
             this.btnScan.Enabled = false;
-            c.StartScan(isSynUpload);
+            controller.StartScan(isSynUpload);
         }
 
         private void onScanFinished(object sender, EventArgs e)
         {
             // 扫描结束时只扫了正面的卡无法成对，删掉
-            if (c.Model.ScannedCount % 2 == 1 && c.Model.CurrentPathList.Count > 0)
+            if (controller.Model.ScannedCount % 2 == 1 && controller.Model.CurrentPathList.Count > 0)
             {
-                c.RemoveTheLastImgPath();
+                controller.RemoveTheLastImgPath();
                 MessageBox.Show("最后一张卡只扫描了一面，已删除，请重新扫描该卡！", "系统提示");
             }
             this.btnScan.Enabled = true;
@@ -111,7 +111,7 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 if (isSynUpload)
                 {
-                    c.Upload();
+                    controller.Upload();
                 }
                 RefreshUploadArea();
             }));
@@ -135,7 +135,7 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void treeView_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            c.ImageTreeNodeSelected(SelectedSheetNo());
+            controller.ImageTreeNodeSelected(SelectedSheetNo());
         }
 
         private void btnDelete_Click(object sender, EventArgs e)
@@ -155,9 +155,9 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void DeleteSheet(int sheetNo, bool isAbnormal)
         {
-            c.DeleteOneOfLocalPathList(sheetNo, isAbnormal);
+            controller.DeleteOneOfLocalPathList(sheetNo, isAbnormal);
             treeView.Nodes.RemoveAt(treeView.Nodes.Count - sheetNo);
-            c.InitImageTreeNodeSelected();
+            controller.InitImageTreeNodeSelected();
             RefreshUploadArea();
         }
 
@@ -167,7 +167,7 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void btnAbnormal_Click(object sender, EventArgs e)
         {
-            if (c.UploadFileService.UploadFileStatus.AbnormalCount == 0)
+            if (controller.UploadFileService.UploadFileStatus.AbnormalCount == 0)
             {
                 MessageBox.Show("没有需要处理的异常卡！", "系统提示");
                 return;
@@ -181,7 +181,7 @@ namespace FENVIVIA.CardRecognizer.UI
         /// </summary>
         public void RefreshAbnormalCount(int count)
         {
-            c.UploadFileService.UploadFileStatus.AbnormalCount = count;
+            controller.UploadFileService.UploadFileStatus.AbnormalCount = count;
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace FENVIVIA.CardRecognizer.UI
         /// </summary>
         public void ThrowRecognizeRecord(string frontPath)
         {
-            int index = c.Model.LocalPathList.IndexOf(frontPath);
+            int index = controller.Model.LocalPathList.IndexOf(frontPath);
             if (index >= 0)
             {
                 DeleteSheet(index / 2 + 1, true);
@@ -201,7 +201,7 @@ namespace FENVIVIA.CardRecognizer.UI
         /// </summary>
         public void AbnormalGoOn(RecognizeRecord record)
         {
-            ((ZipStep)c.UploadFileService.zipStep).BatchAdd(record.frontPath, record.backPath, true);
+            ((ZipStep)controller.UploadFileService.zipStep).BatchAdd(record.frontPath, record.backPath, true);
         }
 
         #endregion
@@ -213,7 +213,7 @@ namespace FENVIVIA.CardRecognizer.UI
             switch (uploadArea.UploadStatus)
             {
                 case UploadAreaStatus.Upload:
-                    c.Upload();
+                    controller.Upload();
                     break;
                 case UploadAreaStatus.CancelUpload:
                     GlobalParams.StartGoOnZip = false;
@@ -231,9 +231,9 @@ namespace FENVIVIA.CardRecognizer.UI
         /// </summary>
         private void Restart()
         {
-            c.Model.Status = UploadStatus.Uploading;
+            controller.Model.Status = UploadStatus.Uploading;
             GlobalParams.StartGoOnZip = true;
-            c.UploadFileService.Restart();
+            controller.UploadFileService.Restart();
         }
 
         private void btnReset_Click(object sender, EventArgs e)
@@ -243,7 +243,7 @@ namespace FENVIVIA.CardRecognizer.UI
                 return;
             }
             GlobalParams.StartGoOnZip = false;
-            c.ResetModel();
+            controller.ResetModel();
             // 清空的卡的识别记录不再使用
             AccessDbHelper.Instance.DeleteRecognizeResult();
             treeView.Nodes.Clear();
@@ -257,7 +257,7 @@ namespace FENVIVIA.CardRecognizer.UI
             {
                 return;
             }
-            uploadArea.UploadStatus = c.Model.LocalPathList.Count >= 2 ? UploadAreaStatus.Upload : UploadAreaStatus.DisabledUpload;
+            uploadArea.UploadStatus = controller.Model.LocalPathList.Count >= 2 ? UploadAreaStatus.Upload : UploadAreaStatus.DisabledUpload;
         }
 
         /// <summary>
@@ -265,12 +265,12 @@ namespace FENVIVIA.CardRecognizer.UI
         /// </summary>
         private void CheckUploadDone()
         {
-            UploadFileStatus status = c.UploadFileService.UploadFileStatus;
-            if (c.Model.Status == UploadStatus.Uploading && uploadArea.UploadStatus == UploadAreaStatus.CancelUpload
-                && c.Model.LocalPathList.Count > 0
-                && status.UploadSuccessTotal + status.AbnormalCount * 2 >= c.Model.LocalPathList.Count)
+            UploadFileStatus status = controller.UploadFileService.UploadFileStatus;
+            if (controller.Model.Status == UploadStatus.Uploading && uploadArea.UploadStatus == UploadAreaStatus.CancelUpload
+                && controller.Model.LocalPathList.Count > 0
+                && status.UploadSuccessTotal + status.AbnormalCount * 2 >= controller.Model.LocalPathList.Count)
             {
-                c.Model.Status = UploadStatus.Successed;
+                controller.Model.Status = UploadStatus.Successed;
             }
         }
 
@@ -306,13 +306,13 @@ namespace FENVIVIA.CardRecognizer.UI
                 this.btnAbnormal.Visible = false;
                 return true;
             }
-            if (c.Model.LocalPathList.Count > 0)
+            if (controller.Model.LocalPathList.Count > 0)
             {
                 MessageBox.Show("请先上传或重置已扫描的卡，再开启客户端识别！", "系统提示");
                 return false;
             }
             // 同步请求不能在界面线程上等待
-            if (!Task.Run(() => c.ServerProxy.CheckRecognizeExe()).Result)
+            if (!Task.Run(() => controller.ServerProxy.CheckRecognizeExe()).Result)
             {
                 MessageBox.Show("客户端识别程序未启动，无法开启客户端识别！", "系统提示");
                 return false;
@@ -337,12 +337,12 @@ namespace FENVIVIA.CardRecognizer.UI
         /// </summary>
         private async Task LoadClientRecognizeData()
         {
-            ServerProxy proxy = c.ServerProxy;
+            ServerProxy proxy = controller.ServerProxy;
             string tmplJson = proxy.GetTmplAtOnece();
             GlobalParams.tmplDto = TmplDto.FromJson(JToken.Parse(tmplJson).Value<string>("tmplContent"));
 
             string blankCardJson = await proxy.GetBlankCardInfo();
-            string blankDir = Path.Combine(Path.GetTempPath(), "FENVIVIACardUploader", "BlankCard_" + c.Model.PaperId);
+            string blankDir = Path.Combine(Path.GetTempPath(), "FENVIVIACardUploader", "BlankCard_" + controller.Model.PaperId);
             Directory.CreateDirectory(blankDir);
             List<string> localBlankCards = new List<string>();
             foreach (JToken serverPath in JToken.Parse(blankCardJson)["serverPathList"])
@@ -354,7 +354,7 @@ namespace FENVIVIA.CardRecognizer.UI
             }
             GlobalParams.localBlankCards = localBlankCards;
 
-            GlobalParams.examPaper = ExamPaper.FromJson(await proxy.GetPaperByPaperId(c.Model.PaperId));
+            GlobalParams.examPaper = ExamPaper.FromJson(await proxy.GetPaperByPaperId(controller.Model.PaperId));
 
             RecognizeTemplatePostBody body = new RecognizeTemplatePostBody();
             body.template_papers = localBlankCards;
@@ -379,23 +379,23 @@ namespace FENVIVIA.CardRecognizer.UI
             switch (e.PropertyName)
             {
                 case "frontImagePath":
-                    ShowImage(picBoxFront, c.Model.FrontImagePath);
+                    ShowImage(picBoxFront, controller.Model.FrontImagePath);
                     break;
                 case "backImagePath":
-                    ShowImage(picBoxBack, c.Model.BackImagePath);
+                    ShowImage(picBoxBack, controller.Model.BackImagePath);
                     break;
                 case "scannedCountStr":
-                    lblScannedCount.Text = c.Model.ScannedCountStr;
+                    lblScannedCount.Text = controller.Model.ScannedCountStr;
                     RefreshUploadArea();
                     break;
                 case "scannedAllCount":
-                    lblScannedAll.Text = c.Model.ScannedAllCount;
+                    lblScannedAll.Text = controller.Model.ScannedAllCount;
                     break;
                 case "scannedDpiCount":
-                    lblScannedDpi.Text = c.Model.ScannedDpiCount;
+                    lblScannedDpi.Text = controller.Model.ScannedDpiCount;
                     break;
                 case "Status":
-                    switch (c.Model.Status)
+                    switch (controller.Model.Status)
                     {
                         case UploadStatus.Uploading:
                             uploadArea.UploadStatus = UploadAreaStatus.CancelUpload;
@@ -417,7 +417,7 @@ namespace FENVIVIA.CardRecognizer.UI
 
         private void UploadFileStatus_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            UploadFileStatus status = c.UploadFileService.UploadFileStatus;
+            UploadFileStatus status = controller.UploadFileService.UploadFileStatus;
             switch (e.PropertyName)
             {
                 case "UploadSuccessHalfTotal":

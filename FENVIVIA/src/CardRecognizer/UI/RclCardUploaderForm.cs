@@ -12,33 +12,33 @@ namespace FENVIVIA.CardRecognizer.UI
     /// </summary>
     public class RclCardUploaderForm : SheetUploaderForm
     {
-        private RclCardUploaderController c;
+        private RclCardUploaderController controller;
 
         public RclCardUploaderController Controller
         {
-            get { return c; }
+            get { return controller; }
         }
 
-        public RclCardUploaderForm(RclCardUploaderController c)
-            : base("每日练习答题卡扫描上传 - " + c.Model.RclName + " " + c.Model.CourseName)
+        public RclCardUploaderForm(RclCardUploaderController controller)
+            : base("每日练习答题卡扫描上传 - " + controller.Model.RclName + " " + controller.Model.CourseName)
         {
-            this.c = c;
+            this.controller = controller;
         }
 
-        protected override INotifyPropertyChanged Model { get { return c.Model; } }
-        protected override string ScannedCountStr { get { return c.Model.ScannedCountStr; } }
-        protected override string ScannedAllCount { get { return c.Model.ScannedAllCount; } }
-        protected override UploadStatus Status { get { return c.Model.Status; } }
-        protected override UploadFileStatus UploadFileStatus { get { return c.UploadFileService.UploadFileStatus; } }
+        protected override INotifyPropertyChanged Model { get { return controller.Model; } }
+        protected override string ScannedCountStr { get { return controller.Model.ScannedCountStr; } }
+        protected override string ScannedAllCount { get { return controller.Model.ScannedAllCount; } }
+        protected override UploadStatus Status { get { return controller.Model.Status; } }
+        protected override UploadFileStatus UploadFileStatus { get { return controller.UploadFileService.UploadFileStatus; } }
 
         protected override void OpenScanner()
         {
-            RclTwainHelper.Instance.Init(this, c.ScannerEvent_PageDone, onScanFinished);
-            c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => c.SaveZips(zips);
+            RclTwainHelper.Instance.Init(this, controller.ScannerEvent_PageDone, onScanFinished);
+            controller.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => controller.SaveZips(zips);
 
             // 上次关闭时还有未上传的zip包，询问是否继续上传
-            RclZipStep zipStep = (RclZipStep)c.UploadFileService.zipStep;
-            int count = zipStep.HasUnUploadImage(c.Model.RclId + "_" + c.Model.CourseId, c.TempDir);
+            RclZipStep zipStep = (RclZipStep)controller.UploadFileService.zipStep;
+            int count = zipStep.HasUnUploadImage(controller.Model.RclId + "_" + controller.Model.CourseId, controller.TempDir);
             if (count > 0 && MessageBox.Show("上次还有" + count / 2 + "张卡未上传完成，是否继续上传？", "系统提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 zipStep.ContinueLastTimeUpload();
@@ -48,33 +48,33 @@ namespace FENVIVIA.CardRecognizer.UI
         protected override void CloseScanner()
         {
             RclTwainHelper.Instance.Clean();
-            c.Destroy();
+            controller.Destroy();
             RclCardUploaderController.DisposeBmp();
         }
 
         protected override void StartScan(bool isSynUpload)
         {
-            c.StartScan(isSynUpload);
+            controller.StartScan(isSynUpload);
         }
 
         protected override void ShowSheet(int sheetNo)
         {
-            c.ImageTreeNodeSelected(sheetNo);
+            controller.ImageTreeNodeSelected(sheetNo);
         }
 
         protected override void DeleteSheet(int sheetNo)
         {
-            c.DeleteOneOfLocalPathList(sheetNo);
+            controller.DeleteOneOfLocalPathList(sheetNo);
         }
 
         protected override void Upload()
         {
-            c.Upload();
+            controller.Upload();
         }
 
         protected override void ResetModel()
         {
-            c.ResetModel();
+            controller.ResetModel();
         }
 
         public override void ClearImg()

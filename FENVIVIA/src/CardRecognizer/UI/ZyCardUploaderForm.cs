@@ -12,33 +12,33 @@ namespace FENVIVIA.CardRecognizer.UI
     /// </summary>
     public class ZyCardUploaderForm : SheetUploaderForm
     {
-        private ZyCardUploaderController c;
+        private ZyCardUploaderController controller;
 
         public ZyCardUploaderController Controller
         {
-            get { return c; }
+            get { return controller; }
         }
 
-        public ZyCardUploaderForm(ZyCardUploaderController c)
-            : base("作业答题卡扫描上传 - " + c.Model.ZyName + " " + c.Model.CourseName)
+        public ZyCardUploaderForm(ZyCardUploaderController controller)
+            : base("作业答题卡扫描上传 - " + controller.Model.ZyName + " " + controller.Model.CourseName)
         {
-            this.c = c;
+            this.controller = controller;
         }
 
-        protected override INotifyPropertyChanged Model { get { return c.Model; } }
-        protected override string ScannedCountStr { get { return c.Model.ScannedCountStr; } }
-        protected override string ScannedAllCount { get { return c.Model.ScannedAllCount; } }
-        protected override UploadStatus Status { get { return c.Model.Status; } }
-        protected override UploadFileStatus UploadFileStatus { get { return c.UploadFileService.UploadFileStatus; } }
+        protected override INotifyPropertyChanged Model { get { return controller.Model; } }
+        protected override string ScannedCountStr { get { return controller.Model.ScannedCountStr; } }
+        protected override string ScannedAllCount { get { return controller.Model.ScannedAllCount; } }
+        protected override UploadStatus Status { get { return controller.Model.Status; } }
+        protected override UploadFileStatus UploadFileStatus { get { return controller.UploadFileService.UploadFileStatus; } }
 
         protected override void OpenScanner()
         {
-            ZyTwainHelper.Instance.Init(this, c.ScannerEvent_PageDone, onScanFinished);
-            c.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => c.SaveZips(zips);
+            ZyTwainHelper.Instance.Init(this, controller.ScannerEvent_PageDone, onScanFinished);
+            controller.UploadFileService.UploadFileStatus.UploadSuccess += (s, zips) => controller.SaveZips(zips);
 
             // 上次关闭时还有未上传的zip包，询问是否继续上传
-            ZyZipStep zipStep = (ZyZipStep)c.UploadFileService.zipStep;
-            int count = zipStep.HasUnUploadImage(c.Model.ZyId + "_" + c.Model.CourseId, c.TempDir);
+            ZyZipStep zipStep = (ZyZipStep)controller.UploadFileService.zipStep;
+            int count = zipStep.HasUnUploadImage(controller.Model.ZyId + "_" + controller.Model.CourseId, controller.TempDir);
             if (count > 0 && MessageBox.Show("上次还有" + count / 2 + "张卡未上传完成，是否继续上传？", "系统提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 zipStep.ContinueLastTimeUpload();
@@ -48,33 +48,33 @@ namespace FENVIVIA.CardRecognizer.UI
         protected override void CloseScanner()
         {
             ZyTwainHelper.Instance.Clean();
-            c.Destroy();
+            controller.Destroy();
             ZyCardUploaderController.DisposeBmp();
         }
 
         protected override void StartScan(bool isSynUpload)
         {
-            c.StartScan(isSynUpload);
+            controller.StartScan(isSynUpload);
         }
 
         protected override void ShowSheet(int sheetNo)
         {
-            c.ImageTreeNodeSelected(sheetNo);
+            controller.ImageTreeNodeSelected(sheetNo);
         }
 
         protected override void DeleteSheet(int sheetNo)
         {
-            c.DeleteOneOfLocalPathList(sheetNo);
+            controller.DeleteOneOfLocalPathList(sheetNo);
         }
 
         protected override void Upload()
         {
-            c.Upload();
+            controller.Upload();
         }
 
         protected override void ResetModel()
         {
-            c.ResetModel();
+            controller.ResetModel();
         }
 
         public override void ClearImg()
