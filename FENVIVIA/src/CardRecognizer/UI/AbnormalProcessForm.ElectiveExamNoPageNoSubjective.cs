@@ -208,13 +208,13 @@ namespace FENVIVIA.CardRecognizer.UI
             // The edited JSON must be written back before ProcessAbnormalResult, which reads it
             // from the current record.
             abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
-            RecognizeRecord rec3 = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
-            AccessDbHelper.Instance.SaveRecord(rec3);
+            RecognizeRecord processedRecord = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
+            AccessDbHelper.Instance.SaveRecord(processedRecord);
             // The record is saved whatever its status. The parent workflow only moves on when the
             // record reaches RecognizedAfterHandle.
-            if (rec3.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
+            if (processedRecord.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
             {
-                father.AbnormalGoOn(rec3);
+                father.AbnormalGoOn(processedRecord);
             }
             RefreshAbnormalCount(AbnormalType.ElectiveQuestionUnrecognized, false);
         }
@@ -607,11 +607,11 @@ namespace FENVIVIA.CardRecognizer.UI
                 }
             }
             abnormalChain.GetCurrentRecord().recognizeResult = result.ToJson();
-            RecognizeRecord rec3 = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
-            AccessDbHelper.Instance.SaveRecord(rec3);
-            if (rec3.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
+            RecognizeRecord processedRecord = ClientRecognizeService.Instance.ProcessAbnormalResult(abnormalChain.GetCurrentRecord());
+            AccessDbHelper.Instance.SaveRecord(processedRecord);
+            if (processedRecord.recognizeStatus == RecognizeStatus.RecognizedAfterHandle)
             {
-                father.AbnormalGoOn(rec3);
+                father.AbnormalGoOn(processedRecord);
             }
             RefreshAbnormalCount(AbnormalType.SubjectiveScoreUnrecognized, false);
         }
