@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using FENVIVIA.CardRecognizer.Model.ClientRecognize;
@@ -10,7 +11,7 @@ namespace FENVIVIA.CardRecognizer.Util
 {
     /// <summary>
     /// Wraps the local ClientRecognize.mdb through one shared OleDbConnection. Each public method
-    /// opens and closes that connection around its own command. It retries a fixed number of times
+    /// opens and closes that connection around its own command, one caller at a time. It retries a fixed number of times
     /// with a pause, and the exception from each failed try is swallowed.
     /// </summary>
     internal class AccessDbHelper
@@ -45,6 +46,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// </summary>
         /// <param name="recognizeId"></param>
         /// <param name="oriRecognizeResult"></param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void UpdateOriRecognizeResult(string recognizeId, string oriRecognizeResult)
         {
             // Up to 6 tries with a 300 ms sleep after each failure, at most 1.8 s of waiting.
@@ -84,6 +86,7 @@ namespace FENVIVIA.CardRecognizer.Util
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool HasUnhandledResult()
         {
             var tryTime = 6;
@@ -126,6 +129,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// 查询异常结果
         /// </summary>
         /// <returns></returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public System.Collections.Generic.List<RecognizeRecord> QueryAbnormalResult()
         {
             // 12 tries at 300 ms, twice the budget of the other methods.
@@ -176,6 +180,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// </summary>
         /// <param name="recognizeId">识别接口返回的 recognizeId</param>
         /// <returns></returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public RecognizeRecord GetRecognizeRecord(string recognizeId)
         {
             var tryTime = 6;
@@ -225,6 +230,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// <summary>
         /// 删除所有识别结果
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void DeleteRecognizeResult()
         {
             var tryTime = 6;
@@ -257,6 +263,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// <summary>
         /// 删除识别结果
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void DeleteRecognizeResultById(string recognizeId)
         {
             // 3 tries with 500 ms pauses, a shorter budget than the single-row update.
@@ -290,6 +297,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// <summary>
         /// 删除识别结果
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void DeleteRecognizeResultByAbnormalType(AbnormalType abnormalType)
         {
             var tryTime = 3;
@@ -324,6 +332,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// 保存卡片信息
         /// </summary>
         /// <param name="recognizeRecord"></param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void SaveRecord(RecognizeRecord recognizeRecord)
         {
             // Updates an existing row found by recognizeId and never inserts. With no matching row
@@ -351,6 +360,7 @@ namespace FENVIVIA.CardRecognizer.Util
         /// 保存卡片信息
         /// </summary>
         /// <param name="recognizeRecord"></param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void InsertRecord(RecognizeRecord recognizeRecord)
         {
             var tryTime = 6;
