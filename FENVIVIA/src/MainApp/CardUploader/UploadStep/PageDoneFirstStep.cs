@@ -112,9 +112,10 @@ namespace FENVIVIA.MainApp.CardUploader.UploadStep
 
                 aCardPath = cache.Dequeue();
                 bCardPath = cache.Dequeue();
-                // Pairs still waiting. For example, 7 paths left gives 3.
-                uploadFileStatus.DpiResizeCount = cache.Count / 2;
             }
+            // Pairs still waiting. For example, 7 paths left gives 3. Set outside the lock:
+            // the setter waits for the UI thread, which may itself be waiting for the lock.
+            uploadFileStatus.DpiResizeCount = cache.Count / 2;
             try
             {
                 DpiResize(uploadFileStatus, aCardPath, bCardPath);

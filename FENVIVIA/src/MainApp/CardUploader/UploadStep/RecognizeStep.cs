@@ -102,9 +102,10 @@ namespace FENVIVIA.MainApp.CardUploader.UploadStep
 
                 aCardPath = cache.Dequeue();
                 bCardPath = cache.Dequeue();
-                // Pairs still waiting. For example, 5 paths left gives 2.
-                uploadFileStatus.RecognizeLeft = cache.Count / 2;
             }
+            // Pairs still waiting. For example, 5 paths left gives 2. Set outside the lock:
+            // the setter waits for the UI thread, which may itself be waiting for the lock.
+            uploadFileStatus.RecognizeLeft = cache.Count / 2;
 
             try
             {
