@@ -224,7 +224,8 @@ namespace Tests
             }
 
             c.Upload();
-            Assert.True(WaitFor(() => c.Model.Status == UploadStatus.Successed));
+            // The status turns to Successed before the success step hands the zip on (UploadSuccess).
+            Assert.True(WaitFor(() => c.Model.Status == UploadStatus.Successed && saved.Count > 0));
             Assert.Single(saved);
             Assert.Equal(6, saved[0].Count);
             Assert.Equal(3, c.UploadFileService.UploadFileStatus.UploadSuccessHalfTotal);
