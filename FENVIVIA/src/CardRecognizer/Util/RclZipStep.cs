@@ -91,25 +91,13 @@ namespace FENVIVIA.CardRecognizer.Util
                 var zipPath = Zip(filesToZip);
                 if (zipPath == null)
                 {
-                    PutBack(filesToZip);
+                    ZipStep.PutBack(cache, filesToZip);
                     break;
                 }
                 logger.Info($"***************缓存中积压图片数大于{max_img_in_zip}张,打包zip文件路径:{zipPath}");
 
                 var task = new RclUploadTask(zipPath, filesToZip.Count());
                 nextStep.Add(task);
-            }
-        }
-
-        // Puts images whose zip failed back at the head of the queue, to try again on a later tick.
-        private void PutBack(List<string> files)
-        {
-            lock (cache)
-            {
-                var rest = cache.ToArray();
-                cache.Clear();
-                foreach (var file in files.Concat(rest))
-                    cache.Enqueue(file);
             }
         }
 

@@ -131,7 +131,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 var zipPath = Zip(filesToZip);
                 if (zipPath == null)
                 {
-                    PutBack(filesToZip);
+                    PutBack(cache, filesToZip);
                     break;
                 }
                 logger.Info($"***************缓存中积压图片数大于{count}张,打包zip文件路径:{zipPath}");
@@ -158,7 +158,7 @@ namespace FENVIVIA.CardRecognizer.Util
                 var zipPath = Zip(filesToZip);
                 if (zipPath == null)
                 {
-                    PutBack(filesToZip);
+                    PutBack(cache, filesToZip);
                     break;
                 }
                 //构建上报识别结果文件的参数
@@ -177,7 +177,8 @@ namespace FENVIVIA.CardRecognizer.Util
         }
 
         // Puts images whose zip failed back at the head of the queue, to try again on a later tick.
-        private void PutBack(List<string> files)
+        // RclZipStep uses it too, on its own queue.
+        internal static void PutBack(Queue<string> cache, List<string> files)
         {
             lock (cache)
             {
