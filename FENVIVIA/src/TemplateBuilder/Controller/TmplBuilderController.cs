@@ -400,7 +400,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
         private void AddNewTmpl(BaseTmpl tmpl)
         {
             int i = CurrentPage.TmplList.Count;
-            bool flag = false;
+            bool passedLargerOfSameType = false;
 
             while (i-- > 0)
             {
@@ -410,17 +410,17 @@ namespace FENVIVIA.TemplateBuilder.Controller
                     // 针对客观题做特殊处理，插入列表时根据题号顺序，保证随后判卷时能正确找到题目
                     if (tmpl is IQuestionNo)
                     {
-                        // flag records that a same-type item with a larger first number has been
+                        // This records that a same-type item with a larger first number has been
                         // passed. If the scan then reaches an item of another type, the new
                         // template goes just after that item, ahead of the run of its own type.
-                        flag = true;
+                        passedLargerOfSameType = true;
 
                         int unit = (tmpl as IQuestionNo).GetFirstQuestionNo();
                         int search = (item as IQuestionNo).GetFirstQuestionNo();
                         if (unit >= search)
                         {
                             CurrentPage.TmplList.Insert(i + 1, tmpl);
-                            flag = false;
+                            passedLargerOfSameType = false;
                             return;
                         }
                         else if (i == 0) {
@@ -434,7 +434,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                         return;
                     }
                 }
-                else if (flag)
+                else if (passedLargerOfSameType)
                 {
                     CurrentPage.TmplList.Insert(i + 1, tmpl);
                     return;
@@ -648,13 +648,12 @@ namespace FENVIVIA.TemplateBuilder.Controller
                 else
                 {
                     absentStatus = 0;
-                    string str2 = await ServerProxy.GetBlankCardInfo();
-                    string str3 = str2;
+                    string blankCardInfo = await ServerProxy.GetBlankCardInfo();
 
                     // An empty blank card reply means there is nothing to build on. The check
                     // dialog is shown and null is passed to AllPageLoaded to signal that no pages
                     // were loaded.
-                    if (string.Empty.Equals(str3))
+                    if (string.Empty.Equals(blankCardInfo))
                     {
                         //弹出窗口进入白卷校验
                         BlankCardCheckMessageBox blankCardCheckMessageBox = new BlankCardCheckMessageBox();
@@ -664,7 +663,7 @@ namespace FENVIVIA.TemplateBuilder.Controller
                     }
                     else
                     {
-                        BlankCardModel bcm = BlankCardModel.FromJson(str3);
+                        BlankCardModel bcm = BlankCardModel.FromJson(blankCardInfo);
                         int length = bcm.ServerPathList.Count;
                         for (int i = 0; i < length; i++)
                         {
