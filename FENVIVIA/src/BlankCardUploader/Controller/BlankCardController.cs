@@ -89,24 +89,24 @@ namespace FENVIVIA.BlankCardUploader.Controller
         {
             if (indexList.Count >= 2)
             {
-                // Pair a (the dragged tab) is moved to slot b (where it was dropped), as the tabs are.
-                int a = indexList[0];
-                int b = indexList[1];
-                if ((a + 1) * 2 - 1 < Model.LocalImgPaths.Count
-                && (a + 1) * 2 - 2 < Model.LocalImgPaths.Count
-                && (a + 1) * 2 - 2 >= 0)
+                // The dragged pair is moved to the slot where it was dropped, as the tabs are.
+                int draggedIndex = indexList[0];
+                int droppedIndex = indexList[1];
+                if ((draggedIndex + 1) * 2 - 1 < Model.LocalImgPaths.Count
+                && (draggedIndex + 1) * 2 - 2 < Model.LocalImgPaths.Count
+                && (draggedIndex + 1) * 2 - 2 >= 0)
                 {
-                    string firstPage = Model.LocalImgPaths[(a + 1) * 2 - 2];
-                    string secondPage = Model.LocalImgPaths[(a + 1) * 2 - 1];
+                    string firstPage = Model.LocalImgPaths[(draggedIndex + 1) * 2 - 2];
+                    string secondPage = Model.LocalImgPaths[(draggedIndex + 1) * 2 - 1];
 
-                    Model.LocalImgPaths.RemoveAt((a + 1) * 2 - 1);
-                    Model.LocalImgPaths.RemoveAt((a + 1) * 2 - 2);
+                    Model.LocalImgPaths.RemoveAt((draggedIndex + 1) * 2 - 1);
+                    Model.LocalImgPaths.RemoveAt((draggedIndex + 1) * 2 - 2);
                         
                     // Both inserts use the same index, so the front page inserted second ends up
                     // ahead of the back page. Pairs between them shift by one, so this is a move
                     // rather than a swap.
-                    Model.LocalImgPaths.Insert((b + 1) * 2 - 2, secondPage);
-                    Model.LocalImgPaths.Insert((b + 1) * 2 - 2, firstPage);
+                    Model.LocalImgPaths.Insert((droppedIndex + 1) * 2 - 2, secondPage);
+                    Model.LocalImgPaths.Insert((droppedIndex + 1) * 2 - 2, firstPage);
 
                 }
 

@@ -227,9 +227,9 @@ namespace BlankCardUploder.UI
             // scan in a 691 px panel, the width is 551 and the height is 3508*551/2480 = 779. The
             // multiplication comes first so integer division doesn't truncate the ratio. A
             // zero-width image would throw here.
-            int height1 = wantsize.Height * width / wantsize.Width;
+            int fittedHeight = wantsize.Height * width / wantsize.Width;
             
-            Size newSize = new Size(width, height1);
+            Size newSize = new Size(width, fittedHeight);
 
             ((PictureBox)control).ImageLocation = filename;
             ((AutoFitPictureBox)control).ImageSize = wantsize;
@@ -411,9 +411,9 @@ namespace BlankCardUploder.UI
             Size wantsize = img.Size;
 
             int width = control.Parent.Size.Width - 140;
-            int height1 = wantsize.Height * width / wantsize.Width;
+            int fittedHeight = wantsize.Height * width / wantsize.Width;
 
-            Size newSize = new Size(width, height1);
+            Size newSize = new Size(width, fittedHeight);
 
             ((PictureBox)control).Image = img;
             ((AutoFitPictureBox)control).ImageSize = wantsize;

@@ -172,8 +172,8 @@ namespace FENVIVIA.CardRecognizer.Controller
         }
 
         /*切换扫描图片方案*/
-        public static Bitmap bmp1;
-        public static Bitmap bmp2;
+        public static Bitmap frontBitmap;
+        public static Bitmap backBitmap;
         [DllImport("png-process.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern int convert2bitpng(System.String a, System.String b);
         /// <summary>
@@ -183,21 +183,21 @@ namespace FENVIVIA.CardRecognizer.Controller
         private void ChangeBoxImg()
         {
             DisposeBmp();
-            bmp1 = new Bitmap(Model.FrontImagePath);
-            View.picBoxLeft.Image = bmp1;
-            bmp2 = string.IsNullOrEmpty(Model.BackImagePath) ? null : new Bitmap(Model.BackImagePath);
-            View.picBoxRight.Image = bmp2;
+            frontBitmap = new Bitmap(Model.FrontImagePath);
+            View.picBoxLeft.Image = frontBitmap;
+            backBitmap = string.IsNullOrEmpty(Model.BackImagePath) ? null : new Bitmap(Model.BackImagePath);
+            View.picBoxRight.Image = backBitmap;
         }
 
         public static void DisposeBmp()
         {
-            if (bmp1 != null)
+            if (frontBitmap != null)
             {
-                bmp1.Dispose();
+                frontBitmap.Dispose();
             }
-            if (bmp2 != null)
+            if (backBitmap != null)
             {
-                bmp2.Dispose();
+                backBitmap.Dispose();
             }
         }
 

@@ -159,22 +159,22 @@ namespace FENVIVIA.CardRecognizer.Controller
             // The bitmaps are static, so the previous pair is disposed before loading, whichever
             // instance loaded it.
             DisposeBmp();
-            bmp1 = new Bitmap(Model.FrontImagePath);
-            View.picBoxLeft.Image = bmp1;
+            frontBitmap = new Bitmap(Model.FrontImagePath);
+            View.picBoxLeft.Image = frontBitmap;
 
-            bmp2 = string.IsNullOrEmpty(Model.BackImagePath) ? null : new Bitmap(Model.BackImagePath);
-            View.picBoxRight.Image = bmp2;
+            backBitmap = string.IsNullOrEmpty(Model.BackImagePath) ? null : new Bitmap(Model.BackImagePath);
+            View.picBoxRight.Image = backBitmap;
         }
         public static void DisposeBmp()//释放内存
         {
-            if (bmp1 != null)
-                bmp1.Dispose();
-            if (bmp2 != null)
-                bmp2.Dispose();
+            if (frontBitmap != null)
+                frontBitmap.Dispose();
+            if (backBitmap != null)
+                backBitmap.Dispose();
         }
 
-        public static Bitmap bmp1 = null;
-        public static Bitmap bmp2 = null;
+        public static Bitmap frontBitmap = null;
+        public static Bitmap backBitmap = null;
 
         //如果是第一次保存，则保存一下Dir配置
         private Boolean _configSaved = false;  //标志是否已经保存Dir配置

@@ -403,7 +403,7 @@ namespace FENVIVIA.CardRecognizer.UI
         {
             RecognizeResult result = RecognizeResult.FromJson(record.recognizeResult);
             //处理传统模式的卡片种的矫正异常纠错
-            bool result2;
+            bool hasLocationMarker;
             foreach (KeyValuePair<string, SingleRecognizeResult> item in result.RecognizeResults)
             {
                 // 无效卡的判断
@@ -414,8 +414,8 @@ namespace FENVIVIA.CardRecognizer.UI
                 // Sheets whose affine value contains any of the three location markers are left
                 // unchanged. Every other valid sheet has its normal results reset to abnormal, so
                 // later queues will handle them.
-                result2 = item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION) || item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OBJ) || item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OPT);
-                if (!result2)
+                hasLocationMarker = item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_LOCATION) || item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OBJ) || item.Value.affine_result.value.Contains(Constant.AFFINE_RESULT_OPT);
+                if (!hasLocationMarker)
                 {
                     //不属于超过2处未识别到异常校正区域
                     ProcessNormalToAbnormal(item.Value);

@@ -629,13 +629,13 @@ namespace FENVIVIA.TemplateBuilder.CV
                             break;
                         }
 
-                        int i1 = 0;
+                        int position = 0;
                         Rect tmpRect = new Rect();
                         foreach (var item in group)
                         {
                             // Every run of subCount rects is unioned into one option, in
                             // left-to-right order after the sort above.
-                            if (i1 % subCount == 0)
+                            if (position % subCount == 0)
                             {
                                 tmpRect = item;
                                 aftersplitingContourSub.Add(tmpRect);
@@ -645,7 +645,7 @@ namespace FENVIVIA.TemplateBuilder.CV
                                 tmpRect = tmpRect | item;
                                 aftersplitingContourSub[aftersplitingContourSub.Count - 1] = tmpRect;
                             }
-                            i1++;
+                            position++;
                         }
                     }
                     else
@@ -1020,34 +1020,34 @@ namespace FENVIVIA.TemplateBuilder.CV
             //掩膜
             Mat mask = denosieMat.Clone();
             Cv2.CvtColor(mask, mask, ColorConversionCodes.GRAY2BGR);
-            int i1 = 0;
+            int contourIndex = 0;
             int srcHeight = towVluesMat.Height;
             int srcWidth = towVluesMat.Width;
-            while (i1 < contours.Count())
+            while (contourIndex < contours.Count())
             {
-                var item = contours[i1];
+                var item = contours[contourIndex];
                 Rect r = Cv2.BoundingRect(item);
                 int _width = r.Width;
                 int _height = r.Height;
                 // Keeps contours no wider than 100 px and at least 10 px tall.
                 if (_width > 100 || _height < 10)
                 {
-                    i1++;
+                    contourIndex++;
                     continue;
                 }
                 rList.Add(r);
-                i1++;
+                contourIndex++;
             }
             // Sorted by width plus height, largest first, and the two largest are appended to
             // rectList, which is not cleared first.
             rList.Sort(new Comparison<Rect>(CompareWidth));
-            int i2 = 0;
+            int appendedCount = 0;
             foreach (var item in rList)
             {
-                i2++;
+                appendedCount++;
                 Rect r2 = new Rect(item.X + x, item.Y + y, item.Width, item.Height);
                 rectList.Add(r2);
-                if (i2 == 2)
+                if (appendedCount == 2)
                 {
                     break;
                 }
@@ -1055,7 +1055,7 @@ namespace FENVIVIA.TemplateBuilder.CV
             // Ordered by squared distance from the image origin, so the mark nearer the top-left
             // comes first.
             rectList.Sort(new Comparison<Rect>(CompareDis));
-            if (i2 != 2)
+            if (appendedCount != 2)
             {
                 return false;
             }

@@ -353,9 +353,9 @@ namespace FENVIVIA.TemplateBuilder.Model
                     }
                 }
             }
-            double aaa = getDotRatio(imgMat, (int)feature.X, (int)feature.Y, (int)feature.Width, (int)feature.Height);
+            double dotRatio = getDotRatio(imgMat, (int)feature.X, (int)feature.Y, (int)feature.Width, (int)feature.Height);
             // Under 2% dark pixels means the feature is blank.
-            if (aaa < 0.02)
+            if (dotRatio < 0.02)
             {
                 return -2;
             }
@@ -369,9 +369,9 @@ namespace FENVIVIA.TemplateBuilder.Model
                 for (int optIndex = 0; optIndex < Options[drgIndex].Count; optIndex++)
                 {
                     RectangleF rect = Options[drgIndex][optIndex];
-                    aaa = getDotRatio(imgMat, (int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
+                    dotRatio = getDotRatio(imgMat, (int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
                 // Each box in multi-box rows needs at least 0.9% dark pixels, else -4.
-                if (aaa < 0.009)
+                if (dotRatio < 0.009)
                 {
                     return -4;
                 }

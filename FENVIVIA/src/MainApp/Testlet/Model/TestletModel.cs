@@ -72,12 +72,12 @@ namespace FENVIVIA.MainApp.Testlet.Model
         {
            
             RectProsessor prossor = new RectProsessor();
-            foreach (var xx in list)
+            foreach (var groupArea in list)
             {
-                if (markArea.MarkArea.AnswerSheetPageOrder == xx.AnswerSheetPageOrder)
+                if (markArea.MarkArea.AnswerSheetPageOrder == groupArea.AnswerSheetPageOrder)
                 {
                     if (prossor.RectInRect(new OpenCvSharp.Rect((int)markArea.MarkArea.X, (int)markArea.MarkArea.Y, (int)markArea.MarkArea.Width, (int)markArea.MarkArea.Height),
-                        new OpenCvSharp.Rect((int)xx.Rectangle.X, (int)xx.Rectangle.Y, (int)xx.Rectangle.Width, (int)xx.Rectangle.Height)))
+                        new OpenCvSharp.Rect((int)groupArea.Rectangle.X, (int)groupArea.Rectangle.Y, (int)groupArea.Rectangle.Width, (int)groupArea.Rectangle.Height)))
                     {
                         return true;
                     }
