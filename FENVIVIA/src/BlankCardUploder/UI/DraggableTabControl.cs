@@ -193,8 +193,7 @@ namespace BlankCardUploder.UI
                 Rectangle closeRectangle = GetTabRect(e.Index);
                 r = new Rectangle(closeRectangle.Location, GetTabRect(e.Index).Size);
 
-                Rectangle closeRectangle2 = GetTabRect(e.Index);
-                Rectangle closeButton = closeRectangle2;
+                Rectangle closeButton = GetTabRect(e.Index);
 
                 var tmpColor = (e.State == DrawItemState.Selected) ? Color.LightSteelBlue : Color.Transparent;
                 using (Brush b = new SolidBrush(tmpColor)) e.Graphics.FillRectangle(b, r);

@@ -589,14 +589,13 @@ namespace FENVIVIA.TemplateBuilder.Controller
                 abPaperType = await GetABPaperType();
                 List<KeyValuePair<string, string>> l = await GetKeguantiDicCount();
                 string templateStr = await ServerProxy.GetTmpl();
-                string str = templateStr;
                 CvUtil.stadenosieLevel = 0;
 
 
-                if (!string.Empty.Equals(str))
+                if (!string.Empty.Equals(templateStr))
                 {
                     //存在模板
-                    HttpModel httpModel = HttpModel.FromJson(str);
+                    HttpModel httpModel = HttpModel.FromJson(templateStr);
                     // Only the template fields are copied onto the existing HttpModel. PaperId,
                     // ExamPlanId and SubjectMarkMode stay as they were set before loading.
                     HttpModel.TemplateId = httpModel.TemplateId;
@@ -1990,10 +1989,9 @@ namespace FENVIVIA.TemplateBuilder.Controller
                 }
                 else
                 {
-                    string BlankCardInfo = await ServerProxy.GetBlankCardInfo();
-                    string str = BlankCardInfo;
+                    string blankCardInfo = await ServerProxy.GetBlankCardInfo();
 
-                    if (string.Empty.Equals(str))
+                    if (string.Empty.Equals(blankCardInfo))
                     {
 
                         MessageBox.Show("空白卡已经被删除, 可能有人更改了卷结构, 模板已失效, 请确认!");
