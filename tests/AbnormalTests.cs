@@ -48,7 +48,7 @@ namespace Tests
               subjective_question_score:{code:'S_7001'}},
             '{B}':{paper_number:{status:'SUCCESS',code:'S_1000',value:1},affine_result:{code:'S_9999',value:[],points:[
               {X:118,Y:118,Width:71,Height:71},{X:2291,Y:118,Width:71,Height:71},{X:118,Y:3319,Width:71,Height:71}]},
-              subject_mark:{code:'S_8001'},absent_mark:{code:'S_5001'},abpaper_mark:{code:'S_6001'},
+              subject_mark:{code:'S_8001'},exam_number:{status:'SUCCESS',code:'S_2001'},absent_mark:{code:'S_5001'},abpaper_mark:{code:'S_6001'},
               objective_question:{code:'S_3001'},elective_question:{code:'S_4001'},
               subjective_question_score:{code:'S_7000',value:[{q_id:'q6',q_options:{'5':'line','10':'empty'}}]}}}}";
 
@@ -321,6 +321,17 @@ namespace Tests
             Assert.Equal("20260002", (string)StoredResult("['1_1A.png'].exam_number.value"));
             AssertSettled();
             Assert.False(GlobalParams.isProcessExamNo);
+        }
+
+        [Fact]
+        public void ExamNumberIsWrittenToTheChosenBackPage()
+        {
+            Open("['1_1A.png'].exam_number.value", "'99999999'", AbnormalType.ExamNoUnrecognized);
+            Ctl<ComboBox>("cbbExamNoPageNo").SelectedIndex = 1;
+            Ctl<TextBox>("tbExamNo").Text = "20260002";
+            Click("btnSubmitExamNo_Click");
+            Assert.Equal("20260002", (string)StoredResult("['1_1B.png'].exam_number.value"));
+            AssertSettled();
         }
 
         [Fact]

@@ -379,7 +379,7 @@ namespace FENVIVIA.CardRecognizer.UI
             // long.Parse throws on any non-digit text. The stored value is the number's text, not
             // the raw box text.
             long examNo = long.Parse(tbExamNo.Text);
-            string targetCardPath = cardSelIndex == 0 ? abnormalChain.GetCurrentRecord().GetRealFrontPath() : abnormalChain.GetCurrentRecord().GetRealFrontPath();
+            string targetCardPath = cardSelIndex == 0 ? abnormalChain.GetCurrentRecord().GetRealFrontPath() : abnormalChain.GetCurrentRecord().GetRealBackPath();
             RecognizeResult recResult = RecognizeResult.FromJson(abnormalChain.GetCurrentRecord().recognizeResult);
             // Results are keyed by card file name. The indexer throws if the chosen side's file
             // name is not a key.
