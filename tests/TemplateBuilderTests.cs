@@ -270,6 +270,18 @@ namespace Tests
         }
 
         [Fact]
+        public void MoreThanFiveSheetsGetATabEach()
+        {
+            UploadBlankCard(Enumerable.Range(0, 12).Select(i => Card(null)).ToArray());
+            using (var ui = new Ui())
+            {
+                var tabs = Find<DraggableTabControl>(ui.Form, "tabControlTmpl").TabPages;
+                ui.Pump(() => tabs.Count == 12, 5000);
+                Assert.Equal("第6张反面", tabs[11].Text);
+            }
+        }
+
+        [Fact]
         public void DrawsEveryKindSelectsResizesAndDeletes()
         {
             UploadBlankCard(Card(Front), Card(null));

@@ -70,8 +70,12 @@ namespace TemplateBuilder.UI
 
         public void AddTabPageOnly()
         {
-            // Takes the next unused name. After ten pages the list is empty and this throws.
+            // Takes the next unused name. Past the ten fixed names, the next one is made the same way.
             // Removing a page does not return its name; only ResetTabContent restores them.
+            if (tab_name_list.Count == 0)
+            {
+                tab_name_list.Add("第" + (TabPages.Count / 2 + 1) + "张" + (TabPages.Count % 2 == 0 ? "正面" : "反面"));
+            }
             TabPage newTabPage = new TabPage();
             //给新添加的标签页设置名称
             newTabPage.Text = tab_name_list[0];
