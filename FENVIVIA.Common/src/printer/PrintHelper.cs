@@ -29,6 +29,8 @@ namespace FENVIVIA.Common.printer
 
         private String printerName;
 
+        private String documentName;
+
         private int printPage;
 
         private int pringPageCount;
@@ -111,6 +113,8 @@ namespace FENVIVIA.Common.printer
                 short copies = dialog.PrinterSettings.Copies;
                 dialog.PrinterSettings.Copies = 1;
                 printDoc.PrinterSettings.Copies = 1;
+                printerName = printDoc.PrinterSettings.PrinterName;
+                documentName = printDoc.DocumentName;
                 printDoc.PrintPage += new PrintPageEventHandler(printDoc_PrintPage);
                 printDoc.BeginPrint += new PrintEventHandler(printDoc_BeginPrint);
                 printDoc.EndPrint += new PrintEventHandler(printDoc_EndPrint);
@@ -251,12 +255,15 @@ namespace FENVIVIA.Common.printer
                 string wmiQuery = "SELECT * FROM Win32_PrintJob";
                 var wmiSearcher = new ManagementObjectSearcher(wmiQuery);
                 var collection = wmiSearcher.Get();
-                // Deletes every job that Win32_PrintJob returns, across all printers, not only
-                // jobs from this document.
+                // Deletes only this document's jobs: those on the chosen printer under its name.
                 foreach (ManagementObject printJob in collection)
                 {
                     var job = printJob.Properties["Name"].Value.ToString();
                     int jobId = Convert.ToInt32(job.Split(Convert.ToChar(','))[1]);
+                    if (job.Split(Convert.ToChar(','))[0] != printerName || !documentName.Equals(printJob.Properties["Document"].Value))
+                    {
+                        continue;
+                    }
                     printJob.Delete(); // Cancel job                    
                 }
             }
