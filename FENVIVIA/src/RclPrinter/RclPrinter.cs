@@ -53,7 +53,7 @@ namespace RclPrinter
                 var op = new EO.WebEngine.BrowserOptions()
                 {
                     AllowJavaScriptCloseWindow = true,
-                    EnableWebSecurity = false
+                    EnableWebSecurity = true
                 };
                 // These options are set as engine-wide defaults, so they apply to every WebView
                 // created afterwards, not just this one.

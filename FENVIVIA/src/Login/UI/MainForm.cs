@@ -41,7 +41,7 @@ namespace FENVIVIA.Login.UI
                     );
                 EO.WebEngine.BrowserOptions options = new EO.WebEngine.BrowserOptions();
                 options.AllowJavaScriptCloseWindow = true;
-                options.EnableWebSecurity = false;
+                options.EnableWebSecurity = true;
                 EO.WebEngine.EngineOptions.Default.SetDefaultBrowserOptions(options);
 
 #if DEBUG
