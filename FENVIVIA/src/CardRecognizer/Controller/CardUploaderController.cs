@@ -385,6 +385,7 @@ namespace FENVIVIA.CardRecognizer.Controller
             }
             checkScanCountTimer = new System.Timers.Timer(10 * 1000); //10秒钟一个检查点
             checkScanCountTimer.Elapsed += new ElapsedEventHandler(asyncCheckScanCount);
+            checkScanCountTimer.SynchronizingObject = View;
             checkScanCountTimer.AutoReset = true;
             checkScanCountTimer.Enabled = true;
             // Zero means no page has arrived yet in this batch. The watchdog ignores the batch
@@ -412,7 +413,7 @@ namespace FENVIVIA.CardRecognizer.Controller
         /// </summary>
         public void asyncCheckScanCount(object source, ElapsedEventArgs e)
         {
-            // This fires on a timer thread every 10 seconds. It triggers only when the batch has
+            // This fires on the window's thread every 10 seconds. It triggers only when the batch has
             // an odd page count, meaning a front without its back, and no page has arrived for 10
             // minutes (600000 ms).
             if (scanTimeMS > 0 && (Environment.TickCount - scanTimeMS >= exceptTimeoutMS) && Model.ScannedCount % 2 == 1) //计数10分钟，有一张没扫上则认为扫描出错

@@ -233,6 +233,7 @@ namespace FENVIVIA.CardRecognizer.Controller
             //通过开启timer处理此类临时中断问题，扫描时显示局部临时超时
             checkScanCountTimer = new System.Timers.Timer(10000);
             checkScanCountTimer.Elapsed += new ElapsedEventHandler(asyncCheckScanCount);
+            checkScanCountTimer.SynchronizingObject = View;
             checkScanCountTimer.AutoReset = true;
             checkScanCountTimer.Enabled = true;
             scanTimeMS = 0;
@@ -241,7 +242,7 @@ namespace FENVIVIA.CardRecognizer.Controller
         }
 
         /// <summary>
-        /// Runs on a timer thread. After 600 s without a page, an odd count means a front with no
+        /// Runs on the window's thread. After 600 s without a page, an odd count means a front with no
         /// back, and that lone front is dropped.
         /// </summary>
         public void asyncCheckScanCount(Object source, ElapsedEventArgs e)

@@ -210,6 +210,7 @@ namespace FENVIVIA.CardRecognizer.Controller
             // Checks every 10 seconds. Any earlier timer is closed first so only one is running.
             checkScanCountTimer = new System.Timers.Timer(10000);
             checkScanCountTimer.Elapsed += new ElapsedEventHandler(asyncCheckScanCount);
+            checkScanCountTimer.SynchronizingObject = View;
             checkScanCountTimer.AutoReset = true;
             checkScanCountTimer.Enabled = true;
 
