@@ -260,7 +260,7 @@ namespace FENVIVIA.Common.printer
                 {
                     var job = printJob.Properties["Name"].Value.ToString();
                     int jobId = Convert.ToInt32(job.Split(Convert.ToChar(','))[1]);
-                    if (job.Split(Convert.ToChar(','))[0] != printerName || !documentName.Equals(printJob.Properties["Document"].Value))
+                    if (!job.StartsWith(printerName + ",") || !documentName.Equals(printJob.Properties["Document"].Value))
                     {
                         continue;
                     }
